@@ -1,6 +1,5 @@
 using System;
 using GameLibrary.LowLevel;
-using GameLibrary.Extensions;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;

@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using HELLYEAH_4_0.PCONLY;
-using HYBRID_ARCHIVE;
 
 namespace GameLibrary.LowLevel
 {

@@ -1,5 +1,4 @@
 using System;
-using HELLYEAH_Shared;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 

@@ -8,7 +8,6 @@ using System.Diagnostics;
 
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Input.Touch;
@@ -17,7 +16,6 @@ using Microsoft.Xna.Framework.Audio;
 
 using GameLibrary;
 using GameLibrary.LowLevel;
-using HELLYEAH_Shared;
 
 namespace GameLibrary.LowLevel
 {

@@ -8,7 +8,6 @@ using Microsoft.Xna.Framework.Content;
 using System.IO;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Storage;
-using HELLYEAH_Shared;
 
 namespace GameLibrary.LowLevel
 {

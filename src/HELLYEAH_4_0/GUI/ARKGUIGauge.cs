@@ -2,8 +2,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using GameLibrary.LowLevel;
 using GameLibrary;
-using GameLibrary.Scripts;
-using HY_2007_GAME;
 
 namespace HELLYEAH_4_0.GUI
 {

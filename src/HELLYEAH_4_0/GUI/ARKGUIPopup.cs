@@ -6,7 +6,6 @@ using GameLibrary;
 using GameLibrary.LowLevel;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework;
-using HELLYEAH_Shared;
 
 namespace HELLYEAH_4_0.GUI
 {
