@@ -69,6 +69,10 @@ namespace GameLibrary
             // Refilling one builder avoids a new string every frame.
             str.Remove(0, str.Length);
             str.AppendFormat("fps: {0}", frameRate);
+
+            spriteBatch.Begin();
+            spriteBatch.DrawString(spriteFont, str, new Vector2(10, 10), Color.White);
+            spriteBatch.End();
         }
 
         #endregion

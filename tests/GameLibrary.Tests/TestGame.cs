@@ -21,7 +21,7 @@ namespace GameLibrary.Tests
 			m_graphics = new GraphicsDeviceManager(this);
 			m_graphics.PreferredBackBufferWidth = 1280;
 			m_graphics.PreferredBackBufferHeight = 720;
-			Content.RootDirectory = AppContext.BaseDirectory;
+			Content.RootDirectory = "Content";
 			RunOneFrame();
 			m_spriteBatch = new SpriteBatch(GraphicsDevice);
 		}

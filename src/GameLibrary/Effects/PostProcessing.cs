@@ -210,6 +210,7 @@ namespace GameLibrary.Effects
             m_redFilterEffect = Game.Content.Load<Effect>("Shaders/RedFilter");
             m_distortionEffect = Game.Content.Load<Effect>("Shaders/Distortion");
             m_lightEffect = Game.Content.Load<Effect>("Shaders/Lightning");
+            m_gridEffect = Game.Content.Load<Effect>("Shaders/Grid");
 
             var pp = Game.GraphicsDevice.PresentationParameters;
             // All intermediates are sized from the resolve target, not the back buffer.

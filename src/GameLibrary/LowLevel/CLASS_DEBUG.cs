@@ -274,6 +274,7 @@ namespace GameLibrary.LowLevel
             // One Begin/End pair around all rows. In XNA, the shared batch must not already be
             // begun, or Begin throws.
             CLASS_GPH.m_gphSpriteBatch.Begin();
+            CLASS_GPH.m_gphDspFirst = false;    // les textes s'affichent dans ce Begin
             // Only rows filled since the last Ark_DebReInitIdxText are drawn. Without that reset,
             // rows stop updating once they are full.
             for (int i = 0; i < m_DebCurIdxText; i++)

@@ -32,6 +32,13 @@ namespace GameLibrary.LowLevel
         protected override void Clone(CLASS_EFFECT _effect, CLASS_GPH _graph)
         {
             CLASS_EFT_MOVE effect = (CLASS_EFT_MOVE)_effect;
+            m_duration = effect.m_duration;
+            m_durationMax = effect.m_durationMax;
+            m_offsetX = effect.m_offsetX;
+            m_offsetY = effect.m_offsetY;
+            m_offsetIncX = effect.m_offsetIncX;
+            m_offsetIncY = effect.m_offsetIncY;
+            m_movingIn = effect.m_movingIn;
 
             base.Clone(_effect, _graph);
         }

@@ -67,6 +67,7 @@ namespace GameLibrary.LowLevel
         protected override void Clone(CLASS_EFFECT _effect, CLASS_GPH _graph)
         {
             CLASS_EFT_MOVESIN effect = (CLASS_EFT_MOVESIN)_effect;
+            m_cycle = effect.m_cycle;
             m_timerCurX = effect.m_timerCurX;
             m_timerCurY = effect.m_timerCurY;
             m_timerX = effect.m_timerX;

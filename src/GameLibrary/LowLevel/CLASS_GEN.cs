@@ -8,6 +8,22 @@ namespace GameLibrary.LowLevel
     public class CLASS_GEN : IDisposable
     {
 		
+		/** Constantes de la classe **/
+		// Bits de m_genRndMaskOnce : valeur aléatoire tirée une fois par tir (CLASS_BOUL.m_boulRnd*Cur).
+		// Valeurs de l'éditeur inconnues : choisies dans l'ordre des champs Rnd du fichier.
+		public const ushort                 genRndMask_LIFE                 = 0x0001;
+		public const ushort                 genRndMask_COORDX               = 0x0002;
+		public const ushort                 genRndMask_COORDY               = 0x0004;
+		public const ushort                 genRndMask_ALPHA                = 0x0008;
+		public const ushort                 genRndMask_SCALE                = 0x0010;
+		public const ushort                 genRndMask_ANGLE                = 0x0020;
+		public const ushort                 genRndMask_SPEED                = 0x0040;
+		public const ushort                 genRndMask_ROTATE               = 0x0080;
+		public const ushort                 genRndMask_FRAME                = 0x0100;
+		// Bit de m_boulFlg (FLG_GEN) : pas de vecteur tiré de l'angle, VectX = rayon et VectY = angle,
+		// la forme que lit le mode orbite FLG_BOUL.GENMASK : c'est donc le même bit.
+		public const uint                   genFlg2_NOANGLEVECT             = FLG_BOUL.GENMASK;
+
 		/** Variables de la classe **/
 		public CLASS_PARTICULE              m_genPartParent;                // CLASS_PARTICULE ou appelle genere
 		/// <summary>

@@ -93,7 +93,8 @@ namespace GameLibrary.LowLevel
 
             if (m_streamBank != null)
             {
-                m_streamBank.Dispose();
+                // MonoGame DesktopGL keeps no sound in a streaming bank, so its Dispose throws.
+                try { m_streamBank.Dispose(); } catch (NullReferenceException) { }
             }
 
             if (m_waveBank != null)

@@ -102,8 +102,8 @@ namespace GameLibrary.LowLevel
 
         public static void DisposeBank(string _audioEnginePath)
         {
-            // With no engine registered at all, nothing happens.
-            if (m_soundManager.m_audioEnginesCounter.Count > 0)
+            // With no engine registered for this path (its engine file was missing), nothing happens.
+            if (m_soundManager.m_audioEnginesCounter.ContainsKey(_audioEnginePath))
             {
                 m_soundManager.m_audioEnginesCounter[_audioEnginePath]--;
                 // The engine is removed from all three collections before it is disposed, so

@@ -275,6 +275,8 @@ namespace GameLibrary.LowLevel
             // The tile count assumes a 64-byte header and 4 bytes per tile: a 4864-byte file gives
             // 1200 tiles.
             m_MapData = new STRUCT_TILE[(sfile.Length - 64) / 4];
+            // Closed here, or a second load of the same file from a storage container fails.
+            sfile.Close();
             for (int iii = 0; iii < m_MapData.Length; iii++)
             {
                 m_MapData[iii] = new STRUCT_TILE(_btiige, iii);
@@ -341,13 +343,14 @@ namespace GameLibrary.LowLevel
             int _iishCurrentRoom = binaryReader.ReadInt32();
             int _iishRoomToCopy = binaryReader.ReadInt32();
             byte[] _srgdata = binaryReader.ReadBytes((int)sfile.Length - 64);
+            sfile.Close();
 
             // Four bytes per tile; a trailing part shorter than a record is dropped by the integer
             // division.
             m_MapData = new STRUCT_TILE[_srgdata.Length / 4];
             for (int iii = 0; iii < m_MapData.Length; iii++)
             {
-                m_MapData[iii] = new STRUCT_TILE(_srgdata, iii * 4);
+                m_MapData[iii] = new STRUCT_TILE(_srgdata, iii);
             }
 
             PrecalcAllBorders();

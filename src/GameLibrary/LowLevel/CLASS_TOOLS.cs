@@ -180,7 +180,7 @@ namespace GameLibrary.LowLevel
             
             for (int i = _shiftChar; i < _nbSpace + _shiftChar; i++)
             {
-                _char[i + _shiftChar] = ' ';
+                _char[i] = ' ';
             }
 
             for (int i = _shiftChar; i < _nbZero - k - 1 + _shiftChar; i++)
@@ -204,11 +204,10 @@ namespace GameLibrary.LowLevel
             if(_type == IntToCharType.PERCENTAGE)
                 _char[_nbZero + _nbSpace] = '%';
 
-            // A terminator follows the digits when there is room, unless that slot already holds
-            // '%'.
+            // A terminator follows the digits (and the '%') when there is room.
+            if(_type == IntToCharType.PERCENTAGE) _shiftChar = 1;
             if(_nbZero + _nbSpace + _shiftChar < _char.Length)
-                if(_char[_nbZero + _nbSpace + _shiftChar] != '%')
-                    _char[_nbZero + _nbSpace + _shiftChar] = '\0';
+                _char[_nbZero + _nbSpace + _shiftChar] = '\0';
 
             return _char;
         }

@@ -29,6 +29,14 @@ namespace HELLYEAH_4_0.GUI
 		public const int CHOICE_COLOR_ENUM = 2;
 		public const int SELECT_CHOICE_COLOR_ENUM = 3;
 
+		public const int m_largeMenuFontNumber = DEFAULT_COLOR_ENUM;
+		public const int m_menuChoicesFontNumber = CHOICE_COLOR_ENUM;
+
+		public const int eARK_GUI_COLOR_LABEL_NOTSELECTED = DEFAULT_COLOR_ENUM;
+		public const int eARK_GUI_COLOR_LABEL_SELECTED = SELECT_COLOR_ENUM;
+		public const int eARK_GUI_COLOR_SELECTOPT_NOTSELECTED = CHOICE_COLOR_ENUM;
+		public const int eARK_GUI_COLOR_SELECTOPT_SELECTED = SELECT_CHOICE_COLOR_ENUM;
+
 		public const float DEFAULT_CHAR_SPACING = -8f;
 
 		public const int EVENT_NONE = 0;

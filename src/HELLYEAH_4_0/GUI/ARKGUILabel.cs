@@ -109,7 +109,7 @@ namespace HELLYEAH_4_0.GUI
 			if(m_background != null)
 			{
 				int width = GetLargestWidth();
-				SetPosition(centerX - width, y);
+				SetPosition(centerX - width / 2, y);
 			}
 			else
 			{

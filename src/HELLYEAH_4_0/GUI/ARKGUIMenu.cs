@@ -84,7 +84,7 @@ namespace HELLYEAH_4_0.GUI
 			m_mouseSelection = -1;
 			m_countPerPage = countPerPage;
 			m_startCount = 0;
-			// Only AddInput recomputes this, and scrolling requires it above 1.
+			// Every Add recomputes this, and scrolling requires it above 1.
 			m_numPages = 1;
 			m_centerY = centerMenuY;
 
@@ -97,7 +97,7 @@ namespace HELLYEAH_4_0.GUI
 			// Arrows bounce by one scaled arrow width.
 			m_arrowMoveHeight = (int)(m_sprUpArrow.m_sprScaleX * m_sprUpArrow.m_texWidth);
 
-			m_upArrowY = m_sprUpArrow.m_texWidth / 2 + m_arrowMoveHeight;
+			m_upArrowY = boundingBox.Y + m_sprUpArrow.m_texWidth / 2 + m_arrowMoveHeight;
 			m_downArrowY = boundingBox.Y + boundingBox.Height - m_sprDownArrow.m_texHeight / 2 - m_arrowMoveHeight;
 
 			m_sprUpArrow.m_sprX = boundingBox.X + (boundingBox.Width - m_sprUpArrow.m_texWidth) / 2;
@@ -330,6 +330,11 @@ namespace HELLYEAH_4_0.GUI
 				newLabel.SetSelection(true);
 			}
 
+			if(m_countPerPage > 0)
+			{
+				m_numPages = 1 + (m_listComponents.Count - 1) / m_countPerPage;
+			}
+
 			if(m_centerY)
 			{
 				CenterMenuY();
@@ -351,6 +356,11 @@ namespace HELLYEAH_4_0.GUI
 			if(menuPosition == m_selection)
 			{
 				newCarousel.SetSelection(true);
+			}
+
+			if(m_countPerPage > 0)
+			{
+				m_numPages = 1 + (m_listComponents.Count - 1) / m_countPerPage;
 			}
 
 			if(m_centerY)
@@ -408,6 +418,11 @@ namespace HELLYEAH_4_0.GUI
 			if(menuPosition == m_selection)
 			{
 				newGauge.SetSelection(true);
+			}
+
+			if(m_countPerPage > 0)
+			{
+				m_numPages = 1 + (m_listComponents.Count - 1) / m_countPerPage;
 			}
 
 			if(m_centerY)

@@ -262,7 +262,7 @@ namespace HELLYEAH_4_0.GUI
 		/// <summary>
 		/// Every Init resets the hover selection, because the button set may have changed.
 		/// </summary>
-		public void InitOk(string strOk, CLASS_SPR sprOk, string resFont, float fontSpacing)
+		public void InitOk(string strOk, CLASS_SPR sprOk, string resFont, float fontSpacing = 0f)
 		{
 			m_mouseSelection = BUTTON_NONE;
 			
@@ -308,7 +308,7 @@ namespace HELLYEAH_4_0.GUI
 		
 		public void InitOkCancel(string strOk, CLASS_SPR sprOk, 
 								string strCancel, CLASS_SPR sprCancel,
-								string resFont, float fontSpacing)
+								string resFont, float fontSpacing = 0f)
 		{
 			m_mouseSelection = BUTTON_NONE;
 			
@@ -332,7 +332,7 @@ namespace HELLYEAH_4_0.GUI
 		public void InitOkCancelApply(string strOk, CLASS_SPR sprOk, 
 									string strCancel, CLASS_SPR sprCancel,
 									string strApply, CLASS_SPR sprApply,
-									string resFont, float fontSpacing)
+									string resFont, float fontSpacing = 0f)
 		{
 			m_mouseSelection = BUTTON_NONE;
 			
@@ -353,7 +353,7 @@ namespace HELLYEAH_4_0.GUI
 		
 		public void InitApplyCancel(string strCancel, CLASS_SPR sprCancel,
 									string strApply, CLASS_SPR sprApply,
-									string resFont, float fontSpacing)
+									string resFont, float fontSpacing = 0f)
 		{
 			// OK is disposed first, so only Cancel and Apply remain.
 			if (m_buttonOk != null)
