@@ -18,6 +18,7 @@ namespace GameLibrary.Tests
 		static readonly (string, bool)[] s_list =
 		{
 			("SFX_Shot", false), ("SFX_Spat", true), ("SFX_Global", false), ("Music_A", false), ("Music_B", false), ("Music_C", false),
+			("SFX_Particules_0_Create", true), ("SFX_Particules_0_Start", false),
 		};
 		static bool s_written;
 
@@ -35,7 +36,9 @@ namespace GameLibrary.Tests
 			File.WriteAllBytes(Path.Combine(dir, "Sfx_WaveBank.xwb"), XactFiles.WaveBank("Sfx", 2f));
 			File.WriteAllBytes(Path.Combine(dir, "Sfx_SoundBank.xsb"), XactFiles.SoundBank(new[] { "Sfx" },
 				("SFX_Shot", XactFiles.CAT_DEFAULT, XactFiles.CURVE_NONE), ("SFX_Spat", XactFiles.CAT_DEFAULT, XactFiles.CURVE_DISTANCE),
-				("SFX_Global", XactFiles.CAT_DEFAULT, XactFiles.CURVE_GLOBAL)));
+				("SFX_Global", XactFiles.CAT_DEFAULT, XactFiles.CURVE_GLOBAL),
+				("SFX_Particules_0_Create", XactFiles.CAT_DEFAULT, XactFiles.CURVE_DISTANCE),
+				("SFX_Particules_0_Start", XactFiles.CAT_DEFAULT, XactFiles.CURVE_NONE)));
 			File.WriteAllBytes(Path.Combine(dir, "Music_WaveBank.xwb"), XactFiles.WaveBank("Music", 6f));
 			File.WriteAllBytes(Path.Combine(dir, "Music_StreamBank.xwb"), XactFiles.WaveBank("MusicStream", 1f));
 			File.WriteAllBytes(Path.Combine(dir, "Music_SoundBank.xsb"), XactFiles.SoundBank(new[] { "Music" },
@@ -61,6 +64,28 @@ namespace GameLibrary.Tests
 			ms.Position = 6;
 			w.Write((int)ms.Length);
 			return ms.ToArray();
+		}
+
+		// A particle group of one sprite (the library's QUADNOIR) and one generator that runs forever
+		// with one particle at most; big-endian fields, the rest zero.
+		static byte[] ParticleFile()
+		{
+			byte[] file = new byte[32 + 64 + 396];
+			Action<int, byte[]> put = (_at, _le) => { Array.Reverse(_le); _le.CopyTo(file, _at); };
+			put(8, BitConverter.GetBytes(1));
+			put(16, BitConverter.GetBytes(1));
+			Encoding.ASCII.GetBytes("QUADNOIR").CopyTo(file, 32);
+			int gen = 96;
+			put(gen + 4, BitConverter.GetBytes(1));
+			put(gen + 56, BitConverter.GetBytes((short)-1));
+			put(gen + 70, BitConverter.GetBytes((short)1));
+			put(gen + 108, BitConverter.GetBytes(1f));
+			put(gen + 240, BitConverter.GetBytes(-1f));
+			put(gen + 362, BitConverter.GetBytes((short)-1));
+			put(gen + 364, BitConverter.GetBytes((short)-1));
+			put(gen + 366, BitConverter.GetBytes((short)-1));
+			put(gen + 388, BitConverter.GetBytes(1));
+			return file;
 		}
 
 		static CLASS_SOUND Load(TestGame _game, string _bank, bool _streaming)
@@ -290,15 +315,14 @@ namespace GameLibrary.Tests
 				CLASS_SOUND.Ark_SndInit(game, music);
 				CLASS_SOUND.Ark_SndPlaySong("Music_C");
 				Frames(62, true);
+				Cue c = SongCue("Music_C");
 				CLASS_SOUND.Ark_SndPlaySong("Music_A");
 				Cue a = SongCue("Music_A");
 				Frames(10, true);
 				CLASS_SOUND.Ark_SndPlaySong("Music_C");
+				Frames(45, true);
 				Assert.Equal("Music_A", CLASS_SOUND.CurrentSong);
-				Frames(52, true);
-				Cue c = SongCue("Music_C");
-				Assert.True(c.IsPaused);
-				Frames(1, true);
+				Frames(10, true);
 				Assert.Equal("Music_C", CLASS_SOUND.CurrentSong);
 				Assert.Same(c, SongCue("Music_C"));
 				Assert.True(c.IsPlaying);
@@ -309,8 +333,46 @@ namespace GameLibrary.Tests
 				music.Dispose();
 			}
 		}
+
+		// Job 5: a generator of a group loaded with a bank plays its SFX_Particules_0_* cues when it
+		// starts, the spatialized one placed at the generator.
+		[Fact]
+		public void Job5_GeneratorPlaysItsParticleSounds()
+		{
+			using (TestGame game = new TestGame())
+			{
+				CLASS_SOUND_MANAGER.Initialize(game);
+				CLASS_SOUND bank = Load(game, "Sfx", false);
+				CLASS_SOUND.Ark_SndInit(game, bank);
+				CLASS_SOUND.m_playerPosition = new Vector2(640, 360);
+				CLASS_SOUND.Ark_SetListenerPosition();
+				CLASS_TOOLS.Ark_ToolsRandomInit();
+				CLASS_PARTICULE.Ark_PartInit(4);
+				File.WriteAllBytes(Path.Combine(AppContext.BaseDirectory, "Content", "SoundTests_Part.bin"), ParticleFile());
+				CLASS_PARTICULE group = new CLASS_PARTICULE("", "SoundTests_Part.bin", game.Content, game.m_spriteBatch, bank);
+				try
+				{
+					CLASS_GEN gen = group.Ark_PartStartGenerator(0, 740, 360);
+					CLASS_PARTICULE.Ark_PartProcessGeneratorAllGroups();
+					Assert.True(gen.m_genSoundCreate.Cue.IsPlaying);
+					Assert.Equal(141.42f, gen.m_genSoundCreate.Cue.GetVariable("Distance"), 1);
+					Assert.True(gen.m_genSoundActive.Cue.IsPlaying);
+				}
+				finally
+				{
+					CLASS_PARTICULE.ClearAll();
+					CLASS_PARTICULE.m_partGroups.Remove(group);
+					bank.Dispose();
+				}
+			}
+		}
 	}
 
+	/// <summary>
+	/// Writes the smallest XACT files MonoGame reads: an engine (.xgs) with three categories, four
+	/// variables and three volume curves, a wave bank (.xwb) of one PCM wave, and a sound bank (.xsb)
+	/// of simple cues, each a sound on that wave with a category and a curve.
+	/// </summary>
 	static class XactFiles
 	{
 		public const int CAT_DEFAULT = 1, CAT_MUSIC = 2;

@@ -187,6 +187,7 @@ namespace GameLibrary.Tests
 				Assert.Equal(48, map.m_MapData.Length);
 				Camera2D camera = Init(game, map, content, Vector2.Zero);
 				RenderTarget2D target = new RenderTarget2D(game.GraphicsDevice, 1280, 720);
+				CLASS_GPH.m_gphDspFlag &= ~FLG_GPH.DSP_TILES;
 
 				Color[] pixels = Render(game, map, target);
 				Assert.Equal(Color.Red, At(pixels, 32, 32));
