@@ -1292,6 +1292,7 @@ namespace GameLibrary.Effects
                         }
                     case POST_PROCESS.RIPPLE:
                         {
+                            DrawRipple();
                             break;
                         }
                     case POST_PROCESS.SOBEL:
