@@ -39,10 +39,12 @@ namespace Example
 
 			CLASS_GAMEPAD.Ark_GpadInit(this);
 			CLASS_GAMEPAD.InitControlsPC();
+			CLASS_GAMEPAD.m_gpad.Initialize();
 			ARKGUIComponent.Init(Content, m_spriteBatch);
 
 			CLASS_PARTICULE.Ark_PartInit(256);
 			CLASS_SOUND_MANAGER.Initialize(this);
+			Components.Add(CLASS_SOUND_MANAGER.SoundManager);
 			CLASS_MOD_FADE.Mod_FadeInit(this, Content, m_spriteBatch, PC_GFX_PARAMS.m_physGameWidth, PC_GFX_PARAMS.m_physGameHeight);
 
 			m_screen = new CLASS_EXAMPLE_SCREEN(this, m_spriteBatch);

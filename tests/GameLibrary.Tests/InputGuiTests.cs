@@ -67,11 +67,29 @@ namespace GameLibrary.Tests
 				CLASS_GAMEPAD.m_gpad.m_gpadButtons[i] = GAMEPAD_STATE.UP;
 		}
 
-		static Color[] Render(TestGame game, RenderTarget2D target)
+		/// <summary>
+		/// The GUI draws in the last z-sort list, on the back buffer: read it back.
+		/// </summary>
+		static Color[] Render(TestGame game)
 		{
-			CLASS_ZSORT.Ark_ZSortDisplay(s_frame, game.GraphicsDevice, target);
-			game.GraphicsDevice.SetRenderTarget(null);
-			return TestGame.Pixels(target);
+			CLASS_ZSORT.Ark_ZSortDisplay(s_frame, game.GraphicsDevice, null);
+			Color[] data = new Color[1280 * 720];
+			game.GraphicsDevice.GetBackBufferData(data);
+			return data;
+		}
+
+		/// <summary>
+		/// Puts the real pointer on a window pixel, then runs one input frame. SDL reads the
+		/// pointer globally less the window position it knows, which under Xvfb can lag: one
+		/// correction makes up for it.
+		/// </summary>
+		static void MoveMouse(int x, int y)
+		{
+			Mouse.SetPosition(x, y);
+			MouseState read = Mouse.GetState();
+			if (read.X != x || read.Y != y)
+				Mouse.SetPosition(2 * x - read.X, 2 * y - read.Y);
+			Frame();
 		}
 
 		// ---------------------------------------------------------------- job 1
@@ -110,11 +128,12 @@ namespace GameLibrary.Tests
 				PC_GFX_PARAMS.m_screenBufferWidth = 640;
 				PC_GFX_PARAMS.m_gameBufferHeight = 360;
 				CLASS_GAMEPAD.SetLastUsedPad(0);
-				Mouse.SetPosition(100, 50);
-				Frame();
+				MoveMouse(100, 50);
 				Assert.Equal(200, CLASS_GAMEPAD.GetLogicalMouseX());
 				Assert.Equal(100, CLASS_GAMEPAD.GetLogicalMouseY());
 				Assert.Equal(-1, CLASS_GAMEPAD.GetLastUsedPad());
+				PC_GFX_PARAMS.m_screenBufferWidth = 1280;
+				PC_GFX_PARAMS.m_gameBufferHeight = 720;
 
 				// Vibration goes to the last used pad; the unplugged pad refuses it.
 				CLASS_GAMEPAD.m_gpad.StartVibrate(0.5f, 0.5f, 10);
@@ -290,16 +309,14 @@ namespace GameLibrary.Tests
 				// The mouse over the first row selects it; the selected row is drawn red.
 				Frame();
 				ARKGUILabel play = (ARKGUILabel)menu.m_listComponents[0];
-				Mouse.SetPosition(play.m_boundingBox.Center.X, play.m_boundingBox.Center.Y);
-				Frame();
+				MoveMouse(play.m_boundingBox.Center.X, play.m_boundingBox.Center.Y);
 				Assert.Equal(-1, CLASS_GAMEPAD.GetLastUsedPad());
 				Assert.Equal(-1, menu.ManageInputs());
 				Assert.Equal(ARKGUIComponent.s_colorFontSelection, play.m_fnt.m_fntRGBA);
 
-				RenderTarget2D target = new RenderTarget2D(game.GraphicsDevice, 1280, 720);
 				menu.Update(s_frame);
 				menu.Draw();
-				Color[] pixels = Render(game, target);
+				Color[] pixels = Render(game);
 				Rectangle box = play.m_boundingBox;
 				bool red = false;
 				for (int y = box.Top; y < box.Bottom && !red; y++)
@@ -377,8 +394,7 @@ namespace GameLibrary.Tests
 				Assert.True(keys.m_buttonCancel.m_boundingBox.Right <= keys.m_buttonApply.m_boundingBox.Left);
 				Assert.True(keys.m_buttonApply.m_boundingBox.Right <= keys.m_buttonOk.m_boundingBox.Left);
 				Frame();
-				Mouse.SetPosition(keys.m_buttonApply.m_boundingBox.Center.X, keys.m_buttonApply.m_boundingBox.Center.Y);
-				Frame();
+				MoveMouse(keys.m_buttonApply.m_boundingBox.Center.X, keys.m_buttonApply.m_boundingBox.Center.Y);
 				Assert.Equal(ARKGUISoftkeys.BUTTON_NONE, keys.ManageInputs());
 				Assert.Equal(1, keys.GetLastUserEvent());
 				Assert.Equal(ARKGUIComponent.s_colorFontSelection, keys.m_buttonApply.m_fnt.m_fntRGBA);
@@ -391,7 +407,6 @@ namespace GameLibrary.Tests
 			using (TestGame game = new TestGame())
 			{
 				Setup(game);
-				RenderTarget2D target = new RenderTarget2D(game.GraphicsDevice, 1280, 720);
 				CLASS_ZSORT.ClearColor = Color.White;
 				ARKGUIPopup popup = new ARKGUIPopup();
 				popup.SetZ(4);
@@ -408,7 +423,7 @@ namespace GameLibrary.Tests
 				while (!popup.Update(s_frame) && frames < 60)
 				{
 					popup.Draw();
-					Color[] pixels = Render(game, target);
+					Color[] pixels = Render(game);
 					frames++;
 					if (result != -1)
 						break;
@@ -419,6 +434,7 @@ namespace GameLibrary.Tests
 						Assert.True(pixels[5 * 1280 + 5].R < 200);
 					}
 				}
+				CLASS_ZSORT.ClearColor = Color.Black;
 				Assert.True(frames > 20);
 				Assert.Equal(1, result);
 				Assert.Equal(1, popup.Result);
@@ -436,17 +452,24 @@ namespace GameLibrary.Tests
 				int result = -1;
 				popup.Open(new string[] { "Saving..." }, null, null, null, 2, r => result = r);
 				Assert.False(popup.WaitForResult);
+				// The countdown starts once the dim has faded in, then counts whole seconds.
 				GameTime second = new GameTime(TimeSpan.Zero, TimeSpan.FromMilliseconds(999));
 				int frames = 0;
-				while (popup.IsVisible && frames < 100)
+				while (popup.IsVisible)
 				{
-					popup.Update(second);
+					popup.Update(s_frame);
 					popup.Draw();
-					CLASS_ZSORT.Ark_ZSortDisplay(second, game.GraphicsDevice, null);
-					frames++;
+					CLASS_ZSORT.Ark_ZSortDisplay(s_frame, game.GraphicsDevice, null);
+					if (++frames == 25)
+						break;
 				}
+				popup.Update(second);
+				Assert.True(popup.IsVisible);
+				Assert.Equal(-1, result);
+				popup.Update(second);
+				popup.Update(second);
+				Assert.False(popup.IsVisible);
 				Assert.Equal(1, result);
-				Assert.True(frames > 20);
 			}
 		}
 

@@ -762,11 +762,11 @@ namespace GameLibrary.LowLevel
                 _startRange = 0;
             }
 
-            // Here _stopRange is exclusive; -1 or a value above the clone count means the clone
-            // count.
-            if (_stopRange > m_partGeneratorCloneNb || _stopRange == -1)
+            // Here _stopRange is exclusive; -1 or a value above the generator count means the
+            // generator count.
+            if (_stopRange > m_partGeneratorNb || _stopRange == -1)
             {
-                _stopRange = m_partGeneratorCloneNb;
+                _stopRange = m_partGeneratorNb;
             }
 
             for (int i = _startRange; i < _stopRange; i++)

@@ -798,8 +798,6 @@ namespace HELLYEAH_4_0.GUI
             }
 
             m_bgFinal.Ark_SprDisplayToZSort();
-
-            m_fadeBlack.Ark_SprDisplayToZSort();
         }
 
         /// <summary>
