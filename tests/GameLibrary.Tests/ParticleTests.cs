@@ -139,6 +139,7 @@ namespace GameLibrary.Tests
 		{
 			CLASS_TOOLS.Ark_ToolsRandomInit();
 			CLASS_GPH.m_gphSpriteBatch = _game.m_spriteBatch;
+			PC_GFX_PARAMS.m_matrixFull = Matrix.Identity;
 			CLASS_ZSORT.Ark_ZSortInit();
 			CLASS_PARTICULE.m_partGroups.Clear();
 			CLASS_PARTICULE.Ark_PartInit(32);
