@@ -233,7 +233,6 @@ namespace GameLibrary.LowLevel
 		{
 			float _time = (float)Math.Round(_gameTime.ElapsedGameTime.TotalMilliseconds * 60f / 1000f);
 			Vector2 position, scale, origin;
-			bool ResetSpriteBatch = false;
 
 			if ((m_fntFlg & FLG_GPH.AUTOEFFECT) != 0 && !m_gphHoldEftAutoplayCategory[(int)m_gphHoldCategory])
 				Ark_GphProcessEffect(_time);
@@ -262,22 +261,7 @@ namespace GameLibrary.LowLevel
 			origin.X = m_fntSize.X * Ark_FntAlignFactor();
 			origin.Y = m_fntSize.Y / 2f;
 
-			// Same protocol as CLASS_VID: the first object opens the batch, a change of additive
-			// mode restarts it.
-			if (m_gphDspFirst)
-			{
-				m_gphSpriteBatch.Begin(SpriteSortMode.Deferred, null, null, null, null, null, PC_GFX_PARAMS.GetMatrix(m_gphSpriteBatch));
-				m_gphDspFirst = false;
-				ResetSpriteBatch = true;
-			}
-			else if (m_fntAdditive != m_gphDspLastAdditive)
-			{
-				m_gphSpriteBatch.End();
-				m_gphSpriteBatch.Begin(SpriteSortMode.Immediate, m_fntAdditive ? CLASS_SPR.BlendStateAdditive : CLASS_SPR.BlendStateAlpha, null, null, null, null, PC_GFX_PARAMS.GetMatrix(m_gphSpriteBatch));
-				ResetSpriteBatch = true;
-			}
-			if (ResetSpriteBatch)
-				m_gphDspLastAdditive = m_fntAdditive;
+			CLASS_SPR.Ark_SprBeginDisplay(m_fntAdditive);
 
 			SpriteEffects e = SpriteEffects.None;
 			if ((m_fntFlg & FLG_GPH.FLIPH) != 0) e |= SpriteEffects.FlipHorizontally;

@@ -270,8 +270,24 @@ namespace GameLibrary.LowLevel
 		}
 
 		/// <summary>
-		/// Affiche l'image courante. Le premier affichage d'une passe (m_gphDspFirst) ouvre le sprite
-		/// batch ; il est rouvert quand le mode additif change.
+		/// Le premier affichage d'une passe (m_gphDspFirst) ouvre le sprite batch ; il est rouvert
+		/// quand le mode additif change d'un objet au suivant.
+		/// </summary>
+		public static void Ark_SprBeginDisplay(bool _additive)
+		{
+			if (m_gphDspFirst)
+				m_gphDspFirst = false;
+			else if (_additive != m_gphDspLastAdditive)
+				m_gphSpriteBatch.End();
+			else
+				return;
+			m_gphSpriteBatch.Begin(SpriteSortMode.Deferred, _additive ? BlendStateAdditive : BlendStateAlpha, null, null, null, null, PC_GFX_PARAMS.GetMatrix(m_gphSpriteBatch));
+			nbBegin++;
+			m_gphDspLastAdditive = _additive;
+		}
+
+		/// <summary>
+		/// Affiche l'image courante (voir Ark_SprBeginDisplay).
 		/// </summary>
 		public void Ark_SprDisplay(GameTime _gameTime)
 		{
@@ -313,21 +329,7 @@ namespace GameLibrary.LowLevel
 			vectOrigin.X = m_sprOriginX - frame.m_frmGBBoxX;
 			vectOrigin.Y = m_sprOriginY - frame.m_frmGBBoxY;
 
-			if (m_gphDspFirst)
-			{
-				m_gphSpriteBatch.Begin(SpriteSortMode.Deferred, additive ? BlendStateAdditive : BlendStateAlpha, null, null, null, null, PC_GFX_PARAMS.GetMatrix(m_gphSpriteBatch));
-				nbBegin++;
-				m_gphDspFirst = false;
-				m_gphDspLastAdditive = additive;
-			}
-			else if (additive != m_gphDspLastAdditive)
-			{
-				m_gphSpriteBatch.End();
-				m_gphSpriteBatch.Begin(SpriteSortMode.Deferred, additive ? BlendStateAdditive : BlendStateAlpha, null, null, null, null, PC_GFX_PARAMS.GetMatrix(m_gphSpriteBatch));
-				nbBegin++;
-				m_gphDspLastAdditive = additive;
-			}
-
+			Ark_SprBeginDisplay(additive);
 			m_gphSpriteBatch.Draw(m_sprLoc.m_sprite.m_textures[m_sprFrmCur], position, null, m_sprRGBAPreMult,
 								MathHelper.ToRadians(-(m_sprRotation + m_gphDecRotation)), vectOrigin, scale, e, 0);
 		}
