@@ -7,6 +7,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Storage;
 using Xunit;
+using static GameLibrary.Tests.SpriteTests;
 
 namespace GameLibrary.Tests
 {
@@ -20,58 +21,19 @@ namespace GameLibrary.Tests
 		static readonly uint[] FRAMES = { 0xFFFF0000, 0xFF00FF00, 0xFF0000FF, 0xFFFFFFFF };
 
 		#region builders
-		static void BE16(byte[] _b, int _o, int _v) { _b[_o] = (byte)(_v >> 8); _b[_o + 1] = (byte)_v; }
-		static void BE32(byte[] _b, int _o, uint _v) { BE16(_b, _o, (int)(_v >> 16)); BE16(_b, _o + 2, (int)_v); }
-		static void LE32(byte[] _b, int _o, int _v) { BitConverter.GetBytes(_v).CopyTo(_b, _o); }
-
 		/// <summary>
 		/// Content/ParticleTests/spark.xnb: a big file (graphics.md §5) holding one sprite of solid
-		/// 8x8 frames, each frame one RLE run.
+		/// 8x8 frames.
 		/// </summary>
 		static void WriteSprite()
 		{
-			MemoryStream blob = new MemoryStream();
-			byte[] head = new byte[196 + FRAMES.Length * 88];
-			BE16(head, 84, FRAMES.Length);
-			BE16(head, 90, -1);
-			BE16(head, 180, 8);
-			BE16(head, 182, 8);
+			uint[][] frames = new uint[FRAMES.Length][];
 			for (int f = 0; f < FRAMES.Length; f++)
 			{
-				BE16(head, 196 + f * 88 + 40, 8);
-				BE16(head, 196 + f * 88 + 42, 8);
+				frames[f] = new uint[64];
+				Array.Fill(frames[f], FRAMES[f]);
 			}
-			blob.Write(head);
-			foreach (uint color in FRAMES)
-			{
-				byte[] block = new byte[164 + 1 + 4];
-				LE32(block, 12, block.Length);
-				LE32(block, 28, 1);
-				block[164] = 63;					// 64 times the next pixel
-				LE32(block, 165, (int)color);
-				blob.Write(block);
-			}
-
-			MemoryStream xnb = new MemoryStream();
-			BinaryWriter x = new BinaryWriter(xnb);
-			x.Write(Encoding.ASCII.GetBytes("XNBw"));
-			x.Write((byte)5); x.Write((byte)0);
-			x.Write(0);
-			x.Write7BitEncodedInt(1);
-			x.Write("GameLibrary.LowLevel.BigFileBrutContentReader, GameLibrary");
-			x.Write(0);
-			x.Write7BitEncodedInt(0);
-			x.Write7BitEncodedInt(1);
-			x.Write(0); x.Write(0); x.Write(1); x.Write(0); x.Write(0);
-			x.Write((int)blob.Length);
-			x.Write(8);
-			byte[] name = new byte[256];
-			Encoding.UTF8.GetBytes("spark").CopyTo(name, 0);
-			x.Write(name);
-			x.Write(blob.ToArray());
-			byte[] bytes = xnb.ToArray();
-			LE32(bytes, 6, bytes.Length);
-			WriteContent(AppContext.BaseDirectory, "spark.xnb", bytes);
+			WriteBigFile(Path.Combine(AppContext.BaseDirectory, "Content", "ParticleTests"), "spark", ("spark", SpriteBlob(frames, 0, -1, 0, 0)));
 		}
 
 		static string WriteContent(string _root, string _file, byte[] _bytes)

@@ -19,9 +19,9 @@ namespace GameLibrary.Tests
 		static readonly GameTime s_frame = new GameTime(TimeSpan.Zero, TimeSpan.FromTicks(166667));
 
 		#region builders
-		static void BE16(byte[] _b, int _o, int _v) { _b[_o] = (byte)(_v >> 8); _b[_o + 1] = (byte)_v; }
-		static void BE32(byte[] _b, int _o, uint _v) { BE16(_b, _o, (int)(_v >> 16)); BE16(_b, _o + 2, (int)_v); }
-		static void LE32(byte[] _b, int _o, int _v) { BitConverter.GetBytes(_v).CopyTo(_b, _o); }
+		internal static void BE16(byte[] _b, int _o, int _v) { _b[_o] = (byte)(_v >> 8); _b[_o + 1] = (byte)_v; }
+		internal static void BE32(byte[] _b, int _o, uint _v) { BE16(_b, _o, (int)(_v >> 16)); BE16(_b, _o + 2, (int)_v); }
+		internal static void LE32(byte[] _b, int _o, int _v) { BitConverter.GetBytes(_v).CopyTo(_b, _o); }
 
 		/// <summary>
 		/// 8x8 frames: left half in the frame's colour, right half white.
@@ -41,7 +41,7 @@ namespace GameLibrary.Tests
 		/// A sprite in CLASS_SPR_LOAD's layout (big-endian header, 88-byte frame headers, then per
 		/// frame a 164-byte block, RLE control bytes with minimum 0 and 0xAARRGGBB pixels).
 		/// </summary>
-		static byte[] SpriteBlob(uint[][] _frames, int _speed, short _stop, short _loop, uint _flags)
+		internal static byte[] SpriteBlob(uint[][] _frames, int _speed, short _stop, short _loop, uint _flags)
 		{
 			MemoryStream ms = new MemoryStream();
 			byte[] head = new byte[196 + _frames.Length * 88];
@@ -81,9 +81,15 @@ namespace GameLibrary.Tests
 		}
 
 		/// <summary>
-		/// Writes Data/Sprite/_asset.xnb: a BIG_FILE_BRUT read by BigFileBrutContentReader.
+		/// Writes _dir/_asset.xnb (by default under Data/Sprite): a BIG_FILE_BRUT read by
+		/// BigFileBrutContentReader.
 		/// </summary>
 		static void WriteBigFile(string _asset, params (string name, byte[] blob)[] _sprites)
+		{
+			WriteBigFile(Path.Combine(AppContext.BaseDirectory, "Data", "Sprite"), _asset, _sprites);
+		}
+
+		internal static void WriteBigFile(string _dir, string _asset, params (string name, byte[] blob)[] _sprites)
 		{
 			MemoryStream payload = new MemoryStream();
 			BinaryWriter w = new BinaryWriter(payload);
@@ -111,9 +117,8 @@ namespace GameLibrary.Tests
 			x.Write(payload.ToArray());
 			byte[] bytes = xnb.ToArray();
 			LE32(bytes, 6, bytes.Length);
-			string dir = Path.Combine(AppContext.BaseDirectory, "Data", "Sprite");
-			Directory.CreateDirectory(dir);
-			File.WriteAllBytes(Path.Combine(dir, _asset + ".xnb"), bytes);
+			Directory.CreateDirectory(_dir);
+			File.WriteAllBytes(Path.Combine(_dir, _asset + ".xnb"), bytes);
 		}
 
 		static ContentManager Content(TestGame _game)
