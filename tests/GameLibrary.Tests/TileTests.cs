@@ -226,6 +226,38 @@ namespace GameLibrary.Tests
 		}
 
 		[Fact]
+		public void SpritesBehindAndInFrontOfTheMapKeepTheZOrder()
+		{
+			using (TestGame game = new TestGame())
+			{
+				byte[] tiles = new byte[8 * 6 * 4];
+				SetCell(tiles, 8, 0, 0, 1, 0);
+				SetCell(tiles, 8, 2, 0, 3, 0);
+				ContentManager content = Content(game);
+				CLASS_TILES map = new CLASS_TILES("tex0", "tex3", WriteTitleMap("zorder.map", 8, 6, tiles), content, new World());
+				Init(game, map, content, Vector2.Zero);
+				RenderTarget2D target = new RenderTarget2D(game.GraphicsDevice, 1280, 720);
+				CLASS_SPR[] quads = new CLASS_SPR[2];
+				for (int i = 0; i < 2; i++)
+				{
+					quads[i] = new CLASS_SPR("QUADBLANC", game.Content, game.m_spriteBatch);
+					quads[i].m_sprRGBAHexa = 0xFF00FFFF;
+					quads[i].m_sprScaleX = 64f / quads[i].m_texWidth;
+					quads[i].m_sprScaleY = 64f / quads[i].m_texHeight;
+					quads[i].m_sprX = i * 128 + 32;
+					quads[i].m_sprY = 32;
+					quads[i].m_sprZ = i == 0 ? 950 : 100;
+					quads[i].Ark_SprDisplayToZSort();
+				}
+
+				Color[] pixels = Render(game, map, target);
+				Assert.Equal(Color.Red, At(pixels, 32, 32));
+				Assert.Equal(Color.Magenta, At(pixels, 160, 32));
+				map.Dispose();
+			}
+		}
+
+		[Fact]
 		public void MapFromStorageContainerAndFromSaveDataReadTheSameTiles()
 		{
 			using (TestGame game = new TestGame())

@@ -271,17 +271,20 @@ namespace GameLibrary.LowLevel
 
 		/// <summary>
 		/// Le premier affichage d'une passe (m_gphDspFirst) ouvre le sprite batch ; il est rouvert
-		/// quand le mode additif change d'un objet au suivant.
+		/// quand le mode additif change d'un objet au suivant, ou quand des tiles ont été affichées
+		/// depuis (DSP_TILES) : elles ont changé l'état du device. Le batch affiche au fur et à
+		/// mesure, pour que l'ordre du zsort tienne entre sprites et tiles.
 		/// </summary>
 		public static void Ark_SprBeginDisplay(bool _additive)
 		{
 			if (m_gphDspFirst)
 				m_gphDspFirst = false;
-			else if (_additive != m_gphDspLastAdditive)
+			else if (_additive != m_gphDspLastAdditive || (m_gphDspFlag & FLG_GPH.DSP_TILES) != 0)
 				m_gphSpriteBatch.End();
 			else
 				return;
-			m_gphSpriteBatch.Begin(SpriteSortMode.Deferred, _additive ? BlendStateAdditive : BlendStateAlpha, null, null, null, null, PC_GFX_PARAMS.GetMatrix(m_gphSpriteBatch));
+			m_gphDspFlag &= ~FLG_GPH.DSP_TILES;
+			m_gphSpriteBatch.Begin(SpriteSortMode.Immediate, _additive ? BlendStateAdditive : BlendStateAlpha, null, null, null, null, PC_GFX_PARAMS.GetMatrix(m_gphSpriteBatch));
 			nbBegin++;
 			m_gphDspLastAdditive = _additive;
 		}
