@@ -1384,10 +1384,13 @@ namespace GameLibrary.Effects
             }
             // In Immediate mode SpriteBatch sets its own shader at Begin, so the effect pass must
             // be applied after Begin to replace it for this draw. A null effect makes the draw a
-            // plain copy.
+            // plain copy. Apply binds every sampler from the effect's own texture parameters, so
+            // the second texture that the caller put in slot 1 is put back after it.
             if ((int)m_showBuffer >= (int)currentBuffer && effect != null)
             {
+                Texture texture1 = Game.GraphicsDevice.Textures[1];
                 effect.CurrentTechnique.Passes[0].Apply();
+                Game.GraphicsDevice.Textures[1] = texture1;
             }
 
             // Draw the quad.
