@@ -225,6 +225,24 @@ namespace GameLibrary.Tests
 				};
 				Assert.True(inked(70, 130) && inked(270, 290) && inked(350, 370));
 
+				// A row "DRAW"; next frame, a 20 ms row and the total under it, in place of "DRAW".
+				CLASS_DEBUG.Ark_DebAddStopWatch("DRAW");
+				CLASS_DEBUG.Ark_DebReInitIdxText();
+				CLASS_DEBUG.Ark_DebAddStopWatch("A");
+				CLASS_DEBUG.m_DebValueMs[0] = 20;
+				CLASS_DEBUG.Ark_DebAddTotal("T", 0);
+				CLASS_GPH.m_gphDspFirst = true;
+				game.GraphicsDevice.SetRenderTarget(target);
+				CLASS_DEBUG.Ark_DebDisplay(s_frame);
+				game.GraphicsDevice.SetRenderTarget(null);
+				Func<CLASS_FNT, string, bool> reads = (fnt, text) =>
+				{
+					CLASS_FNT expected = new CLASS_FNT(fnt);
+					expected.Ark_FntSetText(text);
+					return expected.GetRectangle() == fnt.GetRectangle();
+				};
+				Assert.True(reads(CLASS_DEBUG.m_DebFontMs[1], "20") && reads(CLASS_DEBUG.m_DebFontTxt[1], "T"));
+
 				// The fps counter draws "fps: N", N the frames drawn in the last second.
 				FrameRateCounter counter = new FrameRateCounter(game);
 				counter.Initialize();

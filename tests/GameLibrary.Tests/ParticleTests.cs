@@ -328,9 +328,12 @@ namespace GameLibrary.Tests
 					new Gen().S(Gen.FREQ, 100).S(Gen.LIFE, 12)
 						.S(Gen.REC_START, 1).S(Gen.REC_START_MASK, 3).S(Gen.REC_END, 2).S(Gen.REC_END_MASK, 3)
 						.S(Gen.REC_INTER, 3).S(Gen.REC_INTER_MASK, 3).S(Gen.REC_INTER_NB, 2).S(Gen.REC_INTER_FREQ, 5),
-					child, child, child);
+					child, child, child,
+					new Gen().S(Gen.LIFE, 2).S(Gen.REC_END, 9).S(Gen.REC_END_MASK, 3));	// past the file: no child
 				Assert.Same(part.m_partGenerator[2], part.m_partGenerator[0].m_genRecEnd);
+				Assert.Null(part.m_partGenerator[4].m_genRecEnd);
 				part.Ark_PartStartGenerator(0);
+				part.Ark_PartStartGenerator(4);
 
 				Frames(13);
 				Assert.Equal(new Vector2(640, 360), Pos(Boul(part, 1, 0)));		// at its birth
@@ -338,6 +341,7 @@ namespace GameLibrary.Tests
 				Assert.Equal(new Vector2(652, 360), Pos(Boul(part, 3, 1)));
 				Assert.Equal(2, part.m_partGenerator[3].m_genBoulCount);
 				Assert.Equal(new Vector2(664, 360), Pos(Boul(part, 2, 0)));		// at its death
+				Assert.True(part.m_partGenerator[4].m_genBoul[0].Ark_BoulIsFree());
 			}
 		}
 

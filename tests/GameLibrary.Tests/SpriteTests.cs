@@ -250,6 +250,36 @@ namespace GameLibrary.Tests
 		}
 
 		[Fact]
+		public void BlinkSetThroughTheGraphAndFlipEndingAtItsScale()
+		{
+			using (TestGame game = new TestGame())
+			{
+				ContentManager content = Content(game);
+				RenderTarget2D target = new RenderTarget2D(game.GraphicsDevice, 64, 64);
+				CLASS_SPR spr = Sprite(game, content, "HALF", 32, 32);
+
+				// on 1, off 1: hidden on the first frame
+				spr.Ark_GphSetEffectBlink(1, -1);
+				Assert.True(spr.GetEffect(EFFECT_TYPE.BLINK).EffectOn);
+				AssertColor(Color.Black, Draw(game, target, spr), 29, 32);
+				// set again, on 2, off 1: shown, then hidden
+				spr.Ark_GphSetEffectBlink(2, 1, -1);
+				AssertColor(Color.Red, Draw(game, target, spr), 29, 32);
+				AssertColor(Color.Black, Draw(game, target, spr), 29, 32);
+				spr.Ark_GphResetEffectBlink();
+				Assert.Null(spr.GetEffect(EFFECT_TYPE.BLINK));
+				AssertColor(Color.Red, Draw(game, target, spr), 29, 32);
+
+				// over 10 frames, scale X 1 to 0 and back
+				CLASS_EFT_FLIP flip = new CLASS_EFT_FLIP(spr, 10, 0, 1, 1, 1, false);
+				flip.Start();
+				while (flip.EffectOn)
+					flip.Process(1);
+				Assert.Equal(1f, spr.m_sprScaleX, 4);
+			}
+		}
+
+		[Fact]
 		public void ZSortDrawsTheThreeListsInZOrder()
 		{
 			using (TestGame game = new TestGame())

@@ -248,12 +248,12 @@ namespace GameLibrary.LowLevel
                 {
                     total += m_DebValueMs[i];
                 }
-                m_DebValueMs[m_DebCurIdxText] = 0;
+                m_DebValueMs[m_DebCurIdxText] = total;
                 CLASS_TOOLS.Ark_ToolsToCharArray(total, TimeString);
 
                 m_DebFontMs[m_DebCurIdxText].Ark_FntSetText(TimeString);
 
-                m_DebFontTxt[m_DebCurIdxText].Ark_FntSetText(_txt);
+                m_DebText[m_DebCurIdxText] = _txt;
                 // Unlike the stopwatch overloads, this leaves the stopwatch running, so the next
                 // section's time includes this call.
                 m_DebCurIdxText++;

@@ -88,10 +88,10 @@ namespace GameLibrary.LowLevel
             {
                 m_timer += m_timerInc * _nbFrames;
 
-                // The frame that crosses 180 is still applied below, with the effect already
-                // marked off.
+                // The frame that crosses 180 ends the flip at 180, back at the maximum scale.
                 if (m_timer > 180f)
                 {
+                    m_timer = 180f;
                     m_effectOn = false;
                 }
 

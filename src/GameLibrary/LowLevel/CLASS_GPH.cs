@@ -199,12 +199,31 @@ namespace GameLibrary.LowLevel
 
     public void Ark_GphSetEffectBlink(int _timerBlink, int _duree)
     {
+      Ark_GphResetEffectBlink();
+      AddEffect(new CLASS_EFT_BLINK(this, _timerBlink, _duree));
+      StartEffect(EFFECT_TYPE.BLINK);
+      m_gphEftBlinkOn = true;
     }
     public void Ark_GphSetEffectBlink(int _timerOn, int _timerOff, int _duree)
     {
+      Ark_GphResetEffectBlink();
+      AddEffect(new CLASS_EFT_BLINK(this, _timerOn, _timerOff, _duree));
+      StartEffect(EFFECT_TYPE.BLINK);
+      m_gphEftBlinkOn = true;
     }
+    /// <summary>
+    /// Takes the BLINK effect away and leaves the graph visible.
+    /// </summary>
     public void Ark_GphResetEffectBlink()
     {
+      CLASS_EFFECT blink = GetEffect(EFFECT_TYPE.BLINK);
+      if( blink != null )
+      {
+        blink.Reset();
+        RemoveEffect(EFFECT_TYPE.BLINK);
+        blink.Dispose();
+      }
+      m_gphEftBlinkOn = false;
     }
     public void Ark_GphProcessEffect(float _nbFrames)
     {

@@ -624,12 +624,12 @@ namespace GameLibrary.LowLevel
                 return null;
             }
 
-            _generateurDst.m_genGphTarget = _generateurSrc.m_genGphTarget;
-
             CLASS_GEN genCloned = _generateurDst;
 
             if (_generateurDst != null)
             {
+                _generateurDst.m_genGphTarget = _generateurSrc.m_genGphTarget;
+
                 if ((_mask & 1) != 0)
                 {
                     genCloned = Ark_PartStartGenerator(_generateurDst);
