@@ -199,10 +199,7 @@ namespace GameLibrary.LowLevel
 
     public void Ark_GphSetEffectBlink(int _timerBlink, int _duree)
     {
-      Ark_GphResetEffectBlink();
-      AddEffect(new CLASS_EFT_BLINK(this, _timerBlink, _duree));
-      StartEffect(EFFECT_TYPE.BLINK);
-      m_gphEftBlinkOn = true;
+      Ark_GphSetEffectBlink(_timerBlink, _timerBlink, _duree);
     }
     public void Ark_GphSetEffectBlink(int _timerOn, int _timerOff, int _duree)
     {
