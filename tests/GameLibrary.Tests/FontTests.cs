@@ -65,7 +65,7 @@ namespace GameLibrary.Tests
 		[Fact]
 		public void TextIsDrawnInsideItsRectangle()
 		{
-			using (TestGame game = new TestGame())
+			using (TestGame game = TestGame.Begin())
 			{
 				CLASS_ZSORT.Ark_ZSortInit();
 				CLASS_ZSORT.ClearColor = Color.Black;
@@ -91,7 +91,7 @@ namespace GameLibrary.Tests
 		[Fact]
 		public void AlignmentSpacingScaleAndNulEndedText()
 		{
-			using (TestGame game = new TestGame())
+			using (TestGame game = TestGame.Begin())
 			{
 				CLASS_ZSORT.Ark_ZSortInit();
 				CLASS_ZSORT.ClearColor = Color.Black;
@@ -126,7 +126,7 @@ namespace GameLibrary.Tests
 		[Fact]
 		public void FadeInAndOutToBlackAndWhite()
 		{
-			using (TestGame game = new TestGame())
+			using (TestGame game = TestGame.Begin())
 			{
 				CLASS_ZSORT.Ark_ZSortInit();
 				CLASS_ZSORT.ClearColor = new Color(100, 100, 100);
@@ -167,7 +167,7 @@ namespace GameLibrary.Tests
 		[Fact]
 		public void PictogramOfABoundAction()
 		{
-			using (TestGame game = new TestGame())
+			using (TestGame game = TestGame.Begin())
 			{
 				ARKGUIComponent.Init(game.Content, game.m_spriteBatch);
 				CLASS_GAMEPAD.InitControlsPC();
@@ -200,7 +200,7 @@ namespace GameLibrary.Tests
 		[Fact]
 		public void DebugOverlayAndFrameRateCounter()
 		{
-			using (TestGame game = new TestGame())
+			using (TestGame game = TestGame.Begin())
 			{
 				RenderTarget2D target = new RenderTarget2D(game.GraphicsDevice, 1280, 720);
 				CLASS_GPH.m_gphSpriteBatch = game.m_spriteBatch;
@@ -287,7 +287,7 @@ namespace GameLibrary.Tests
 			string[] fonts = {
 				"Fonts/Font", "TITLE/FONTS/Menu_(arial)", "GAME/FONTS/MG_Interface_(paper_johnny_eins)",
 				"GAME/FONTS/DLG_Name_(trashand)", "GAME/FONTS/INT_Radar_(good_girl)" };
-			using (TestGame game = new TestGame())
+			using (TestGame game = TestGame.Begin())
 			{
 				Screen screen = new Screen(game, game.m_spriteBatch);
 				foreach (string name in sprites)

@@ -97,7 +97,7 @@ namespace GameLibrary.Tests
 		[Fact]
 		public void GamepadTurnsKeysAndMouseIntoButtonStates()
 		{
-			using (TestGame game = new TestGame())
+			using (TestGame game = TestGame.Begin())
 			{
 				Setup(game);
 				CLASS_GAMEPAD.SetLastUsedPad(0);
@@ -149,7 +149,7 @@ namespace GameLibrary.Tests
 		[Fact]
 		public void GamepadEdgeKeysAndCombinations()
 		{
-			using (TestGame game = new TestGame())
+			using (TestGame game = TestGame.Begin())
 			{
 				Setup(game);
 
@@ -185,7 +185,7 @@ namespace GameLibrary.Tests
 		[Fact]
 		public void ControlBindings()
 		{
-			using (TestGame game = new TestGame())
+			using (TestGame game = TestGame.Begin())
 			{
 				Setup(game);
 				ARKControlActions controls = CLASS_GAMEPAD.m_allControlsPC;
@@ -255,7 +255,7 @@ namespace GameLibrary.Tests
 		[Fact]
 		public void MenuMovesSelectionChangesValuesAndAnswersTheChosenIndex()
 		{
-			using (TestGame game = new TestGame())
+			using (TestGame game = TestGame.Begin())
 			{
 				Setup(game);
 				ARKGUIMenu menu = NewMenu(0);
@@ -332,7 +332,7 @@ namespace GameLibrary.Tests
 		[Fact]
 		public void MenuPagesWhenCountPerPageIsSet()
 		{
-			using (TestGame game = new TestGame())
+			using (TestGame game = TestGame.Begin())
 			{
 				Setup(game);
 				ARKGUIMenu menu = new ARKGUIMenu(new Rectangle(340, 100, 600, 300), false, 2);
@@ -371,7 +371,7 @@ namespace GameLibrary.Tests
 		[Fact]
 		public void SoftkeysAnswerButtons49To51()
 		{
-			using (TestGame game = new TestGame())
+			using (TestGame game = TestGame.Begin())
 			{
 				Setup(game);
 				ARKGUISoftkeys keys = new ARKGUISoftkeys(340, 600);
@@ -404,7 +404,7 @@ namespace GameLibrary.Tests
 		[Fact]
 		public void PopupDimsTheScreenAndCallsBackWithItsResult()
 		{
-			using (TestGame game = new TestGame())
+			using (TestGame game = TestGame.Begin())
 			{
 				Setup(game);
 				CLASS_ZSORT.ClearColor = Color.White;
@@ -445,7 +445,7 @@ namespace GameLibrary.Tests
 		[Fact]
 		public void PopupCountdownClosesWithCancel()
 		{
-			using (TestGame game = new TestGame())
+			using (TestGame game = TestGame.Begin())
 			{
 				Setup(game);
 				ARKGUIPopup popup = new ARKGUIPopup();
@@ -476,7 +476,7 @@ namespace GameLibrary.Tests
 		[Fact]
 		public void FakeButtonsLayoutHighlightsTheHoveredArea()
 		{
-			using (TestGame game = new TestGame())
+			using (TestGame game = TestGame.Begin())
 			{
 				Setup(game);
 				ARKGUIFakeButtonsLayout layout = new ARKGUIFakeButtonsLayout();

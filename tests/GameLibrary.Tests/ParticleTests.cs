@@ -136,7 +136,7 @@ namespace GameLibrary.Tests
 		[Fact]
 		public void LoadsGroupFromTitleAndStorageContainer()
 		{
-			using (TestGame game = new TestGame())
+			using (TestGame game = TestGame.Begin())
 			{
 				int maxGen = CLASS_PARTICULE.m_MaxGenerator, maxBoul = CLASS_PARTICULE.m_MaxBoulette;
 				CLASS_PARTICULE part = Load(game, new Gen(),
@@ -176,7 +176,7 @@ namespace GameLibrary.Tests
 		[Fact]
 		public void StartedGeneratorShootsOnItsFrequencyAndSweep()
 		{
-			using (TestGame game = new TestGame())
+			using (TestGame game = TestGame.Begin())
 			{
 				// one shot every 10 frames, the angle steps by 90 from 0 and wraps past 180
 				CLASS_PARTICULE part = Load(game, new Gen().F(Gen.ANG_STOP, 180).F(Gen.ANG_INC, 90), new Gen());
@@ -210,7 +210,7 @@ namespace GameLibrary.Tests
 		[Fact]
 		public void TimedGeneratorAlternatesActiveAndPausePhases()
 		{
-			using (TestGame game = new TestGame())
+			using (TestGame game = TestGame.Begin())
 			{
 				// active 5 frames (from its first shot), pause 10, a shot every 2 frames; the
 				// second one has no pause: it dies when its time runs out
@@ -233,7 +233,7 @@ namespace GameLibrary.Tests
 		[Fact]
 		public void BouletteFollowsGravitySpeedScaleAlphaAndAnimation()
 		{
-			using (TestGame game = new TestGame())
+			using (TestGame game = TestGame.Begin())
 			{
 				CLASS_PARTICULE part = Load(game,
 					new Gen().F(Gen.SPEED_MIN, 1).F(Gen.SPEED_MAX, 1).F(Gen.GRAV_Y, 0.5f).F(Gen.GRAV_FORCE, 1),
@@ -277,7 +277,7 @@ namespace GameLibrary.Tests
 		[Fact]
 		public void BouletteHomesReboundsAndDiesOnTimeOrZone()
 		{
-			using (TestGame game = new TestGame())
+			using (TestGame game = TestGame.Begin())
 			{
 				CLASS_PARTICULE part = Load(game,
 					new Gen().U(Gen.FLG, FLG_BOUL.HOM_STRICT),
@@ -320,7 +320,7 @@ namespace GameLibrary.Tests
 		[Fact]
 		public void BouletteStartsChildGeneratorsAtStartIntervalAndEnd()
 		{
-			using (TestGame game = new TestGame())
+			using (TestGame game = TestGame.Begin())
 			{
 				// mask 3: start a new emitter at the boulette's place
 				Gen child = new Gen().F(Gen.SPEED_MIN, 0).F(Gen.SPEED_MAX, 0).S(Gen.FREQ, 100);
@@ -348,7 +348,7 @@ namespace GameLibrary.Tests
 		[Fact]
 		public void DisplayQueuesLiveBoulettesForTheZSort()
 		{
-			using (TestGame game = new TestGame())
+			using (TestGame game = TestGame.Begin())
 			{
 				// still boulettes on frame 2 (blue); the second generator is INVISIBLE
 				CLASS_PARTICULE part = Load(game,
@@ -376,7 +376,7 @@ namespace GameLibrary.Tests
 		[Fact]
 		public void CollisionQueriesCallBackAndKillUnlessMinusOne()
 		{
-			using (TestGame game = new TestGame())
+			using (TestGame game = TestGame.Begin())
 			{
 				// still boulettes: GFX (radius 8) at 100,100, ATTRAC at 106,100, WIND at 300,300
 				CLASS_PARTICULE part = Load(game, new Gen().F(Gen.SPEED_MIN, 0).F(Gen.SPEED_MAX, 0).F(Gen.RADIUS, 8),
@@ -418,7 +418,7 @@ namespace GameLibrary.Tests
 		[Fact]
 		public void GeneratorsHoldByCategoryStopDieAndListByType()
 		{
-			using (TestGame game = new TestGame())
+			using (TestGame game = TestGame.Begin())
 			{
 				CLASS_PARTICULE part = Load(game, new Gen(), new Gen().U(Gen.TYPE, 4));
 				Assert.Equal(new[] { part.m_partGenerator[1] }, part.Ark_PartGetGenListByType(4));
@@ -468,7 +468,7 @@ namespace GameLibrary.Tests
 		[Fact]
 		public void KillRangeFadeOutClearAndDispose()
 		{
-			using (TestGame game = new TestGame())
+			using (TestGame game = TestGame.Begin())
 			{
 				CLASS_PARTICULE part = Load(game, new Gen(), new Gen());
 				CLASS_GEN gen = part.Ark_PartStartGenerator(0);
@@ -549,7 +549,7 @@ namespace GameLibrary.Tests
 		[Fact]
 		public void BoulettesDrillDestructibleTilesAndStartGenerator46()
 		{
-			using (TestGame game = new TestGame())
+			using (TestGame game = TestGame.Begin())
 			{
 				// generator 0 drills with radius 40; 46 is the debris the library starts on a broken tile
 				Gen[] gens = new Gen[47];

@@ -46,7 +46,7 @@ namespace GameLibrary.Tests
 		[Fact]
 		public void Transitions_StepSettingsOverFramesAndSnapToTheirEnd()
 		{
-			using (TestGame game = new TestGame())
+			using (TestGame game = TestGame.Begin())
 			{
 				PostProcessing pp = NewPostProcessing(game);
 				BloomSettings mini = Preset(SETTINGS.MINI);
@@ -94,7 +94,7 @@ namespace GameLibrary.Tests
 		[Fact]
 		public void SetTransition_WhileRunning_IsDropped_AndOnKeepsItsLook()
 		{
-			using (TestGame game = new TestGame())
+			using (TestGame game = TestGame.Begin())
 			{
 				PostProcessing pp = NewPostProcessing(game);
 				pp.SetTransition(PostProcessing.PresetTrans[1]);	// DEATH, ON, 90 frames
@@ -115,7 +115,7 @@ namespace GameLibrary.Tests
 		[Fact]
 		public void Reinit_And_ResetSettings_CopyPresetValues()
 		{
-			using (TestGame game = new TestGame())
+			using (TestGame game = TestGame.Begin())
 			{
 				PostProcessing.CurPostProcess = POST_PROCESS.SOBEL;
 				PostProcessing fresh = new PostProcessing(game, null);
@@ -165,7 +165,7 @@ namespace GameLibrary.Tests
 		[Fact]
 		public void Draw_NotVisible_CopiesResolveTarget()
 		{
-			using (TestGame game = new TestGame())
+			using (TestGame game = TestGame.Begin())
 			{
 				RenderTarget2D resolve = new RenderTarget2D(game.GraphicsDevice, 64, 32);
 				game.GraphicsDevice.SetRenderTarget(resolve);

@@ -141,7 +141,7 @@ namespace GameLibrary.Tests
 		[Fact]
 		public void Job1_BanksShareAnEngineThatGoesWithTheLastBank()
 		{
-			using (TestGame game = new TestGame())
+			using (TestGame game = TestGame.Begin())
 			{
 				CLASS_SOUND_MANAGER.Initialize(game);
 				CLASS_SOUND sfx = Load(game, "Sfx", false);
@@ -170,7 +170,7 @@ namespace GameLibrary.Tests
 		[Fact]
 		public void Job1_MissingEngineGivesABankThatDoesNothing()
 		{
-			using (TestGame game = new TestGame())
+			using (TestGame game = TestGame.Begin())
 			{
 				CLASS_SOUND_MANAGER.Initialize(game);
 				CLASS_SOUND live = Load(game, "Sfx", false);
@@ -191,7 +191,7 @@ namespace GameLibrary.Tests
 		[Fact]
 		public void Job2_CuePlaysPausesResumesAndStops()
 		{
-			using (TestGame game = new TestGame())
+			using (TestGame game = TestGame.Begin())
 			{
 				CLASS_SOUND_MANAGER.Initialize(game);
 				CLASS_SOUND bank = Load(game, "Sfx", false);
@@ -219,7 +219,7 @@ namespace GameLibrary.Tests
 		[Fact]
 		public void Job3_PlacementCategoriesAndGlobalVariables()
 		{
-			using (TestGame game = new TestGame())
+			using (TestGame game = TestGame.Begin())
 			{
 				CLASS_SOUND_MANAGER.Initialize(game);
 				CLASS_SOUND bank = Load(game, "Sfx", false);
@@ -268,7 +268,7 @@ namespace GameLibrary.Tests
 		[Fact]
 		public void Job4_SongsCrossFadeOver60Frames()
 		{
-			using (TestGame game = new TestGame())
+			using (TestGame game = TestGame.Begin())
 			{
 				CLASS_SOUND_MANAGER.Initialize(game);
 				CLASS_SOUND music = Load(game, "Music", false);
@@ -307,7 +307,7 @@ namespace GameLibrary.Tests
 		[Fact]
 		public void Job4_SongAskedDuringAFadeWaitsAndPausedSongResumes()
 		{
-			using (TestGame game = new TestGame())
+			using (TestGame game = TestGame.Begin())
 			{
 				CLASS_SOUND_MANAGER.Initialize(game);
 				CLASS_SOUND music = Load(game, "Music", false);
@@ -338,7 +338,7 @@ namespace GameLibrary.Tests
 		[Fact]
 		public void Job5_GeneratorPlaysItsParticleSounds()
 		{
-			using (TestGame game = new TestGame())
+			using (TestGame game = TestGame.Begin())
 			{
 				CLASS_SOUND_MANAGER.Initialize(game);
 				CLASS_SOUND bank = Load(game, "Sfx", false);

@@ -162,7 +162,7 @@ namespace GameLibrary.Tests
 		[Fact]
 		public void SpriteFromBigFileDrawsTransformedAndAnimates()
 		{
-			using (TestGame game = new TestGame())
+			using (TestGame game = TestGame.Begin())
 			{
 				ContentManager content = Content(game);
 				RenderTarget2D target = new RenderTarget2D(game.GraphicsDevice, 64, 64);
@@ -217,7 +217,7 @@ namespace GameLibrary.Tests
 		[InlineData("SWING", 33, 34, 255, 0, 0)]
 		public void GraphEffectsChangeWhatIsDrawn(string _type, int _x, int _y, int _r, int _g, int _b)
 		{
-			using (TestGame game = new TestGame())
+			using (TestGame game = TestGame.Begin())
 			{
 				ContentManager content = Content(game);
 				RenderTarget2D target = new RenderTarget2D(game.GraphicsDevice, 64, 64);
@@ -252,7 +252,7 @@ namespace GameLibrary.Tests
 		[Fact]
 		public void BlinkSetThroughTheGraphAndFlipEndingAtItsScale()
 		{
-			using (TestGame game = new TestGame())
+			using (TestGame game = TestGame.Begin())
 			{
 				ContentManager content = Content(game);
 				RenderTarget2D target = new RenderTarget2D(game.GraphicsDevice, 64, 64);
@@ -282,7 +282,7 @@ namespace GameLibrary.Tests
 		[Fact]
 		public void ZSortDrawsTheThreeListsInZOrder()
 		{
-			using (TestGame game = new TestGame())
+			using (TestGame game = TestGame.Begin())
 			{
 				ContentManager content = Content(game);
 				RenderTarget2D resolve = new RenderTarget2D(game.GraphicsDevice, 64, 64);
@@ -327,7 +327,7 @@ namespace GameLibrary.Tests
 		[Fact]
 		public void CopiesShareTexturesAndKeepThemWhenDisposed()
 		{
-			using (TestGame game = new TestGame())
+			using (TestGame game = TestGame.Begin())
 			{
 				ContentManager content = Content(game);
 				RenderTarget2D target = new RenderTarget2D(game.GraphicsDevice, 64, 64);
@@ -357,7 +357,7 @@ namespace GameLibrary.Tests
 		[Fact]
 		public void AnimationFollowsPongLoopSpeedAndHold()
 		{
-			using (TestGame game = new TestGame())
+			using (TestGame game = TestGame.Begin())
 			{
 				ContentManager content = Content(game);
 				CLASS_SPR pong = Sprite(game, content, "PONG", 32, 32);
@@ -396,7 +396,7 @@ namespace GameLibrary.Tests
 		[Fact]
 		public void TruncatedSpriteFailsToLoad()
 		{
-			using (TestGame game = new TestGame())
+			using (TestGame game = TestGame.Begin())
 			{
 				ContentManager content = Content(game);
 				byte[] blob = SpriteBlob(HalfFrames(RED, GREEN), 100000, -1, 0, 0);

@@ -168,7 +168,7 @@ namespace GameLibrary.Tests
 		[Fact]
 		public void MapFromTitleContainerDrawsTilesBoostAndBordersThroughZSort()
 		{
-			using (TestGame game = new TestGame())
+			using (TestGame game = TestGame.Begin())
 			{
 				byte[] tiles = new byte[8 * 6 * 4];
 				// Row 0 has no type, so no borders over it.
@@ -228,7 +228,7 @@ namespace GameLibrary.Tests
 		[Fact]
 		public void SpritesBehindAndInFrontOfTheMapKeepTheZOrder()
 		{
-			using (TestGame game = new TestGame())
+			using (TestGame game = TestGame.Begin())
 			{
 				byte[] tiles = new byte[8 * 6 * 4];
 				SetCell(tiles, 8, 0, 0, 1, 0);
@@ -260,7 +260,7 @@ namespace GameLibrary.Tests
 		[Fact]
 		public void MapFromStorageContainerAndFromSaveDataReadTheSameTiles()
 		{
-			using (TestGame game = new TestGame())
+			using (TestGame game = TestGame.Begin())
 			{
 				byte[] tiles = new byte[4 * 3 * 4];
 				for (int i = 0; i < 12; i++)
@@ -310,7 +310,7 @@ namespace GameLibrary.Tests
 		[Fact]
 		public void BordersFollowTheNeighboursAndUpdateAroundOneTile()
 		{
-			using (TestGame game = new TestGame())
+			using (TestGame game = TestGame.Begin())
 			{
 				// A row of three tiles of type 1 at (1..3, 1) in a 5x3 map, and a slope alone.
 				byte[] tiles = new byte[5 * 3 * 4];
@@ -346,7 +346,7 @@ namespace GameLibrary.Tests
 		[Fact]
 		public void GetCollisionAndGetMovementAnswerPerCell()
 		{
-			using (TestGame game = new TestGame())
+			using (TestGame game = TestGame.Begin())
 			{
 				byte[] tiles = new byte[4 * 2 * 4];
 				SetCell(tiles, 4, 0, 0, 1, 1);
@@ -390,7 +390,7 @@ namespace GameLibrary.Tests
 		[Fact]
 		public void KillAndCreateTileNpcWearTilesDownAndGrowThem()
 		{
-			using (TestGame game = new TestGame())
+			using (TestGame game = TestGame.Begin())
 			{
 				byte[] tiles = new byte[3 * 2 * 4];
 				for (int x = 0; x < 3; x++)

@@ -117,7 +117,7 @@ namespace GameLibrary.Tests
 		[Fact]
 		public void VideoPlaysAndDrawsPlacedScaledRotatedAndColoured()
 		{
-			using (TestGame game = new TestGame())
+			using (TestGame game = TestGame.Begin())
 			{
 				CLASS_ZSORT.Ark_ZSortInit();
 				CLASS_SPR.m_distortionMap = null;
@@ -153,7 +153,7 @@ namespace GameLibrary.Tests
 		[Fact]
 		public void VideoJoinsTheListOfItsShaderType_AndKeepsItsLastFrameOnceStopped()
 		{
-			using (TestGame game = new TestGame())
+			using (TestGame game = TestGame.Begin())
 			{
 				CLASS_ZSORT.Ark_ZSortInit();
 				RenderTarget2D target = new RenderTarget2D(game.GraphicsDevice, 200, 100);
@@ -198,7 +198,7 @@ namespace GameLibrary.Tests
 		[Fact]
 		public void SubtitlesFollowThePositionOfThePlayingVideo()
 		{
-			using (TestGame game = new TestGame())
+			using (TestGame game = TestGame.Begin())
 			{
 				CLASS_ZSORT.Ark_ZSortInit();
 				CLASS_SPR.m_distortionMap = null;
