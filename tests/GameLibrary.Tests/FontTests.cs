@@ -2,8 +2,10 @@ using System;
 using System.Globalization;
 using GameLibrary.LowLevel;
 using HELLYEAH_4_0.GUI;
+using HELLYEAH_4_0.PCONLY;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
 using Xunit;
 
 namespace GameLibrary.Tests
@@ -194,6 +196,14 @@ namespace GameLibrary.Tests
 				Assert.Equal(new Rectangle(600, 360, 40, 40), draw(0));
 				// Code 15 is a stick: 60 px.
 				Assert.Equal(new Rectangle(580, 350, 60, 60), draw(15));
+				// With the drill flag, code 0 is DRILL: bound to Q, it shows the key Q, as JUMP on Q does.
+				button.m_useDrillInstead = true;
+				CLASS_GAMEPAD.m_allControlsPC.SetKeyCode(ARKControlActions.DRILL, (int)Keys.Q);
+				draw(0);
+				Color[] drill = TestGame.Pixels(target);
+				CLASS_GAMEPAD.m_allControlsPC.SetKeyCode(ARKControlActions.JUMP, (int)Keys.Q);
+				draw(9);
+				Assert.Equal(TestGame.Pixels(target), drill);
 			}
 		}
 

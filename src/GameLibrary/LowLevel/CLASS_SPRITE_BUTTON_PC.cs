@@ -457,7 +457,7 @@ namespace GameLibrary.LowLevel
 					}
 					else
 					{
-						keyboardKeyString = CLASS_SPRITE_BUTTON_PC.GetActionStringFromGameCode(gameCode);
+						keyboardKeyString = CLASS_GAMEPAD.m_allControlsPC.m_actionInputs[actionFromGameCode].GetKeyboardMouseInputShortString();
 					}
 				}
 			}
@@ -711,7 +711,7 @@ namespace GameLibrary.LowLevel
 					}
 					else
 					{
-						keyboardKeyString = CLASS_SPRITE_BUTTON_PC.GetActionStringFromGameCode(gameCode);
+						keyboardKeyString = CLASS_GAMEPAD.m_allControlsPC.m_actionInputs[actionFromGameCode].GetKeyboardMouseInputShortString();
 					}
 				}
 			}
