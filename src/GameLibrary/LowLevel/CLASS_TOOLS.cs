@@ -156,8 +156,8 @@ namespace GameLibrary.LowLevel
         /// </summary>
         static public char[] Ark_ToolsToCharArray(int _val, char[] _char, int _nbZero, int _nbSpace, IntToCharType _type)
         {
-            int pow, pow2;
-            int k = 8;
+            int pow; long pow2;
+            int k = 9;
             int _shiftChar = 0;
 
             // k becomes the power of ten of the leading digit. For example, 42 gives k = 1, and 0
@@ -193,7 +193,7 @@ namespace GameLibrary.LowLevel
             for (int i = k; i >= 0; i--)
             {
                 pow = (int)Math.Pow(10, i);
-                pow2 = (int)Math.Pow(10, i + 1);
+                pow2 = (long)Math.Pow(10, i + 1);
 
                 // Isolates digit i. For 42 with i = 1, (40 − 0)/10 = 4, and with i = 0, (42 −
                 // 40)/1 = 2. Adding 48 turns each digit into its ASCII character.
