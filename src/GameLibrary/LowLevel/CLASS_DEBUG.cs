@@ -215,9 +215,14 @@ namespace GameLibrary.LowLevel
                 return;
             }
 
-            // After this call the index is at least 1, so index - 1 is the row just written and is
-            // never negative.
+            // When the call adds a row, index - 1 is that row; when the rows are full it adds none,
+            // and the numbers are dropped with the time.
+            int idx = m_DebCurIdxText;
             Ark_DebAddStopWatch(_txt);
+            if (m_DebCurIdxText == idx)
+            {
+                return;
+            }
 
             CLASS_TOOLS.Ark_ToolsToCharArray(_num1, TimeString);
             m_DebFontNum1[m_DebCurIdxText - 1].Ark_FntSetText(TimeString);
