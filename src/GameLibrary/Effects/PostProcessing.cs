@@ -238,6 +238,7 @@ namespace GameLibrary.Effects
         public void UnloadContent()
         {
             m_resolveTarget.Dispose();
+            m_spriteBatch.Dispose();
 
             m_renderTarget1.Dispose();
             m_renderTarget2.Dispose();
