@@ -13,7 +13,7 @@ namespace GameLibrary.LowLevel
     /// Base for game screens. Each screen owns its content manager and shares a caller-supplied
     /// SpriteBatch. Retour reports where to go next, and derived classes must draw in Display.
     /// </summary>
-    public abstract class CLASS_GAMECOMPONENT : GameComponent
+    public abstract class CLASS_GAMECOMPONENT : GameComponent, System.IDisposable
     {
 		//--------------------------------------------------------------
 		// ATTRIBUTES                                                   |
@@ -54,7 +54,8 @@ namespace GameLibrary.LowLevel
         }
 
         /// <summary>
-        /// Call at most once: after the first call m_content is null and Unload would throw.
+        /// Also the IDisposable one, so a game disposing its components reaches it. Call at most
+        /// once: after the first call m_content is null and Unload would throw.
         /// </summary>
         public virtual void Dispose()
         {
