@@ -280,6 +280,41 @@ namespace GameLibrary.Tests
 		}
 
 		[Fact]
+		public void FadeMoveAndSineMoveReachTheirEnd()
+		{
+			using (TestGame game = TestGame.Begin())
+			{
+				CLASS_SPR spr = Sprite(game, Content(game), "HALF", 32, 32);
+
+				// fade in from 0 to alpha 10 over 20 frames: 0.5 a frame
+				spr.m_gphRGBA = new Color(255, 255, 255, 0);
+				CLASS_EFT_FADE fade = new CLASS_EFT_FADE(spr, 20, 0, 10);
+				fade.Start();
+				for (int i = 0; i < 21; i++)
+					fade.Process(1);
+				Assert.False(fade.EffectOn);
+				Assert.Equal(10, spr.m_gphRGBA.A);
+
+				// a move over 0 frames is there at once
+				CLASS_EFT_MOVE move = new CLASS_EFT_MOVE(spr);
+				move.SetMovement(0, 16, 0);
+				move.MoveIn();
+				move.Start();
+				move.Process(1);
+				Assert.False(move.EffectOn);
+				Assert.Equal(16f, spr.m_gphDecX);
+
+				// X frozen, Y at 4 frames a cycle, for 8 frames
+				CLASS_EFT_MOVESIN sin = new CLASS_EFT_MOVESIN(spr, 0, 4, 16, 16, 8);
+				sin.Start();
+				for (int i = 0; i < 8; i++)
+					sin.Process(1);
+				Assert.False(sin.EffectOn);
+				Assert.Equal(0f, spr.m_gphDecY);
+			}
+		}
+
+		[Fact]
 		public void ZSortDrawsTheThreeListsInZOrder()
 		{
 			using (TestGame game = TestGame.Begin())

@@ -81,9 +81,8 @@ namespace GameLibrary.LowLevel
         {
             if (_duree > 0)
             {
-                // Both operands are int, so the quotient is truncated. For example, 200 over 30
-                // gives 6 per frame, which reaches 200 only after 34 frames.
-                m_fadeInc = _alphaMax / _duree;
+                // For example, 200 over 30 gives about 6.67 per frame.
+                m_fadeInc = (float)_alphaMax / _duree;
             }
             else
             {

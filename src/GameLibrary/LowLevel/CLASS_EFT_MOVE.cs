@@ -64,11 +64,11 @@ namespace GameLibrary.LowLevel
             m_offsetX = _offsetX;
             m_offsetY = _offsetY;
             m_duration = 0;
-            m_durationMax = _duration;
+            m_durationMax = _duration > 0 ? _duration : 1;
             // This is the step per frame. For example, an offset of 100 over 20 frames moves 5 per
-            // frame.
-            m_offsetIncX = _offsetX / _duration;
-            m_offsetIncY = _offsetY / _duration;
+            // frame; a _duration of 0 or less moves the whole way in one frame.
+            m_offsetIncX = _offsetX / m_durationMax;
+            m_offsetIncY = _offsetY / m_durationMax;
         }
 
         public void MoveIn()

@@ -168,9 +168,9 @@ namespace GameLibrary.LowLevel
                 m_graph.m_gphDecY = (float)Math.Sin((double)(MathHelper.ToRadians(m_timerCurY))) * m_ampY;
 
                 // Only m_timerMaxX is checked for the timed case, because both limits are always
-                // set together. The run ends once both elapsed counters reach the limit, and the
-                // offsets are then cleared.
-                if (m_timerMaxX > -1 && m_timerX >= m_timerMaxX && m_timerY >= m_timerMaxY)
+                // set together. The run ends once the elapsed counter of each axis that moves
+                // reaches the limit (a frozen axis counts nothing), and the offsets are then cleared.
+                if (m_timerMaxX > -1 && (m_timerX >= m_timerMaxX || m_timerIncX == 0) && (m_timerY >= m_timerMaxY || m_timerIncY == 0))
                 {
                     m_graph.m_gphDecX = m_graph.m_gphDecY = 0;
                     m_effectOn = false;
