@@ -249,10 +249,21 @@ namespace GameLibrary.Tests
 					quads[i].m_sprZ = i == 0 ? 950 : 100;
 					quads[i].Ark_SprDisplayToZSort();
 				}
+				// a video the first in front of the map, in the same tint
+				CLASS_VID vid = new CLASS_VID(VideoTextTests.MakeVideo("front", 64, 64, 3000), game.Content, game.m_spriteBatch);
+				vid.Play();
+				vid.m_vidShaderGlobalOn = true;
+				vid.m_vidX = 288;
+				vid.m_vidY = 32;
+				vid.m_vidZ = 200;
+				vid.m_vidRGBAHexa = 0xFF00FFFF;
+				vid.Ark_VidDisplayToZSort();
 
 				Color[] pixels = Render(game, map, target);
 				Assert.Equal(Color.Red, At(pixels, 32, 32));
 				Assert.Equal(Color.Magenta, At(pixels, 160, 32));
+				Assert.Equal(Color.Magenta, At(pixels, 288, 32));
+				vid.Dispose();
 				map.Dispose();
 			}
 		}

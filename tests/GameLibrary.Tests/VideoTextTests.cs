@@ -43,7 +43,7 @@ namespace GameLibrary.Tests
 		}
 
 		// video asset of the stand-in: width, height, duration in ms
-		static string MakeVideo(string _name, int _width, int _height, int _ms)
+		internal static string MakeVideo(string _name, int _width, int _height, int _ms)
 		{
 			MemoryStream m = new MemoryStream();
 			BinaryWriter w = new BinaryWriter(m);
@@ -142,6 +142,13 @@ namespace GameLibrary.Tests
 				Assert.Equal(Color.Black, pixels[150 * 400 + 200 + 30]);	// not drawn lying
 				Assert.Equal(Color.Black, pixels[(150 + 70) * 400 + 200]);
 				Assert.True(vid.m_vidVideoPlayer.PlayPosition > TimeSpan.Zero);
+
+				// additive, first in the frame: added to a blue clear, which stays whole
+				vid.Ark_VidSetAdditive(true);
+				CLASS_ZSORT.ClearColor = Color.Blue;
+				Frame(game, vid, target);
+				Assert.Equal(255, TestGame.Pixels(target)[(150 + 55) * 400 + 200].B);
+				CLASS_ZSORT.ClearColor = Color.Black;
 
 				vid.Stop();
 				Assert.True(vid.IsStopped);

@@ -175,10 +175,9 @@ namespace GameLibrary.LowLevel
 
         public void Ark_VidResetFlg(FLG_GPH _flg)
         {
-            // The flag is subtracted only when it shares a bit with the current flags, so clearing
-            // a flag that is not set leaves the others unchanged.
+            // Only the bits of _flg are cleared; the others are left unchanged.
             if((m_vidFlg & _flg) != 0)
-                m_vidFlg -= _flg;
+                m_vidFlg &= ~_flg;
         }
 
         public bool IsPlaying
@@ -291,13 +290,16 @@ namespace GameLibrary.LowLevel
             if (m_gphDspFirst)
             {
                 // The first object opens the batch. After that, the batch is restarted only when
-                // additive mode differs from the previously drawn object.
-                m_gphSpriteBatch.Begin(SpriteSortMode.Deferred, null, null, null, null, null, PC_GFX_PARAMS.GetMatrix(m_gphSpriteBatch));
+                // additive mode differs from the previously drawn object, or when tiles were drawn
+                // since (DSP_TILES), as in CLASS_SPR. Immediate, so the blend state set below
+                // holds: a deferred batch would set its own again at End.
+                m_gphSpriteBatch.Begin(SpriteSortMode.Immediate, null, null, null, null, null, PC_GFX_PARAMS.GetMatrix(m_gphSpriteBatch));
                 m_gphDspFirst = false;
                 ResetSpriteBatch = true;
             }
-            else if (m_vidAdditive != m_gphDspLastAdditive)
+            else if (m_vidAdditive != m_gphDspLastAdditive || (m_gphDspFlag & FLG_GPH.DSP_TILES) != 0)
             {
+                m_gphDspFlag &= ~FLG_GPH.DSP_TILES;
                 m_gphSpriteBatch.End();
                 m_gphSpriteBatch.Begin(SpriteSortMode.Immediate, CLASS_SPR.BlendStateAlpha, null, null, null, null, PC_GFX_PARAMS.GetMatrix(m_gphSpriteBatch));
                 ResetSpriteBatch = true;
