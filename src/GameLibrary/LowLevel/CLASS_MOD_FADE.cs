@@ -143,16 +143,16 @@ namespace GameLibrary.LowLevel
 			// Create the verteices the triangle will use.
 			m_vertices[0] = new VertexPositionColor();
 			m_vertices[0].Position = new Vector3(0, 800, 0);
-			m_vertices[0].Color.PackedValue = (uint)(ushort)((int)m_fadeAlpha << 24);
+			m_vertices[0].Color.PackedValue = (uint)((int)m_fadeAlpha << 24);
 			m_vertices[1] = new VertexPositionColor();
 			m_vertices[1].Position = new Vector3(0, 0, 0);
-			m_vertices[1].Color.PackedValue = (uint)(ushort)((int)m_fadeAlpha << 24);
+			m_vertices[1].Color.PackedValue = (uint)((int)m_fadeAlpha << 24);
 			m_vertices[2] = new VertexPositionColor();
 			m_vertices[2].Position = new Vector3(480, 800, 0);
-			m_vertices[2].Color.PackedValue = (uint)(ushort)((int)m_fadeAlpha << 24);
+			m_vertices[2].Color.PackedValue = (uint)((int)m_fadeAlpha << 24);
 			m_vertices[3] = new VertexPositionColor();
 			m_vertices[3].Position = new Vector3(480, 0, 0);
-			m_vertices[3].Color.PackedValue = (uint)(ushort)((int)m_fadeAlpha << 24);
+			m_vertices[3].Color.PackedValue = (uint)((int)m_fadeAlpha << 24);
 
 			m_sprFade.m_sprX = 640;
 			m_sprFade.m_sprY = 360;
@@ -277,7 +277,7 @@ namespace GameLibrary.LowLevel
 		/// <param name="gameTime">instance of GameTime measuring elapsed game time</param>
 		public override void Draw(GameTime gameTime)
 		{
-			base.Update(gameTime);
+			base.Draw(gameTime);
 		}
 
 		public void Display()
