@@ -366,6 +366,26 @@ namespace GameLibrary.Tests
 			}
 		}
 
+		[Fact]
+		public void GaugeBarIsDrawnAtTheAskedHeight()
+		{
+			using (TestGame game = TestGame.Begin())
+			{
+				Setup(game);
+				// 20 px is not a multiple of the bar's 16-px texture.
+				ARKGUIGauge gauge = new ARKGUIGauge("Volume", ARKGUIComponent.s_resFont, 0, 1f, 1f, 200, 20, 10);
+				gauge.SetZ(10);
+				gauge.SetPositionCenterX(640, 300);
+				gauge.Draw();
+				Color[] pixels = Render(game);
+				int top = (int)gauge.m_sprGauge.m_sprY, white = 0;
+				for (int y = top - 10; y < top + 40; y++)
+					if (pixels[y * 1280 + 560].R > 200)
+						white++;
+				Assert.Equal(20, white);
+			}
+		}
+
 		// ---------------------------------------------------------------- job 4
 
 		[Fact]

@@ -46,7 +46,7 @@ namespace HELLYEAH_4_0.GUI
             m_sprGauge = ARKGUIComponent.NewSpritePC("QUADBLANC");
             m_sprGauge.m_sprRGBA = new Color(255, 255, 255);
             m_sprGauge.m_sprScaleX = gaugeWidth / m_sprGauge.m_texWidth;
-            m_sprGauge.m_sprScaleY = gaugeHeight / m_sprGauge.m_texWidth;
+            m_sprGauge.m_sprScaleY = (float)gaugeHeight / m_sprGauge.m_texWidth;
             
             m_sprGaugeBk = ARKGUIComponent.NewSpritePC("QUADBLANC");
             m_sprGaugeBk.m_sprRGBA = new Color(0, 0, 0);
@@ -224,16 +224,16 @@ namespace HELLYEAH_4_0.GUI
                 // and Height, since both arrows share a row.
                 r.X = (int)m_sprLeftArrow.m_sprX;
                 r.Y = (int)m_sprLeftArrow.m_sprY;
-                r.Width = (int)m_sprLeftArrow.m_sprScaleX * m_sprLeftArrow.m_texWidth;
+                r.Width = (int)(m_sprLeftArrow.m_sprScaleX * m_sprLeftArrow.m_texWidth);
                 r.X -= r.Width;
-                r.Height = (int)m_sprLeftArrow.m_sprScaleY * m_sprLeftArrow.m_texHeight;
+                r.Height = (int)(m_sprLeftArrow.m_sprScaleY * m_sprLeftArrow.m_texHeight);
 
                 AddRectangleToBoundingBox(r);
             }
 
             {
                 r.X = (int)m_sprRightArrow.m_sprX;
-                r.Width = (int)m_sprRightArrow.m_sprScaleX * m_sprRightArrow.m_texWidth;
+                r.Width = (int)(m_sprRightArrow.m_sprScaleX * m_sprRightArrow.m_texWidth);
                 r.X += r.Width;
 
                 AddRectangleToBoundingBox(r);
