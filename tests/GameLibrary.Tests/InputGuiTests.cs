@@ -494,6 +494,30 @@ namespace GameLibrary.Tests
 		}
 
 		[Fact]
+		public void PopupCallbackCanOpenTheNextPopup()
+		{
+			using (TestGame game = TestGame.Begin())
+			{
+				Setup(game);
+				ARKGUIPopup popup = new ARKGUIPopup();
+				int second = -1;
+				popup.Open("Save?", 400, "Yes", "No", null, 0,
+					r => popup.Open("Really?", 400, "Yes", "No", null, 0, r2 => second = r2));
+				CLASS_GAMEPAD.SetLastUsedPad(0);
+				// B answers the first popup, whose callback opens the second; B answers it too.
+				for (int frames = 0; frames < 120 && second == -1; frames++)
+				{
+					Press(GAMEPAD_BUTTONS_ENUM.XBOX360_B);
+					popup.Update(s_frame);
+					popup.Draw();
+					CLASS_ZSORT.Ark_ZSortDisplay(s_frame, game.GraphicsDevice, null);
+				}
+				Assert.Equal(1, second);
+				Assert.False(popup.IsVisible);
+			}
+		}
+
+		[Fact]
 		public void FakeButtonsLayoutHighlightsTheHoveredArea()
 		{
 			using (TestGame game = TestGame.Begin())

@@ -486,6 +486,13 @@ namespace HELLYEAH_4_0.GUI
                 lineCount++;
             }
 
+            if (m_fntTexts != null)
+            {
+                for (int i = 0; i < m_fntTexts.Length; i++)
+                {
+                    m_fntTexts[i].Dispose();
+                }
+            }
             m_fntTexts = new CLASS_FNT[lineCount];
             m_centerTexts = new bool[lineCount];
 
@@ -741,12 +748,14 @@ namespace HELLYEAH_4_0.GUI
             m_result = result;
             m_visible = false;
             // The callback runs after m_result is set and m_visible is cleared, so inside it
-            // Result already holds the choice and IsVisible is false. It is cleared after it
-            // returns, so it fires at most once per Open.
+            // Result already holds the choice and IsVisible is false. It is cleared before it
+            // runs, so it fires at most once per Open, and one that opens the popup again keeps
+            // the callback of that new Open.
             if (m_closeCallback != null)
             {
-                m_closeCallback(m_result);
+                TYPE_POPUP_CALLBACK closeCallback = m_closeCallback;
                 m_closeCallback = null;
+                closeCallback(m_result);
             }
         }
 
