@@ -186,14 +186,14 @@ namespace HELLYEAH_4_0.GUI
             // width and keeps the left one's Y and Height.
             r.X = (int)m_sprLeftArrow.m_sprX;
             r.Y = (int)m_sprLeftArrow.m_sprY;
-            r.Width = (int)m_sprLeftArrow.m_sprScaleX * m_sprLeftArrow.m_texWidth;
+            r.Width = (int)(m_sprLeftArrow.m_sprScaleX * m_sprLeftArrow.m_texWidth);
             r.X -= r.Width;
-            r.Height = (int)m_sprLeftArrow.m_sprScaleY * m_sprLeftArrow.m_texHeight;
+            r.Height = (int)(m_sprLeftArrow.m_sprScaleY * m_sprLeftArrow.m_texHeight);
 
             AddRectangleToBoundingBox(r);
 
             r.X = (int)m_sprRightArrow.m_sprX;
-            r.Width = (int)m_sprRightArrow.m_sprScaleX * m_sprRightArrow.m_texWidth;
+            r.Width = (int)(m_sprRightArrow.m_sprScaleX * m_sprRightArrow.m_texWidth);
             r.X += r.Width;
 
             AddRectangleToBoundingBox(r);

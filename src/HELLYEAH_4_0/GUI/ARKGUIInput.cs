@@ -237,8 +237,8 @@ namespace HELLYEAH_4_0.GUI
             {
                 r.X = (int)m_background.m_sprX;
                 r.Y = (int)m_background.m_sprY;
-                r.Width = (int)m_background.m_sprScaleX * m_background.m_texWidth;
-                r.Height = (int)m_background.m_sprScaleY * m_background.m_texHeight;
+                r.Width = (int)(m_background.m_sprScaleX * m_background.m_texWidth);
+                r.Height = (int)(m_background.m_sprScaleY * m_background.m_texHeight);
 
                 AddRectangleToBoundingBox(r);
             }
@@ -247,8 +247,8 @@ namespace HELLYEAH_4_0.GUI
             {
                 r.X = (int)m_background2.m_sprX;
                 r.Y = (int)m_background2.m_sprY;
-                r.Width = (int)m_background2.m_sprScaleX * m_background2.m_texWidth;
-                r.Height = (int)m_background2.m_sprScaleY * m_background2.m_texHeight;
+                r.Width = (int)(m_background2.m_sprScaleX * m_background2.m_texWidth);
+                r.Height = (int)(m_background2.m_sprScaleY * m_background2.m_texHeight);
 
                 AddRectangleToBoundingBox(r);
             }
