@@ -438,7 +438,7 @@ namespace HELLYEAH_4_0.GUI
 
 		public override void SetSelection(bool bSelected)
 		{
-			m_isSelected = true;
+			m_isSelected = bSelected;
 		}
 
 		/// <summary>

@@ -266,6 +266,8 @@ namespace HELLYEAH_4_0.GUI
 		{
 			m_mouseSelection = BUTTON_NONE;
 			
+			if (m_buttonOk != null)
+				m_buttonOk.Dispose();
 			m_buttonOk = new ARKGUILabel(strOk, resFont, fontSpacing, m_scale, m_scale);
 			if (sprOk != null)
 				m_buttonOk.AddBackground(sprOk);
@@ -288,6 +290,8 @@ namespace HELLYEAH_4_0.GUI
 		{
 			m_mouseSelection = BUTTON_NONE;
 			
+			if (m_buttonCancel != null)
+				m_buttonCancel.Dispose();
 			m_buttonCancel = new ARKGUILabel(strCancel, resFont, fontSpacing, m_scale, m_scale);
 			if (sprCancel != null)
 				m_buttonCancel.AddBackground(sprCancel);
@@ -312,10 +316,14 @@ namespace HELLYEAH_4_0.GUI
 		{
 			m_mouseSelection = BUTTON_NONE;
 			
+			if (m_buttonOk != null)
+				m_buttonOk.Dispose();
 			m_buttonOk = new ARKGUILabel(strOk, resFont, fontSpacing, m_scale, m_scale);
 			if (sprOk != null)
 				m_buttonOk.AddBackground(sprOk);
 			
+			if (m_buttonCancel != null)
+				m_buttonCancel.Dispose();
 			m_buttonCancel = new ARKGUILabel(strCancel, resFont, fontSpacing, m_scale, m_scale);
 			if (sprCancel != null)
 				m_buttonCancel.AddBackground(sprCancel);
@@ -336,14 +344,20 @@ namespace HELLYEAH_4_0.GUI
 		{
 			m_mouseSelection = BUTTON_NONE;
 			
+			if (m_buttonOk != null)
+				m_buttonOk.Dispose();
 			m_buttonOk = new ARKGUILabel(strOk, resFont, fontSpacing, m_scale, m_scale);
 			if (sprOk != null)
 				m_buttonOk.AddBackground(sprOk);
 			
+			if (m_buttonCancel != null)
+				m_buttonCancel.Dispose();
 			m_buttonCancel = new ARKGUILabel(strCancel, resFont, fontSpacing, m_scale, m_scale);
 			if (sprCancel != null)
 				m_buttonCancel.AddBackground(sprCancel);
 			
+			if (m_buttonApply != null)
+				m_buttonApply.Dispose();
 			m_buttonApply = new ARKGUILabel(strApply, resFont, fontSpacing, m_scale, m_scale);
 			if (sprApply != null)
 				m_buttonApply.AddBackground(sprApply);
@@ -364,10 +378,14 @@ namespace HELLYEAH_4_0.GUI
 			
 			m_mouseSelection = BUTTON_NONE;
 			
+			if (m_buttonCancel != null)
+				m_buttonCancel.Dispose();
 			m_buttonCancel = new ARKGUILabel(strCancel, resFont, fontSpacing, m_scale, m_scale);
 			if (sprCancel != null)
 				m_buttonCancel.AddBackground(sprCancel);
 			
+			if (m_buttonApply != null)
+				m_buttonApply.Dispose();
 			m_buttonApply = new ARKGUILabel(strApply, resFont, fontSpacing, m_scale, m_scale);
 			if (sprApply != null)
 				m_buttonApply.AddBackground(sprApply);
@@ -396,7 +414,7 @@ namespace HELLYEAH_4_0.GUI
 		
 		public override void SetSelection(bool bSelected)
 		{
-			m_isSelected = true;
+			m_isSelected = bSelected;
 		}
 		
 		/// <summary>
