@@ -204,6 +204,11 @@ namespace GameLibrary.Tests
 				Assert.NotSame(gen, gen2);
 				gen2.Ark_GenPreProcess(3);
 				Assert.Equal(new Vector2(646, 360), Pos(Boul(part, 1, 0)));
+
+				// a full pool gives no emitter, at a place as well
+				CLASS_PARTICULE.Ark_PartInit(1);
+				part.Ark_PartStartGenerator(0);
+				Assert.Null(part.Ark_PartStartGenerator(1, 10, 10));
 			}
 		}
 
@@ -342,6 +347,13 @@ namespace GameLibrary.Tests
 				Assert.Equal(2, part.m_partGenerator[3].m_genBoulCount);
 				Assert.Equal(new Vector2(664, 360), Pos(Boul(part, 2, 0)));		// at its death
 				Assert.True(part.m_partGenerator[4].m_genBoul[0].Ark_BoulIsFree());
+
+				// the first generator as the interval child
+				part = Load(game, child, new Gen().S(Gen.FREQ, 100).S(Gen.LIFE, 12)
+					.S(Gen.REC_INTER, 0).S(Gen.REC_INTER_MASK, 3).S(Gen.REC_INTER_NB, 2).S(Gen.REC_INTER_FREQ, 5));
+				part.Ark_PartStartGenerator(1);
+				Frames(13);
+				Assert.Equal(new Vector2(652, 360), Pos(Boul(part, 0, 1)));
 			}
 		}
 
@@ -502,10 +514,15 @@ namespace GameLibrary.Tests
 				Assert.Null(gen.m_genRef);
 				CLASS_PARTICULE.Ark_PartKillAllGeneratorAllGoups();
 
+				// the pool is shared: another group's emitter of generator 1 is not this group's
+				CLASS_GEN other = new CLASS_PARTICULE(PATH, "parts.bin", game.Content, game.m_spriteBatch, null).Ark_PartStartGenerator(1);
+				part.Ark_PartKillRangeGenerator(1);
+				Assert.Equal((FLG_GEN)0, other.m_genFlg & FLG_GEN.TOKILL);
+
 				part.Dispose();
 				Assert.Null(part.m_partGenerator);
 				Assert.Null(boul.m_boulGph);
-				Frames(1);		// a disposed group stays in the list, empty
+				Frames(1);		// a disposed group has left the list
 			}
 		}
 
@@ -584,6 +601,30 @@ namespace GameLibrary.Tests
 				Assert.Equal(new Vector2(160, 160), Pos(Boul(part, 46, 0)));
 				CLASS_PARTICULE.ClearAll();
 				Assert.Null(CLASS_PARTICULE.m_partTiles);
+			}
+		}
+
+		[Fact]
+		public void BouletteReboundsOnTheEdgeOfATileObject()
+		{
+			using (TestGame game = TestGame.Begin())
+			{
+				// radius 8 heading left at 4 a frame onto tile (3,2), whose object is its own square
+				CLASS_PARTICULE part = Load(game, new Gen().F(Gen.ANG_START, 180).F(Gen.SPEED_MIN, 4).F(Gen.SPEED_MAX, 4)
+					.F(Gen.RADIUS, 8).U(Gen.FLG2, 1).S(Gen.FREQ, 100));
+				CLASS_TILES map = Map(game, new World());
+				STRUCT_TILE tile = map.GetTile(3, 2);
+				tile.m_attachedWO = 0x11;
+				map.SetTile(tile, 3, 2);
+				CLASS_COL box = new CLASS_COL(new Vector2(224, 160), 64, 64, Displacement.NONE);
+				box.SetCollType(CollisionType.RECTANGLE);
+				map.m_customCollisionCb = (type, idx) => box;
+				CLASS_PARTICULE.m_partTiles = map;
+				part.Ark_PartStartGenerator(0, 290, 160);
+
+				Frames(7);		// 262 is past the edge grown by the radius, 264: back there
+				Assert.Equal(new Vector2(264.1f, 160), Pos(Boul(part, 0, 0)));
+				CLASS_PARTICULE.ClearAll();
 			}
 		}
 

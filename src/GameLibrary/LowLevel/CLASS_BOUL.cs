@@ -444,9 +444,9 @@ namespace GameLibrary.LowLevel
             if (0 == (this.m_boulFlg & 0x04000000u))
             {
                 // When this flag bit is clear, each boul's wobble starts at a random phase
-                // counter.
-                m_boulTrjFreqHCur = (float)(_generateur.m_genGlobVariAmpH * CLASS_TOOLS.m_random.NextDouble());
-                m_boulTrjFreqVCur = (float)(_generateur.m_genGlobVariAmpV * CLASS_TOOLS.m_random.NextDouble());
+                // counter within one period.
+                m_boulTrjFreqHCur = (float)(_generateur.m_genGlobVariFreqH * CLASS_TOOLS.m_random.NextDouble());
+                m_boulTrjFreqVCur = (float)(_generateur.m_genGlobVariFreqV * CLASS_TOOLS.m_random.NextDouble());
             }
             else
             {
@@ -511,10 +511,11 @@ namespace GameLibrary.LowLevel
             m_boulGph.m_gphOldX = m_boulGph.m_gphX;
             m_boulGph.m_gphOldY = m_boulGph.m_gphY;
 
-            if (_generateur.m_genRecInterIdx > 0)
+            if (_generateur.m_genRecInterIdx >= 0)
                 m_boulRecInterNbCur = _generateur.m_genRecInterNb;
             ang += _generateur.m_genAngEcart;
 
+            m_boulSound.Dispose();
             m_boulSound = new SFX();
             return 0;
         }
@@ -1408,7 +1409,8 @@ namespace GameLibrary.LowLevel
                                             tile.Type = TileType.AUCUN;
                                             CLASS_PARTICULE.m_partTiles.GetCollision(x1, x2).SetCollType(CollisionType.NONE);
                                             CLASS_GEN tmpGen = CLASS_PARTICULE.m_partGroups[0].Ark_PartStartGenerator(46);
-                                            tmpGen.Ark_GenSetCoordXY((x1 + 0.5f) * 64, (x2 + 0.5f) * 64);
+                                            if (tmpGen != null)
+                                                tmpGen.Ark_GenSetCoordXY((x1 + 0.5f) * 64, (x2 + 0.5f) * 64);
 
                                             CLASS_PARTICULE.m_partTiles.SetTile(tile, x1, x2);
                                             _world.UpdateTileMap(x1, x2, TriangleFacing.NONE);
@@ -1475,7 +1477,8 @@ namespace GameLibrary.LowLevel
                                                 tile.Type = TileType.AUCUN;
                                                 CLASS_PARTICULE.m_partTiles.GetCollision(x1, x2).SetCollType(CollisionType.NONE);
                                                 CLASS_GEN tmpGen = CLASS_PARTICULE.m_partGroups[0].Ark_PartStartGenerator(46);
-                                                tmpGen.Ark_GenSetCoordXY((x1 + 0.5f) * 64, (x2 + 0.5f) * 64);
+                                                if (tmpGen != null)
+                                                    tmpGen.Ark_GenSetCoordXY((x1 + 0.5f) * 64, (x2 + 0.5f) * 64);
 
                                                 CLASS_PARTICULE.m_partTiles.SetTile(tile, x1, x2);
                                                 _world.UpdateTileMap(x1, x2, TriangleFacing.NONE);
@@ -1557,7 +1560,7 @@ namespace GameLibrary.LowLevel
                     }
                     else
                         colDist = Ak_ColLineToRectAndCircle(ref _x, ref _y, _oldx, _oldy, box.X - _vlOffset, box.Y - _vlOffset,
-                            box.Right + _vlOffset * 2, box.Bottom + _vlOffset * 2, _vlOffset, 0);
+                            box.Right + _vlOffset, box.Bottom + _vlOffset, _vlOffset, 0);
                 }
                 else
                     colDist = Ak_ColLineToRectAndCircle(ref _x, ref _y, _oldx, _oldy, _idxX * 64 - _vlOffset, _idxY * 64 - _vlOffset,

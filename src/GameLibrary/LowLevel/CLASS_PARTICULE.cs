@@ -105,6 +105,7 @@ namespace GameLibrary.LowLevel
         {
             if (disposing)
             {
+                m_partGroups.Remove(this);
                 m_partGeneratorNb = 0;
                 for (int i = 0; i < m_partGenerator.Length; i++)
                         m_partGenerator[i].Dispose();
@@ -536,9 +537,13 @@ namespace GameLibrary.LowLevel
                 return null;
             }
 
+            // A full clone pool or a template with no particle array gives null, handed back as is.
             CLASS_GEN gen = Ark_PartStartGenerator(m_partGenerator[_idx]);
-            gen.m_genCoordX = _x;
-            gen.m_genCoordY = _y;
+            if (gen != null)
+            {
+                gen.m_genCoordX = _x;
+                gen.m_genCoordY = _y;
+            }
             return gen;
         }
 
@@ -733,7 +738,8 @@ namespace GameLibrary.LowLevel
             }
 
             // _stopRange is inclusive and clamped to the last generator index; -1 means up to the
-            // last one. Each counted clone is matched by its m_genHandler.
+            // last one. Each counted clone of this group is matched by its m_genHandler; the pool
+            // is shared, so clones of other groups are left alone.
             if ( _stopRange >= m_partGeneratorNb || _stopRange == -1 )
             {
                 _stopRange = m_partGeneratorNb - 1;
@@ -741,7 +747,7 @@ namespace GameLibrary.LowLevel
 
             for (int i = 0; i < m_partGeneratorCloneNb; i++ )
             {
-                if ( ( m_partGeneratorClone[i].m_genHandler >= _startRange ) && ( m_partGeneratorClone[i].m_genHandler <= _stopRange ) )
+                if ( ( m_partGeneratorClone[i].m_genPartParent == this ) && ( m_partGeneratorClone[i].m_genHandler >= _startRange ) && ( m_partGeneratorClone[i].m_genHandler <= _stopRange ) )
                 {
                     m_partGeneratorClone[i].Ark_GenKill();
                 }
