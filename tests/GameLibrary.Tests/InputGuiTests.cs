@@ -177,6 +177,9 @@ namespace GameLibrary.Tests
 				Assert.Equal(GAMEPAD_STATE.DOWN, Btn(GAMEPAD_BUTTONS_ENUM.INPUTSEQUENCECONTROLLER_COMBINATION5));
 				Frame();
 				Assert.Equal(GAMEPAD_STATE.UP, Btn(GAMEPAD_BUTTONS_ENUM.INPUTSEQUENCECONTROLLER_COMBINATION5));
+				// Done, the sequence starts over: one more step does not complete it again.
+				Frame(Keys.F);
+				Assert.Equal(GAMEPAD_STATE.UP, Btn(GAMEPAD_BUTTONS_ENUM.INPUTSEQUENCECONTROLLER_COMBINATION5));
 			}
 		}
 

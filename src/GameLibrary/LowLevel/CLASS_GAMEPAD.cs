@@ -1450,11 +1450,13 @@ namespace GameLibrary.LowLevel
                     m_gpadButtons[(int)GAMEPAD_BUTTONS_ENUM.ANYBUTTONPRESSED] = GAMEPAD_STATE.DOWN;
                 }
                 m_gpadButtonsPressedTimer[(int)GAMEPAD_BUTTONS_ENUM.ANYBUTTONPRESSED]++;
+                m_gpadInactivityTime = TimeSpan.Zero;
             }
             else
             {
                 m_gpadButtons[(int)GAMEPAD_BUTTONS_ENUM.ANYBUTTONPRESSED] = GAMEPAD_STATE.UP;
                 m_gpadButtonsPressedTimer[(int)GAMEPAD_BUTTONS_ENUM.ANYBUTTONPRESSED] = -1;
+                m_gpadInactivityTime += gameTime.ElapsedGameTime;
             }
             
             // Combination buttons are cleared before the step buffer is updated, so a completed
@@ -1574,11 +1576,13 @@ namespace GameLibrary.LowLevel
                         // those enum entries must be consecutive and at least NB_GPAD_COMBINATION
                         // in number. ResetTricksStates puts them back to UP before this runs on
                         // every Update. A combination therefore reads DOWN, never PRESSED, and
-                        // only on the frame its last step is stored.
+                        // only on the frame its last step is stored. The buffer is then emptied,
+                        // so the next step starts a new sequence.
                         if(m_gpadButtons[(int)GAMEPAD_BUTTONS_ENUM.INPUTSEQUENCECONTROLLER_COMBINATION1 + i] == GAMEPAD_STATE.UP)
                         {
                             m_gpadButtons[(int)GAMEPAD_BUTTONS_ENUM.INPUTSEQUENCECONTROLLER_COMBINATION1 + i] = GAMEPAD_STATE.DOWN;
                         }
+                        m_gpadIdxEndArray = m_gpadIdxStartArray;
 
                         return true;
                     }
@@ -2105,7 +2109,8 @@ namespace GameLibrary.LowLevel
         private void CheckGpadButton(int gpadButtonsIndex, Buttons gpadCode, ref bool gpadFlag, ref bool anyButton)
         {
             // Every pad holding the button is made the last used pad in turn, so with several pads
-            // the highest index holding it wins.
+            // the highest index holding it wins. The button's state and timer move once a frame,
+            // on the first pad holding it.
             if(gpadFlag)
             {
                 return;
@@ -2116,16 +2121,19 @@ namespace GameLibrary.LowLevel
             {
                 if (m_gamepadState[i].IsButtonDown(gpadCode))
                 {
-                    if (m_gpadButtons[gpadButtonsIndex] == GAMEPAD_STATE.UP)
+                    if (!gpadFlag)
                     {
-                        m_gpadButtons[gpadButtonsIndex] = GAMEPAD_STATE.PRESSED | GAMEPAD_STATE.DOWN;
-                    }
-                    else
-                    {
-                        m_gpadButtons[gpadButtonsIndex] = GAMEPAD_STATE.DOWN;
-                    }
+                        if (m_gpadButtons[gpadButtonsIndex] == GAMEPAD_STATE.UP)
+                        {
+                            m_gpadButtons[gpadButtonsIndex] = GAMEPAD_STATE.PRESSED | GAMEPAD_STATE.DOWN;
+                        }
+                        else
+                        {
+                            m_gpadButtons[gpadButtonsIndex] = GAMEPAD_STATE.DOWN;
+                        }
 
-                    m_gpadButtonsPressedTimer[gpadButtonsIndex]++;
+                        m_gpadButtonsPressedTimer[gpadButtonsIndex]++;
+                    }
                     anyButton = true;
                     gpadFlag = true;
                     SetLastUsedPad(i);
