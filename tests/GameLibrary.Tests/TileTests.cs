@@ -226,6 +226,33 @@ namespace GameLibrary.Tests
 		}
 
 		[Fact]
+		public void BordersOfAZoomedOutViewAndOfACloneAreDrawn()
+		{
+			using (TestGame game = TestGame.Begin())
+			{
+				// Types 1 and 2 in a checkerboard: four borders on every cell of the 41x24 cells that
+				// a 1280x720 view shows at zoom 0.5.
+				byte[] tiles = new byte[42 * 24 * 4];
+				for (int i = 0; i < 42 * 24; i++)
+					SetCell(tiles, 42, i % 42, i / 42, 1, 1 + (i % 42 + i / 42) % 2);
+				ContentManager content = Content(game);
+				CLASS_TILES map = new CLASS_TILES("tex0", "tex3", WriteTitleMap("zoom.map", 42, 24, tiles), content, new World());
+				Init(game, map, content, Vector2.Zero);
+				RenderTarget2D target = new RenderTarget2D(game.GraphicsDevice, 1280, 720);
+				CLASS_TILES.m_mapCamera = Matrix.CreateScale(0.5f);
+				Assert.Equal(BORDER, At(Render(game, map, target), 640, 360));
+				CLASS_TILES.m_mapCamera = Matrix.Identity;
+
+				// A clone of the borders draws on its own once the original is gone.
+				CLASS_TILES_BORDERS clone = (CLASS_TILES_BORDERS)map.m_borders.Ark_GphClone();
+				map.m_borders.Dispose();
+				map.m_borders = clone;
+				Assert.Equal(BORDER, At(Render(game, map, target), 640, 360));
+				map.Dispose();
+			}
+		}
+
+		[Fact]
 		public void SpritesBehindAndInFrontOfTheMapKeepTheZOrder()
 		{
 			using (TestGame game = TestGame.Begin())

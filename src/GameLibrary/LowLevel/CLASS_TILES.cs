@@ -359,7 +359,7 @@ namespace GameLibrary.LowLevel
         public override void Dispose()
         {
             if (vertexBuffer != null) vertexBuffer.Dispose(); vertexBuffer = null;
-            m_basicEffect = null;
+            if (m_basicEffect != null) m_basicEffect.Dispose(); m_basicEffect = null;
             m_vertexData = null;
             int xx;
             for (xx = 0; xx < m_MapData.GetLength(0); xx++)

@@ -308,9 +308,17 @@ namespace GameLibrary.LowLevel
             m_tiles = _tiles;
             m_tilZ = 798f;
         }
+        /// <summary>
+        /// The clone draws the same map at the same z, from buffers of its own once the source has
+        /// them, so disposing one leaves the other whole.
+        /// </summary>
         public CLASS_TILES_BORDERS(CLASS_TILES_BORDERS _tiles_borders)
             : base(_tiles_borders)
         {
+            m_tiles = _tiles_borders.m_tiles;
+            m_tilZ = _tiles_borders.m_tilZ;
+            if (_tiles_borders.m_borVertexData != null)
+                Ark_Init();
         }
         // ========================================================
         public void Ark_Init()
@@ -329,9 +337,10 @@ namespace GameLibrary.LowLevel
             m_BlendStateAlpha.AlphaDestinationBlend = Blend.InverseSourceAlpha;
             m_BlendStateAlpha.ColorDestinationBlend = Blend.InverseSourceAlpha;
 
-            // There is room for 6120 vertices, which is 1530 quads, shared by all four styles in
-            // one frame.
-            m_borVertexData = new VertexPositionTexture[6 * 255 * 4];
+            // A cell carries at most four border pieces (four edges, or a diagonal and two edges),
+            // and no more cells are in view than the map's own quads, so there is room for four
+            // quads per map quad, shared by all four styles in one frame.
+            m_borVertexData = new VertexPositionTexture[4 * m_tiles.m_vertexData.Length];
             m_borVertexBuffer = new VertexBuffer(m_tiles.m_TilGraphicsDevice, typeof(VertexPositionTexture), m_borVertexData.Length, BufferUsage.WriteOnly);
             m_borVertexBuffer.SetData(m_borVertexData);
 
