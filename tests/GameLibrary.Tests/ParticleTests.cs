@@ -290,7 +290,8 @@ namespace GameLibrary.Tests
 					new Gen().U(Gen.FLG, (uint)FLG_GEN.HOMI_T),
 					new Gen().U(Gen.FLG, FLG_BOUL.REBOUND).U(Gen.FLG2, FLG_BOUL.SCREENCOL).F(Gen.ANG_START, 180).F(Gen.SPEED_MIN, 4),
 					new Gen().U(Gen.FLG2, FLG_BOUL.SCREENCOL).F(Gen.ANG_START, 180).F(Gen.SPEED_MIN, 4),
-					new Gen().S(Gen.LIFE, 3));
+					new Gen().S(Gen.LIFE, 3),
+					new Gen().U(Gen.FLG, FLG_BOUL.REBOUND).U(Gen.FLG2, FLG_BOUL.SCREENCOL | FLG_BOUL.SCREENCOL_RELOSC).F(Gen.ANG_START, 180).F(Gen.SPEED_MIN, 4));
 				CLASS_SPR target = new CLASS_SPR(PATH + "spark", game.Content, game.m_spriteBatch);
 				target.m_gphX = 660;
 				target.m_gphY = 360;
@@ -319,6 +320,13 @@ namespace GameLibrary.Tests
 				Frames(6);
 				Assert.Equal(1, events.FindAll(e => e == EVENT_CB_GEN.BOULCOL_TARGET).Count);
 				Assert.True(part.m_partGenerator[1].m_genBoul[0].Ark_BoulIsFree());
+
+				// limits that follow the scroll turn it back at the scrolled edge
+				CLASS_PARTICULE.m_partScrollX = 500;
+				part.Ark_PartStartGenerator(6, 505, 360);
+				Frames(2);
+				CLASS_PARTICULE.m_partScrollX = 0;
+				Assert.Equal(new Vector2(502, 360), Pos(Boul(part, 6, 0)));
 			}
 		}
 
@@ -519,10 +527,11 @@ namespace GameLibrary.Tests
 				part.Ark_PartKillRangeGenerator(1);
 				Assert.Equal((FLG_GEN)0, other.m_genFlg & FLG_GEN.TOKILL);
 
+				part.Ark_PartStartGenerator(0);
 				part.Dispose();
 				Assert.Null(part.m_partGenerator);
 				Assert.Null(boul.m_boulGph);
-				Frames(1);		// a disposed group has left the list
+				Frames(1);		// a disposed group has left the list, and its emitters the pool
 			}
 		}
 
@@ -599,6 +608,13 @@ namespace GameLibrary.Tests
 
 				Frames(1);
 				Assert.Equal(new Vector2(160, 160), Pos(Boul(part, 46, 0)));
+
+				// by the map's last row and column both scans stop at its edge
+				part.Ark_PartStartGenerator(0, 352, 352);
+				Frames(1);
+				part.Ark_PartColGenTileKillWithExceptions(1, world, 0, -1, -1, TileDrillPrerequisite.NONE);
+				CLASS_PARTICULE.Ark_PartColGenTileKillAllGroups(1, world);
+				Assert.Single(world.m_updated);
 				CLASS_PARTICULE.ClearAll();
 				Assert.Null(CLASS_PARTICULE.m_partTiles);
 			}
@@ -624,6 +640,10 @@ namespace GameLibrary.Tests
 
 				Frames(7);		// 262 is past the edge grown by the radius, 264: back there
 				Assert.Equal(new Vector2(264.1f, 160), Pos(Boul(part, 0, 0)));
+
+				// in the map's last row and column the scan stops at its edge
+				part.Ark_PartStartGenerator(0, 360, 352);
+				Frames(2);
 				CLASS_PARTICULE.ClearAll();
 			}
 		}

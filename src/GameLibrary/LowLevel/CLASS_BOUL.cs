@@ -1137,7 +1137,7 @@ namespace GameLibrary.LowLevel
 
                             if (m_boulGen.m_genCallback != null)
                                 retCB = m_boulGen.m_genCallback(m_boulGen, this, -1, this.m_boulIdx, EVENT_CB_GEN.REBOUND, 0);
-                            if (m_boulGph.m_gphY < m_boulGen.m_genScrLimitUp)
+                            if (m_boulGph.m_gphY < LimitUp)
                             {
                                 // The component is reversed, one step is taken along the new
                                 // direction to leave the edge, and the rebound factor is applied
@@ -1147,7 +1147,7 @@ namespace GameLibrary.LowLevel
                                 m_boulOldCoordXY.Y = m_boulGph.m_gphY;
                                 m_boulGph.m_gphVectY *= m_boulGen.m_genRebondFactor;
                             }
-                            else if (m_boulGph.m_gphY >= m_boulGen.m_genScrLimitDown)
+                            else if (m_boulGph.m_gphY >= LimitDown)
                             {
                                 m_boulGph.m_gphVectY = -m_boulGph.m_gphVectY;
                                 m_boulGph.m_gphY = m_boulGph.m_gphY + m_boulGph.m_gphVectY * (m_boulGph.m_gphSpeed * m_boulGen.m_genGlobSpeed);
@@ -1155,7 +1155,7 @@ namespace GameLibrary.LowLevel
                                 m_boulGph.m_gphVectY *= m_boulGen.m_genRebondFactor;
                             }
                             // rebond selon X
-                            if (m_boulGph.m_gphX <= m_boulGen.m_genScrLimitLeft)
+                            if (m_boulGph.m_gphX <= LimitLeft)
                             {
                                 m_boulGph.m_gphVectX = -m_boulGph.m_gphVectX;
                                 m_boulGph.m_gphX += m_boulGph.m_gphVectX;
@@ -1163,7 +1163,7 @@ namespace GameLibrary.LowLevel
                                 m_boulOldCoordXY.X = m_boulGph.m_gphX;
                                 m_boulGph.m_gphVectX *= m_boulGen.m_genRebondFactor;
                             }
-                            else if (m_boulGph.m_gphX >= m_boulGen.m_genScrLimitRight)
+                            else if (m_boulGph.m_gphX >= LimitRight)
                             {
                                 m_boulGph.m_gphVectX = -m_boulGph.m_gphVectX;
                                 m_boulGph.m_gphX += m_boulGph.m_gphVectX;
@@ -1381,6 +1381,8 @@ namespace GameLibrary.LowLevel
                     // controle des limites de map
                     if (x1 < 0) x1 = 0;
                     if (y1 < 0) y1 = 0;
+                    if (deb >= CLASS_PARTICULE.m_partTiles.m_mapWidth) deb = CLASS_PARTICULE.m_partTiles.m_mapWidth - 1;
+                    if (y2 >= CLASS_PARTICULE.m_partTiles.m_mapHeight) y2 = CLASS_PARTICULE.m_partTiles.m_mapHeight - 1;
                     int xStart = x1;
                     for (x2 = y1; x2 <= y2; x2++)
                         for (x1 = xStart; x1 <= deb; x1++)
@@ -1452,6 +1454,8 @@ namespace GameLibrary.LowLevel
                     // controle des limites de map
                     if (x1 < 0) x1 = 0;
                     if (y1 < 0) y1 = 0;
+                    if (deb >= CLASS_PARTICULE.m_partTiles.m_mapWidth) deb = CLASS_PARTICULE.m_partTiles.m_mapWidth - 1;
+                    if (y2 >= CLASS_PARTICULE.m_partTiles.m_mapHeight) y2 = CLASS_PARTICULE.m_partTiles.m_mapHeight - 1;
                     int xStart = x1;
                     for (x2 = y1; x2 <= y2; x2++)
                         for (x1 = xStart; x1 <= deb; x1++)
@@ -1681,6 +1685,8 @@ namespace GameLibrary.LowLevel
             // controle des limites de map
             if (x1 < 0) x1 = 0;
             if (y1 < 0) y1 = 0;
+            if (x2 >= CLASS_PARTICULE.m_partTiles.m_mapWidth) x2 = CLASS_PARTICULE.m_partTiles.m_mapWidth - 1;
+            if (y2 >= CLASS_PARTICULE.m_partTiles.m_mapHeight) y2 = CLASS_PARTICULE.m_partTiles.m_mapHeight - 1;
 
             for (j = y1; j <= y2; j++)
             {

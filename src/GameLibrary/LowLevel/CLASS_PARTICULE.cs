@@ -106,6 +106,11 @@ namespace GameLibrary.LowLevel
             if (disposing)
             {
                 m_partGroups.Remove(this);
+                // Its running emitters leave the shared pool, as in ClearAll, or the next frame
+                // would process them against the templates disposed below.
+                for (int i = 0; i < m_partGeneratorCloneNb; i++)
+                    if (m_partGeneratorClone[i].m_genPartParent == this)
+                        m_partGeneratorClone[i].Clear();
                 m_partGeneratorNb = 0;
                 for (int i = 0; i < m_partGenerator.Length; i++)
                         m_partGenerator[i].Dispose();
