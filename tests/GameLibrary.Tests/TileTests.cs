@@ -221,6 +221,16 @@ namespace GameLibrary.Tests
 				pixels = Render(game, map, target);
 				Assert.Equal(Color.Lime, At(pixels, 32, 32));
 				Assert.Equal(BORDER, At(pixels, 96, 176));
+
+				// Centred in the view: the map's own rows and columns, and the filler around them.
+				camera.Position = new Vector2(384f, 168f);
+				map.Ark_TilUpdateZoom(camera);
+				pixels = Render(game, map, target);
+				Assert.Equal(Color.Red, At(pixels, 416, 200));
+				Assert.Equal(BORDER, At(pixels, 544, 344));
+				Assert.Equal(Color.Black, At(pixels, 864, 520));
+				Assert.Equal(FILLER, At(pixels, 912, 200));
+				Assert.Equal(FILLER, At(pixels, 416, 584));
 				map.Dispose();
 			}
 		}

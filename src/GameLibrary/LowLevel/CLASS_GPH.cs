@@ -382,17 +382,18 @@ namespace GameLibrary.LowLevel
       vp_idxI += 2;
       // Near the bottom or right end of the map, the tile count shrinks by the overshoot in whole
       // tiles. If nothing is left, the method returns before touching the device.
+      // A positive scroll (the view above or left of the map) counts as 0.
       scrollY = -(m_booMap.m_mapHeight * 64 - vp_idxI * 64);
-      if( m_booMap.m_scrollY < scrollY )
+      if( MathHelper.Min(m_booMap.m_scrollY, 0f) < scrollY )
       {
-        vp_idxI += (int)((m_booMap.m_scrollY - scrollY) / 64.0f);
+        vp_idxI += (int)((MathHelper.Min(m_booMap.m_scrollY, 0f) - scrollY) / 64.0f);
         if( vp_idxI <= 0 )
           return;
       }
       scrollX = -(m_booMap.m_mapWidth * 64 - vp_idxJ * 64);
-      if( m_booMap.m_scrollX < scrollX )
+      if( MathHelper.Min(m_booMap.m_scrollX, 0f) < scrollX )
       {
-        vp_idxJ += (int)((m_booMap.m_scrollX - scrollX) / 64.0f);
+        vp_idxJ += (int)((MathHelper.Min(m_booMap.m_scrollX, 0f) - scrollX) / 64.0f);
         if( vp_idxJ <= 0 )
           return;
       }

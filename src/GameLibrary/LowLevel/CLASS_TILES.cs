@@ -1750,9 +1750,11 @@ namespace GameLibrary.LowLevel
             // -128. At m_scrollY -320 the view starts at row 5, lastLigne2 drops by 3 to 15, and
             // nbTileYZ = 16 - 15 + 2 = 3 filler rows go below.
             float mapyy = -(float)((float)m_mapHeight * 64f) + (float)(lastLigne2 * 64f);
-            if (m_scrollY < mapyy)
+            // A positive scroll (the view above or left of the map) counts as 0 here, so no more
+            // than the map's own rows and columns are read.
+            if (MathHelper.Min(m_scrollY, 0f) < mapyy)
             {
-                lastLigne2 += (int)((m_scrollY - mapyy) / 64f);
+                lastLigne2 += (int)((MathHelper.Min(m_scrollY, 0f) - mapyy) / 64f);
                 nbTileYZ = ((int)(fScreenBottom / fHEIGHT)) - lastLigne2 + 2;
                 // When the view lies wholly past the map's bottom or right edge, the method
                 // returns before emitting anything. No filler is drawn, DSP_TILES is not set and
@@ -1762,9 +1764,9 @@ namespace GameLibrary.LowLevel
 
             float mapxx = -(float)((float)m_mapWidth * 64f) + (float)(lastColonne * 64f);
             // This clipping keeps ii + iLeftScrool below m_mapWidth in the cell lookup.
-            if (m_scrollX < mapxx)
+            if (MathHelper.Min(m_scrollX, 0f) < mapxx)
             {
-                lastColonne += (int)((m_scrollX - mapxx) / 64f);
+                lastColonne += (int)((MathHelper.Min(m_scrollX, 0f) - mapxx) / 64f);
                 nbTileXZ = ((int)(fScreenRight / fWIDTH)) - lastColonne + 2;
                 if (lastColonne <= 0) return;
             }

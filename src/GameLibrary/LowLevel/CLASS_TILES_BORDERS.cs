@@ -418,10 +418,11 @@ namespace GameLibrary.LowLevel
             // Scroll runs negative into the map. Past this limit the last rows would read beyond
             // the map, so the row count shrinks by the overrun. For example, with mapHeight 30 and
             // 13 rows the limit is -1088, and scrollY -1216 gives -2, so 11 rows.
+            // A positive scroll (the view above or left of the map) counts as 0.
             MapHeightMax = -(float)(m_tiles.m_mapHeight * 64 - nbTileHeight * 64);
-            if (m_tiles.m_scrollY < MapHeightMax)
+            if (MathHelper.Min(m_tiles.m_scrollY, 0f) < MapHeightMax)
             {
-                nbadd2 = (int)((m_tiles.m_scrollY - MapHeightMax) / 64);
+                nbadd2 = (int)((MathHelper.Min(m_tiles.m_scrollY, 0f) - MapHeightMax) / 64);
                 nbTileHeight += nbadd2;
 
                 // If the overrun takes every row away, nothing is visible and nothing is drawn.
@@ -430,9 +431,9 @@ namespace GameLibrary.LowLevel
             }
 
             MapWidthMax = -(float)(m_tiles.m_mapWidth * 64 - nbTileWidth * 64);
-            if (m_tiles.m_scrollX < MapWidthMax)
+            if (MathHelper.Min(m_tiles.m_scrollX, 0f) < MapWidthMax)
             {
-                nbadd = (int)((m_tiles.m_scrollX - MapWidthMax) / 64);
+                nbadd = (int)((MathHelper.Min(m_tiles.m_scrollX, 0f) - MapWidthMax) / 64);
                 nbTileWidth += nbadd;
 
                 if (nbTileWidth <= 0)
