@@ -457,11 +457,24 @@ namespace GameLibrary.Tests
 						Assert.True(pixels[5 * 1280 + 5].R < 200);
 					}
 				}
-				CLASS_ZSORT.ClearColor = Color.Black;
 				Assert.True(frames > 20);
 				Assert.Equal(1, result);
 				Assert.Equal(1, popup.Result);
 				Assert.False(popup.IsVisible);
+
+				// A popup with no buttons is closed by its caller, and the dim fades out after it.
+				popup.Open(new string[] { "Loading..." }, null, null, null, 0);
+				for (frames = 0; frames < 50; frames++)
+				{
+					if (frames == 25)
+						popup.Close(0);
+					popup.Update(s_frame);
+					popup.Draw();
+					Render(game);
+				}
+				popup.Draw();
+				Assert.Equal(Color.White, Render(game)[5 * 1280 + 5]);
+				CLASS_ZSORT.ClearColor = Color.Black;
 			}
 		}
 
@@ -503,18 +516,26 @@ namespace GameLibrary.Tests
 			{
 				Setup(game);
 				ARKGUIPopup popup = new ARKGUIPopup();
-				int second = -1;
+				int first = -1, second = -1;
 				popup.Open("Save?", 400, "Yes", "No", null, 0,
-					r => popup.Open("Really?", 400, "Yes", "No", null, 0, r2 => second = r2));
+					r => { first = r; popup.Open("Really?", 400, "Yes", "No", null, 0, r2 => second = r2); });
 				CLASS_GAMEPAD.SetLastUsedPad(0);
-				// B answers the first popup, whose callback opens the second; B answers it too.
+				CLASS_ZSORT.ClearColor = Color.White;
+				// B answers the first popup, whose callback opens the second, which dims the screen
+				// again; B answers it too.
 				for (int frames = 0; frames < 120 && second == -1; frames++)
 				{
-					Press(GAMEPAD_BUTTONS_ENUM.XBOX360_B);
+					if (first == -1 || frames > 60)
+						Press(GAMEPAD_BUTTONS_ENUM.XBOX360_B);
 					popup.Update(s_frame);
 					popup.Draw();
-					CLASS_ZSORT.Ark_ZSortDisplay(s_frame, game.GraphicsDevice, null);
+					Color[] pixels = Render(game);
+					if (frames == 60)
+						Assert.True(pixels[5 * 1280 + 5].R < 200);
+					Release();
 				}
+				CLASS_ZSORT.ClearColor = Color.Black;
+				Assert.Equal(1, first);
 				Assert.Equal(1, second);
 				Assert.False(popup.IsVisible);
 			}

@@ -747,6 +747,10 @@ namespace HELLYEAH_4_0.GUI
             }
             m_result = result;
             m_visible = false;
+            // The dim fades out here, so it also does after a Close called from outside, and a
+            // callback's Open can start the next fade-in over it.
+            ((CLASS_EFT_FADE)m_fadeBlack.GetEffect(EFFECT_TYPE.FADE)).SetFadeOut(20, 0);
+            m_fadeBlack.StartEffect(GameLibrary.LowLevel.EFFECT_TYPE.FADE);
             // The callback runs after m_result is set and m_visible is cleared, so inside it
             // Result already holds the choice and IsVisible is false. It is cleared before it
             // runs, so it fires at most once per Open, and one that opens the popup again keeps
@@ -767,7 +771,7 @@ namespace HELLYEAH_4_0.GUI
             if (!IsVisible)
             {
                 // After Close, the dim layer keeps being drawn while its alpha is above zero, so
-                // the fade-out started by Update stays visible.
+                // the fade-out started by Close stays visible.
                 if (m_fadeBlack.m_sprRGBA.A > 0)
                 {
                     m_fadeBlack.Ark_SprDisplayToZSort();
@@ -834,11 +838,8 @@ namespace HELLYEAH_4_0.GUI
                 if (m_countDown <= 0)
                 {
                     m_countDown = 0;
-                    // The countdown always closes with result 1, and Close runs the callback
-                    // before the fade-out starts.
+                    // The countdown always closes with result 1.
                     Close(1);
-                    ((CLASS_EFT_FADE)m_fadeBlack.GetEffect(EFFECT_TYPE.FADE)).SetFadeOut(20, 0);
-                    m_fadeBlack.StartEffect(GameLibrary.LowLevel.EFFECT_TYPE.FADE);
                     return true;
                 }
                 else
@@ -871,8 +872,6 @@ namespace HELLYEAH_4_0.GUI
             if (m_result == 0 || m_result == 1 || m_result == 2)
             {
                 Close(m_result);
-                ((CLASS_EFT_FADE)m_fadeBlack.GetEffect(EFFECT_TYPE.FADE)).SetFadeOut(20, 0);
-                m_fadeBlack.StartEffect(GameLibrary.LowLevel.EFFECT_TYPE.FADE);
                 return true;
             }
 
