@@ -470,7 +470,7 @@ namespace GameLibrary.Tests
 						popup.Close(0);
 					popup.Update(s_frame);
 					popup.Draw();
-					Render(game);
+					CLASS_ZSORT.Ark_ZSortDisplay(s_frame, game.GraphicsDevice, null);
 				}
 				popup.Draw();
 				Assert.Equal(Color.White, Render(game)[5 * 1280 + 5]);
@@ -529,9 +529,10 @@ namespace GameLibrary.Tests
 						Press(GAMEPAD_BUTTONS_ENUM.XBOX360_B);
 					popup.Update(s_frame);
 					popup.Draw();
-					Color[] pixels = Render(game);
 					if (frames == 60)
-						Assert.True(pixels[5 * 1280 + 5].R < 200);
+						Assert.True(Render(game)[5 * 1280 + 5].R < 200);
+					else
+						CLASS_ZSORT.Ark_ZSortDisplay(s_frame, game.GraphicsDevice, null);
 					Release();
 				}
 				CLASS_ZSORT.ClearColor = Color.Black;
