@@ -39,8 +39,8 @@ namespace HY_GameLibrary
         /// <summary>
         /// No initializer, so this starts as NotCreated, the enum's first value.
         /// </summary>
-        private static NETWORK_STATE m_nerworkState;
-        public static NETWORK_STATE NerworkState { get { return m_nerworkState; } set { m_nerworkState = value; } }
+        private static NETWORK_STATE m_networkState;
+        public static NETWORK_STATE NetworkState { get { return m_networkState; } set { m_networkState = value; } }
     
     }
 }
