@@ -195,8 +195,6 @@ namespace GameLibrary.Effects
             // Create a sprite batch to draw the fullscreen quad used to draw our post-processing effects.
             m_spriteBatch = new SpriteBatch(Game.GraphicsDevice);
 
-            var content = Game.Content;
-
             m_bloomExtractEffect = Game.Content.Load<Effect>("Shaders/BloomExtract");
             m_bloomCombineEffect = Game.Content.Load<Effect>("Shaders/BloomCombine");
             m_gaussianBlurEffect = Game.Content.Load<Effect>("Shaders/GaussianBlur");
@@ -212,11 +210,9 @@ namespace GameLibrary.Effects
             m_lightEffect = Game.Content.Load<Effect>("Shaders/Lightning");
             m_gridEffect = Game.Content.Load<Effect>("Shaders/Grid");
 
-            var pp = Game.GraphicsDevice.PresentationParameters;
             // All intermediates are sized from the resolve target, not the back buffer.
             int width = m_resolveTarget.Width;
             int height = m_resolveTarget.Height;
-            SurfaceFormat format = pp.BackBufferFormat;
             m_renderTarget3 = new RenderTarget2D(Game.GraphicsDevice, width, height);
             m_renderTarget1Mort = new RenderTarget2D(Game.GraphicsDevice, width, height);
             m_renderTarget2Mort = new RenderTarget2D(Game.GraphicsDevice, width / 2, height / 2);
@@ -524,8 +520,6 @@ namespace GameLibrary.Effects
         }
         void DrawGrid()
         {
-            var viewport = Game.GraphicsDevice.Viewport;
-            var halfPixel = new Vector2(0.5f / (float)viewport.Width, 0.5f / (float)viewport.Height);
             m_gridEffect.Parameters["fTimer"].SetValue(m_curTimer);
             m_bloomExtractEffect.Parameters["BloomThreshold"].SetValue(
                 this.BloomSettings.BloomThreshold);
@@ -572,9 +566,6 @@ namespace GameLibrary.Effects
         /// </summary>
         void DrawMotion()
         {
-            var viewport = Game.GraphicsDevice.Viewport;
-            var halfPixel = new Vector2(0.5f / (float)viewport.Width, 0.5f / (float)viewport.Height);
-
             m_bloomExtractEffect.Parameters["BloomThreshold"].SetValue(
                 this.BloomSettings.BloomThreshold);
 
@@ -657,8 +648,6 @@ namespace GameLibrary.Effects
             // texture that SpriteBatch binds for the draw.
             Game.GraphicsDevice.Textures[1] = m_resolveTarget;
 
-            var viewport = Game.GraphicsDevice.Viewport;
-            
             DrawFullscreenQuad(
                 m_renderTarget1, m_renderTarget2,
                 m_bloomCombineEffect,
@@ -671,8 +660,6 @@ namespace GameLibrary.Effects
 
         void DrawGaussian(RenderTarget2D _distortionMap)
         {
-            var viewport = Game.GraphicsDevice.Viewport;
-            var halfPixel = new Vector2(0.5f / (float)viewport.Width, 0.5f / (float)viewport.Height);
             EffectParameterCollection parameters;
             // Layer 1 swaps the plain bloom for the fire haze and ends without the distortion
             // pass. _distortionMap and m_blackScreenCoord are not used on that branch.
@@ -798,8 +785,6 @@ namespace GameLibrary.Effects
 
         void DrawBlackScreen(RenderTarget2D _distortionMap)
         {
-            var viewport = Game.GraphicsDevice.Viewport;
-            var halfPixel = new Vector2(0.5f / (float)viewport.Width, 0.5f / (float)viewport.Height);
             m_bloomExtractEffect.Parameters["BloomThreshold"].SetValue(
                 this.BloomSettings.BloomThreshold);
 
@@ -847,8 +832,6 @@ namespace GameLibrary.Effects
         }
         void DrawRedFilter(RenderTarget2D _distortionMap)
         {
-            var viewport = Game.GraphicsDevice.Viewport;
-            var halfPixel = new Vector2(0.5f / (float)viewport.Width, 0.5f / (float)viewport.Height);
             // fTimer is progress in the 0 to 1 range, taken from the bloom transition. For a
             // 50-frame BOUNCE, tick 10 gives 0.4, tick 25 gives 1.0 and tick 40 gives 0.4. After
             // an ON transition ends, TransitionTimer keeps its last value, so fTimer holds at 1
@@ -935,8 +918,6 @@ namespace GameLibrary.Effects
         }
         void DrawRadial(RenderTarget2D _distortionMap)
         {
-            var viewport = Game.GraphicsDevice.Viewport;
-            var halfPixel = new Vector2(0.5f / (float)viewport.Width, 0.5f / (float)viewport.Height);
             // Radial blur of the quarter-size bloom result, stretched to full size in
             // m_renderTarget3 before the distortion pass.
             DrawFullscreenQuad(
@@ -955,7 +936,6 @@ namespace GameLibrary.Effects
         }
         void DrawSobel()
         {
-            var viewport = Game.GraphicsDevice.Viewport;
             m_bloomExtractEffect.Parameters["BloomThreshold"].SetValue(
                 this.BloomSettings.BloomThreshold);
 
@@ -1006,7 +986,6 @@ namespace GameLibrary.Effects
         }
         void DrawExplosion()
         {
-            var viewport = Game.GraphicsDevice.Viewport;
             m_bloomExtractEffect.Parameters["BloomThreshold"].SetValue(
                 this.BloomSettings.BloomThreshold);
 
@@ -1045,7 +1024,6 @@ namespace GameLibrary.Effects
                 m_renderTarget1, m_renderTarget2,
                 m_bloomCombineEffect,
                 IntermediateBuffer.FinalResult);
-            viewport = Game.GraphicsDevice.Viewport;
             // center is the 0 to 1 value from SetExplosionCenter. time is m_curTimer, which
             // SetTransition sets to 0, so the animation starts with the transition.
             m_explosionEffect.Parameters["center"].SetValue(ExplosionCenter);
@@ -1059,12 +1037,10 @@ namespace GameLibrary.Effects
         }
         void DrawRipple()
         {
-            var viewport = Game.GraphicsDevice.Viewport;
             m_rippleEffect.Parameters["wave"].SetValue(4.0f * MathHelper.Pi / 3.0f);
             m_rippleEffect.Parameters["distortion"].SetValue(1);
 
             m_rippleEffect.Parameters["centerCoord"].SetValue(new Vector2(0.5f, 0.5f));
-            viewport = Game.GraphicsDevice.Viewport;
             DrawFullscreenQuad(
                 m_resolveTarget,
                 m_resolveTarget.Width, m_resolveTarget.Height,
@@ -1076,8 +1052,6 @@ namespace GameLibrary.Effects
         /// </summary>
         void DrawVague()
         {
-            var viewport = Game.GraphicsDevice.Viewport;
-            var halfPixel = new Vector2(0.5f / (float)viewport.Width, 0.5f / (float)viewport.Height);
             m_vagueEffect.Parameters["fTimer"].SetValue(m_curTimer);
             DrawFullscreenQuad(
                 m_resolveTarget, m_renderTarget3,
@@ -1121,7 +1095,6 @@ namespace GameLibrary.Effects
                 this.BloomSettings.BloomSaturation);
             parameters["BaseSaturation"].SetValue(
                 this.BloomSettings.BaseSaturation);
-            viewport = Game.GraphicsDevice.Viewport;
             DrawFullscreenQuad(
                 m_renderTarget2,
                 m_resolveTarget.Width, m_resolveTarget.Height,
@@ -1136,8 +1109,6 @@ namespace GameLibrary.Effects
         /// </summary>
         void DrawColor()
         {
-            var viewport = Game.GraphicsDevice.Viewport;
-            var halfPixel = new Vector2(0.5f / (float)viewport.Width, 0.5f / (float)viewport.Height);
             m_colorEffect.Parameters["curEffect"].SetValue(0.0f);
             m_colorEffect.Parameters["fTimer"].SetValue(m_curTimer);
             DrawFullscreenQuad(
@@ -1178,7 +1149,6 @@ namespace GameLibrary.Effects
                 this.BloomSettings.BaseSaturation);
 
             Game.GraphicsDevice.Textures[1] = m_resolveTarget;
-            viewport = Game.GraphicsDevice.Viewport;
             DrawFullscreenQuad(
                 m_renderTarget1,
                 m_resolveTarget.Width, m_resolveTarget.Height,
@@ -1187,9 +1157,6 @@ namespace GameLibrary.Effects
         }
         void DrawDeath(RenderTarget2D _distortionMap)
         {
-            var viewport = Game.GraphicsDevice.Viewport;
-            var halfPixel = new Vector2(0.5f / (float)viewport.Width, 0.5f / (float)viewport.Height);
-
             m_colorEffect.Parameters["curEffect"].SetValue(0.0f);
             // The colour shader gets frame counts rather than a ratio: fTimer out of fMaxTimer. An
             // ON transition of 90 frames passes 45 of 90 at its midpoint. BOUNCE halves fMaxTimer,
@@ -1258,7 +1225,6 @@ namespace GameLibrary.Effects
             parameters["BaseSaturation"].SetValue(
                 this.BloomSettings.BaseSaturation);
             Game.GraphicsDevice.Textures[1] = m_renderTarget1Mort;
-            viewport = Game.GraphicsDevice.Viewport;
             DrawFullscreenQuad(
                 m_renderTarget2, m_renderTarget3,
                 m_bloomCombineEffect,
@@ -1342,7 +1308,6 @@ namespace GameLibrary.Effects
             {
                 // When not Visible, the resolve target is copied to the screen without any effect,
                 // so the scene still appears.
-                var viewport = Game.GraphicsDevice.Viewport;
                 DrawFullscreenQuad(
                     m_resolveTarget,
                     m_resolveTarget.Width, m_resolveTarget.Height,
