@@ -316,7 +316,7 @@ namespace GameLibrary.Effects
             // ElapsedGameTime.Milliseconds is the 0 to 999 millisecond part of the TimeSpan. At 16
             // ms per frame this adds 0.032, which is 1.0 per 500 ms. This clock only drives shader
             // animation; the bloom fades count frames instead.
-            m_curTimer += (float)(gameTime.ElapsedGameTime.Milliseconds) / 500.0f;
+            m_curTimer += gameTime.ElapsedGameTime.Milliseconds / 500.0f;
             // Settings are created on the first Update, and Reinit and ResetSettings do nothing
             // before then. Every Draw path reads BloomSettings, so Update must run once before
             // Draw.
@@ -1352,7 +1352,7 @@ namespace GameLibrary.Effects
             // be applied after Begin to replace it for this draw. A null effect makes the draw a
             // plain copy. Apply binds every sampler from the effect's own texture parameters, so
             // the second texture that the caller put in slot 1 is put back after it.
-            if ((int)m_showBuffer >= (int)currentBuffer && effect != null)
+            if (m_showBuffer >= currentBuffer && effect != null)
             {
                 Texture texture1 = Game.GraphicsDevice.Textures[1];
                 effect.CurrentTechnique.Passes[0].Apply();
