@@ -217,8 +217,7 @@ namespace GameLibrary.LowLevel
             {
                 return null;
             }
-            Cue snd = m_soundBank.GetCue(_name);
-            return snd;
+            return m_soundBank.GetCue(_name);
         }
 
         public SFX Ark_SndGetSFX(string _name, int _idxLstSound, AudioEmitter _emitter)

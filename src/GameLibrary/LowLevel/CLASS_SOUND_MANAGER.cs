@@ -63,7 +63,6 @@ namespace GameLibrary.LowLevel
         public static CLASS_SOUND LoadBank(string _audioEnginePath, string _bankName, ContentManager _content, bool _streaming, string _storage)
         {
             AudioEngine audioEngine;
-            CLASS_SOUND sound = null;
             if (m_soundManager.m_audioEngines.ContainsKey(_audioEnginePath) == true)
             {
                 audioEngine = m_soundManager.m_audioEngines[_audioEnginePath];
@@ -95,8 +94,7 @@ namespace GameLibrary.LowLevel
                     audioEngine = null;
                 }
             }
-            sound = new CLASS_SOUND(audioEngine, _audioEnginePath, _bankName, _content, _streaming, _storage);
-            return sound;
+            return new CLASS_SOUND(audioEngine, _audioEnginePath, _bankName, _content, _streaming, _storage);
 
         }
 
