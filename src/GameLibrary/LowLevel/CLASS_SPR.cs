@@ -19,7 +19,7 @@ namespace GameLibrary.LowLevel
 		/// <summary>
 		/// Buffer de décodage des images (CLASS_SPR_LOAD) : une image fait au plus 2048x2048 pixels.
 		/// </summary>
-		public static uint[] imageData3 = new uint[2048 * 2048];
+		public static uint[] imageData = new uint[2048 * 2048];
 		/// <summary>
 		/// Cible de la passe distortion du zsort (null = pas de distortion map).
 		/// </summary>

@@ -154,15 +154,15 @@ namespace GameLibrary.LowLevel
 
                 //We read picture datas array and put it in an array of uint.
 
-                fixed (uint* image_buffer3 = &CLASS_SPR.imageData3[0])
+                fixed (uint* image_buffer = &CLASS_SPR.imageData[0])
                 {
-                    // Every frame decodes into the shared CLASS_SPR.imageData3 buffer, restarting
+                    // Every frame decodes into the shared CLASS_SPR.imageData buffer, restarting
                     // at its start; pImageEnd bounds every write.
-                    uint* pImageEnd = image_buffer3 + CLASS_SPR.imageData3.Length;
+                    uint* pImageEnd = image_buffer + CLASS_SPR.imageData.Length;
 
                     for (int i = 0; i < m_infos.m_sprFrmNb; i++)
                     {
-                        pImage32 = (uint*)image_buffer3;
+                        pImage32 = (uint*)image_buffer;
 
                         // Frame block layout: 12 bytes, block size, 8 bytes, minimum-run byte plus
                         // 3, RLE size, 132 bytes, which makes 164 before the run data.
@@ -259,7 +259,7 @@ namespace GameLibrary.LowLevel
                         m_textures[i] = new Texture2D(_graphicsDevice, m_framesInfos[i].m_frmGBBoxW, m_framesInfos[i].m_frmGBBoxH);
                         // Uploads W*H pixels from the start of the shared buffer, so this frame
                         // must be fully decoded before this call.
-                        m_textures[i].SetData(CLASS_SPR.imageData3, 0, m_framesInfos[i].m_frmGBBoxW * m_framesInfos[i].m_frmGBBoxH);
+                        m_textures[i].SetData(CLASS_SPR.imageData, 0, m_framesInfos[i].m_frmGBBoxW * m_framesInfos[i].m_frmGBBoxH);
 
                         //We increment datas array
                         if (LZOFramesize < 0 || LZOFramesize > pEnd - pDataSave8)
