@@ -54,7 +54,7 @@ namespace GameLibrary.LowLevel
             {
                 uint* pData32 = null;
                 uint* pImage32 = null;
-                byte* pData8 = (byte*)pData;
+                byte* pData8 = pData;
                 byte* pEnd = pData + _data.Length;
 
                 // 196 is where the header ends: 72 + 4 flags + 4 speed + 4 + 10 frame fields + 14
@@ -150,7 +150,7 @@ namespace GameLibrary.LowLevel
                 //end of GBix Headers read
                 //We juste move a pointer to the beging of your datas array
 
-                byte* pDataSave8 = (byte*)pData8;
+                byte* pDataSave8 = pData8;
 
                 //We read picture datas array and put it in an array of uint.
 
@@ -162,7 +162,7 @@ namespace GameLibrary.LowLevel
 
                     for (int i = 0; i < m_infos.m_sprFrmNb; i++)
                     {
-                        pImage32 = (uint*)image_buffer;
+                        pImage32 = image_buffer;
 
                         // Frame block layout: 12 bytes, block size, 8 bytes, minimum-run byte plus
                         // 3, RLE size, 132 bytes, which makes 164 before the run data.
@@ -332,7 +332,7 @@ namespace GameLibrary.LowLevel
 
             fixed (byte* pData = &_data[0])
             {
-                byte* pData8 = (byte*)pData;
+                byte* pData8 = pData;
                 byte* pEnd = pData + _data.Length;
 
                 if (_data.Length < 196)
