@@ -10,7 +10,7 @@ namespace GameLibrary.LowLevel
     public class BigFileBrutContentReader : ContentTypeReader<BIG_FILE_BRUT>
     {
         // ATTRIBUTS
-         static byte[] imageData4;
+         static byte[] spriteData;
 
         protected override BIG_FILE_BRUT Read(ContentReader input, BIG_FILE_BRUT existingInstance)
         {
@@ -51,13 +51,13 @@ namespace GameLibrary.LowLevel
             {
                     // All descriptors precede all pixel data, so sprite i's bytes match the length
                     // stored first in descriptor i.
-                    imageData4 = input.ReadBytes((int)largeurPixels[i]);
+                    spriteData = input.ReadBytes((int)largeurPixels[i]);
 
                 GraphicsDevice graphicsDevice = ((IGraphicsDeviceService)input.ContentManager.ServiceProvider.GetService(typeof(IGraphicsDeviceService))).GraphicsDevice;
 
 
                 // On envoie √† la structure son sprite afin qu'il puisse l'afficher.
-                BigFile.m_sprites.Add(new CLASS_SPR_LOAD(imageData4,graphicsDevice));
+                BigFile.m_sprites.Add(new CLASS_SPR_LOAD(spriteData,graphicsDevice));
             }
 
             return BigFile;
