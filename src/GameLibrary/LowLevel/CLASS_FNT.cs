@@ -231,11 +231,11 @@ namespace GameLibrary.LowLevel
 
 		public void Ark_FntDisplay(GameTime _gameTime)
 		{
-			float _time = (float)Math.Round(_gameTime.ElapsedGameTime.TotalMilliseconds * 60f / 1000f);
+			float nbFrames = (float)Math.Round(_gameTime.ElapsedGameTime.TotalMilliseconds * 60f / 1000f);
 			Vector2 position, scale, origin;
 
 			if ((m_fntFlg & FLG_GPH.AUTOEFFECT) != 0 && !m_gphHoldEftAutoplayCategory[(int)m_gphHoldCategory])
-				Ark_GphProcessEffect(_time);
+				Ark_GphProcessEffect(nbFrames);
 
 			// On vérifie si l'objet est visible
 			if ((m_fntFlg & FLG_GPH.VISIBLE) == 0 || m_fntFont == null || m_fntText.Length == 0)

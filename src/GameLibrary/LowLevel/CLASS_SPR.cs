@@ -295,15 +295,15 @@ namespace GameLibrary.LowLevel
 		public void Ark_SprDisplay(GameTime _gameTime)
 		{
 			// images de jeu à 60 fps
-			float _time = (float)Math.Round(_gameTime.ElapsedGameTime.TotalMilliseconds * 60f / 1000f);
+			float nbFrames = (float)Math.Round(_gameTime.ElapsedGameTime.TotalMilliseconds * 60f / 1000f);
 			Vector2 position, vectOrigin, scale;
 			SpriteEffects e = SpriteEffects.None;
 			bool additive = (m_sprFlg & FLG_GPH.ADDITIVE) != 0;
 
 			if ((m_sprFlg & FLG_GPH.AUTOEFFECT) != 0 && !m_gphHoldEftAutoplayCategory[(int)m_gphHoldCategory])
-				Ark_GphProcessEffect(_time);
+				Ark_GphProcessEffect(nbFrames);
 			if ((m_sprFlg & FLG_GPH.AUTOPLAY) != 0 && !m_gphHoldAnmAutoplayCategory[(int)m_gphHoldCategory])
-				Ark_SprProcessAnim(_time);
+				Ark_SprProcessAnim(nbFrames);
 
 			if ((m_sprFlg & FLG_GPH.VISIBLE) == 0)
 				return;

@@ -233,7 +233,7 @@ namespace GameLibrary.LowLevel
         {
             // Converts elapsed milliseconds into 60 fps frames, rounded. For example, 16.67 ms
             // gives 1.
-            float _time = (float)Math.Round(_gameTime.ElapsedGameTime.TotalMilliseconds * 60f / 1000f);
+            float nbFrames = (float)Math.Round(_gameTime.ElapsedGameTime.TotalMilliseconds * 60f / 1000f);
             Vector2 position = Vector2.Zero, vectOrigin = Vector2.Zero, scale = Vector2.Zero;
             Rectangle rect = Rectangle.Empty;
             Rectangle? sourceRect = Rectangle.Empty;
@@ -241,7 +241,7 @@ namespace GameLibrary.LowLevel
             bool ResetSpriteBatch = false;
 
             if ((m_vidFlg & FLG_GPH.AUTOEFFECT) != 0 && !m_gphHoldEftAutoplayCategory[(int)m_gphHoldCategory])
-                Ark_GphProcessEffect(_time);
+                Ark_GphProcessEffect(nbFrames);
 
             // On vérifie si l'objet est visible
             if ((m_vidFlg & FLG_GPH.VISIBLE) == 0)
