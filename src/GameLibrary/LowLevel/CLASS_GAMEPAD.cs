@@ -673,7 +673,7 @@ namespace GameLibrary.LowLevel
                 {
                     // An axis counts only when strictly beyond the limit. At the default 0.5, X =
                     // -0.5 does not press X_NEGATIVE but -0.51 does. Diagonals press both axes.
-                    float VectorLenghtLeftAnalog = gamePadState.ThumbSticks.Left.Length();
+                    float vectorLengthLeftAnalog = gamePadState.ThumbSticks.Left.Length();
                                         
                     if (!stickLeftXNegativeFlag
                         && gamePadState.ThumbSticks.Left.X < -m_gpadButtonsAnalogLimit)
@@ -787,7 +787,7 @@ namespace GameLibrary.LowLevel
 
                     if (stickLeftFlag)
                     {
-                        if (VectorLenghtLeftAnalog > m_gpadButtonsAnalogLimit)
+                        if (vectorLengthLeftAnalog > m_gpadButtonsAnalogLimit)
                         {
                             // AS_ARROW and AS_ARROW_1 hold the stick's raw X and Y, with Y
                             // positive upward. The direction angle is computed from them after all
@@ -799,7 +799,7 @@ namespace GameLibrary.LowLevel
                             m_gpadButtonsAnalogValue[(int)GAMEPAD_BUTTONS_ENUM.JOY_LEFT_STICK_AS_ARROW] = 0.0f;
                         }
 
-                        if (VectorLenghtLeftAnalog > m_gpadButtonsAnalogLimit)
+                        if (vectorLengthLeftAnalog > m_gpadButtonsAnalogLimit)
                         {
                             m_gpadButtonsAnalogValue[(int)GAMEPAD_BUTTONS_ENUM.JOY_LEFT_STICK_AS_ARROW_1] = gamePadState.ThumbSticks.Left.Y;
                         }
@@ -818,7 +818,7 @@ namespace GameLibrary.LowLevel
                 //
                 if (!stickRightFlag)
                 {
-                    float VectorLenghtRightAnalog = gamePadState.ThumbSticks.Right.Length();
+                    float vectorLengthRightAnalog = gamePadState.ThumbSticks.Right.Length();
 
                     if (!stickRightXNegativeFlag
                         && gamePadState.ThumbSticks.Right.X < -m_gpadButtonsAnalogLimit)
@@ -922,7 +922,7 @@ namespace GameLibrary.LowLevel
 
                     if (stickRightFlag)
                     {
-                        if (VectorLenghtRightAnalog > m_gpadButtonsAnalogLimit)
+                        if (vectorLengthRightAnalog > m_gpadButtonsAnalogLimit)
                         {
                             m_gpadButtonsAnalogValue[(int)GAMEPAD_BUTTONS_ENUM.JOY_RIGHT_STICK_AS_ARROW] = gamePadState.ThumbSticks.Right.X;
                         }
@@ -931,7 +931,7 @@ namespace GameLibrary.LowLevel
                             m_gpadButtonsAnalogValue[(int)GAMEPAD_BUTTONS_ENUM.JOY_RIGHT_STICK_AS_ARROW] = 0.0f;
                         }
 
-                        if (VectorLenghtRightAnalog > m_gpadButtonsAnalogLimit)
+                        if (vectorLengthRightAnalog > m_gpadButtonsAnalogLimit)
                         {
                             m_gpadButtonsAnalogValue[(int)GAMEPAD_BUTTONS_ENUM.JOY_RIGHT_STICK_AS_ARROW_1] = gamePadState.ThumbSticks.Right.Y;
                         }
@@ -997,13 +997,13 @@ namespace GameLibrary.LowLevel
             {
                 Vector2 screenPos = new Vector2(1280/2, 720/2);
                 Vector2 mousePos = new Vector2(GetLogicalMouseX(), GetLogicalMouseY());
-                Vector2 m_moveVector = mousePos - screenPos;
-                if(m_moveVector.LengthSquared() != 0)
+                Vector2 moveVector = mousePos - screenPos;
+                if(moveVector.LengthSquared() != 0)
                 {
-                    m_moveVector.Normalize();
+                    moveVector.Normalize();
 
                     stickRightFlag = true;
-                    if(m_moveVector.X < 0)
+                    if(moveVector.X < 0)
                     {
                         if (m_gpadButtons[(int)GAMEPAD_BUTTONS_ENUM.JOY_RIGHT_STICK_X_NEGATIVE] == GAMEPAD_STATE.UP)
                         {
@@ -1017,7 +1017,7 @@ namespace GameLibrary.LowLevel
                         m_gpadButtonsAnalogValue[(int)GAMEPAD_BUTTONS_ENUM.JOY_RIGHT_STICK_X_NEGATIVE] = 1.0f;
                         stickRightXNegativeFlag = true;
                     }
-                    else if(m_moveVector.X > 0)
+                    else if(moveVector.X > 0)
                     {
                         if (m_gpadButtons[(int)GAMEPAD_BUTTONS_ENUM.JOY_RIGHT_STICK_X_POSITIVE] == GAMEPAD_STATE.UP)
                         {
@@ -1031,7 +1031,7 @@ namespace GameLibrary.LowLevel
                         m_gpadButtonsAnalogValue[(int)GAMEPAD_BUTTONS_ENUM.JOY_RIGHT_STICK_X_POSITIVE] = 1.0f;
                         stickRightXPositiveFlag = true;
                     }
-                    if(m_moveVector.Y < 0)
+                    if(moveVector.Y < 0)
                     {
                         if (m_gpadButtons[(int)GAMEPAD_BUTTONS_ENUM.JOY_RIGHT_STICK_Y_POSITIVE] == GAMEPAD_STATE.UP)
                         {
@@ -1045,7 +1045,7 @@ namespace GameLibrary.LowLevel
                         m_gpadButtonsAnalogValue[(int)GAMEPAD_BUTTONS_ENUM.JOY_RIGHT_STICK_Y_POSITIVE] = 1.0f;
                         stickRightYPositiveFlag = true;
                     }
-                    else if(m_moveVector.Y > 0)
+                    else if(moveVector.Y > 0)
                     {
                         if (m_gpadButtons[(int)GAMEPAD_BUTTONS_ENUM.JOY_RIGHT_STICK_Y_NEGATIVE] == GAMEPAD_STATE.UP)
                         {
@@ -1059,8 +1059,8 @@ namespace GameLibrary.LowLevel
                         m_gpadButtonsAnalogValue[(int)GAMEPAD_BUTTONS_ENUM.JOY_RIGHT_STICK_Y_NEGATIVE] = 1.0f;
                         stickRightYNegativeFlag = true;
                     }
-                    m_gpadButtonsAnalogValue[(int)GAMEPAD_BUTTONS_ENUM.JOY_RIGHT_STICK_AS_ARROW] = m_moveVector.X;
-                    m_gpadButtonsAnalogValue[(int)GAMEPAD_BUTTONS_ENUM.JOY_RIGHT_STICK_AS_ARROW_1] = -m_moveVector.Y;
+                    m_gpadButtonsAnalogValue[(int)GAMEPAD_BUTTONS_ENUM.JOY_RIGHT_STICK_AS_ARROW] = moveVector.X;
+                    m_gpadButtonsAnalogValue[(int)GAMEPAD_BUTTONS_ENUM.JOY_RIGHT_STICK_AS_ARROW_1] = -moveVector.Y;
                 }
             }
 
