@@ -1637,7 +1637,7 @@ namespace GameLibrary.LowLevel
         /// 5 gives a factor of 1.0 in InternalUpdateMousePos, and each step away from 5 changes it
         /// by 0.1.
         /// </summary>
-        public static int m_mouseSensitity = 5;
+        public static int m_mouseSensitivity = 5;
         public static bool m_showCursorPC = false;
         public static bool m_cursorArrow = true;
         private static bool m_forceRelativeMouse = false;
@@ -1954,9 +1954,9 @@ namespace GameLibrary.LowLevel
             m_cursorPCDeltaX = 0;
             m_cursorPCDeltaY = 0;
 
-            // Sensitivity is 1 + (m_mouseSensitity - 5) / 10, so 5 gives 1.0, 10 gives 1.5 and 0
+            // Sensitivity is 1 + (m_mouseSensitivity - 5) / 10, so 5 gives 1.0, 10 gives 1.5 and 0
             // gives 0.5.
-            float sensitivity = 1.0f + (m_mouseSensitity - 5) / 10.0f;
+            float sensitivity = 1.0f + (m_mouseSensitivity - 5) / 10.0f;
 
             // Absolute mode, also used while the window is inactive so the OS cursor is never
             // recentred then. The position scales directly and is not clamped, so a cursor outside
