@@ -87,7 +87,7 @@ namespace GameLibrary.LowLevel
         // COMPTEUR DE TEMPS ENTRE LES FRAMES
         //
 
-        private static long m_inputMouseTimer = (long)0;
+        private static long m_inputMouseTimer = 0;
 
         //
         // SAVE DE LA DERNIÈRE POSITION DE LA SOURIS OÙ LE BOUTON À ÉTÉ PRESSÉ
@@ -1819,8 +1819,7 @@ namespace GameLibrary.LowLevel
         {
             // ScrollWheelValue is cumulative, so the per-frame change gives direction and amount.
             // It is 0 when the wheel is still.
-            int diff = m_mouseState.ScrollWheelValue - m_mousePreviousState.ScrollWheelValue;
-            return diff;
+            return m_mouseState.ScrollWheelValue - m_mousePreviousState.ScrollWheelValue;
         }
 
         #endregion
@@ -1872,7 +1871,7 @@ namespace GameLibrary.LowLevel
         /// Time left in the double-click window, in ARKTimerPC.m_deltaTime units, and the number of
         /// clicks that fell inside it.
         /// </summary>
-        private static long m_inputMouseLastClickTimer = (long)0;
+        private static long m_inputMouseLastClickTimer = 0;
         private static int m_inputMouseClickTimes = 0;
 
         private static int m_lastUsedPad = -1;
