@@ -995,7 +995,7 @@ namespace GameLibrary.LowLevel
             // this path does not set anyButtonPressed.
             if (CLASS_GAMEPAD.m_aimWithMouse && GetLastUsedPad() == -1)
             {
-                Vector2 screenPos = new Vector2(1280/2, 720/2);
+                Vector2 screenPos = new Vector2(PC_GFX_PARAMS.m_physGameWidth/2, PC_GFX_PARAMS.m_physGameHeight/2);
                 Vector2 mousePos = new Vector2(GetLogicalMouseX(), GetLogicalMouseY());
                 Vector2 moveVector = mousePos - screenPos;
                 if(moveVector.LengthSquared() != 0)
@@ -1924,8 +1924,8 @@ namespace GameLibrary.LowLevel
             m_cursorPCDeltaX = 0;
             m_cursorPCDeltaY = 0;
 
-            x = PC_GFX_PARAMS.m_screenBufferWidth * x / 1280;
-            y = PC_GFX_PARAMS.m_screenBufferY + PC_GFX_PARAMS.m_gameBufferHeight * y / 720;
+            x = PC_GFX_PARAMS.m_screenBufferWidth * x / PC_GFX_PARAMS.m_physGameWidth;
+            y = PC_GFX_PARAMS.m_screenBufferY + PC_GFX_PARAMS.m_gameBufferHeight * y / PC_GFX_PARAMS.m_physGameHeight;
 
             Mouse.SetPosition(x, y);
         }
@@ -1965,8 +1965,8 @@ namespace GameLibrary.LowLevel
             // gives 720 * 480 / 960 = 360.
             if (!m_forceRelativeMouse || !m_windowIsActive)
             {
-                m_cursorPCX = 1280 * m_mouseState.X / PC_GFX_PARAMS.m_screenBufferWidth;
-                m_cursorPCY = 720 * (m_mouseState.Y - PC_GFX_PARAMS.m_screenBufferY) / PC_GFX_PARAMS.m_gameBufferHeight;
+                m_cursorPCX = PC_GFX_PARAMS.m_physGameWidth * m_mouseState.X / PC_GFX_PARAMS.m_screenBufferWidth;
+                m_cursorPCY = PC_GFX_PARAMS.m_physGameHeight * (m_mouseState.Y - PC_GFX_PARAMS.m_screenBufferY) / PC_GFX_PARAMS.m_gameBufferHeight;
                 m_cursorPCDeltaX = (int)((m_cursorPCX - m_previousCursorPCX) * sensitivity);
                 m_cursorPCDeltaY = (int)((m_cursorPCY - m_previousCursorPCY) * sensitivity);
             }
@@ -1977,10 +1977,10 @@ namespace GameLibrary.LowLevel
                 // then put back at the centre so the next frame measures a fresh offset.
                 int bufferWidth = PC_GFX_PARAMS.m_gameBufferWidth;
                 int bufferHeight = PC_GFX_PARAMS.m_gameBufferHeight;
-                int centerX = 1280 * (bufferWidth / 2) / PC_GFX_PARAMS.m_screenBufferWidth;
-                int centerY = 720 * (bufferHeight / 2) / PC_GFX_PARAMS.m_gameBufferHeight;
-                int mouseX = 1280 * m_mouseState.X / PC_GFX_PARAMS.m_screenBufferWidth;
-                int mouseY = 720 * (m_mouseState.Y - PC_GFX_PARAMS.m_screenBufferY) / PC_GFX_PARAMS.m_gameBufferHeight;
+                int centerX = PC_GFX_PARAMS.m_physGameWidth * (bufferWidth / 2) / PC_GFX_PARAMS.m_screenBufferWidth;
+                int centerY = PC_GFX_PARAMS.m_physGameHeight * (bufferHeight / 2) / PC_GFX_PARAMS.m_gameBufferHeight;
+                int mouseX = PC_GFX_PARAMS.m_physGameWidth * m_mouseState.X / PC_GFX_PARAMS.m_screenBufferWidth;
+                int mouseY = PC_GFX_PARAMS.m_physGameHeight * (m_mouseState.Y - PC_GFX_PARAMS.m_screenBufferY) / PC_GFX_PARAMS.m_gameBufferHeight;
 
                 m_cursorPCDeltaX = (int)((mouseX - centerX) * sensitivity);
                 m_cursorPCDeltaY = (int)((mouseY - centerY) * sensitivity);
