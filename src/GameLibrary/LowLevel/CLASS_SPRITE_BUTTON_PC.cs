@@ -173,31 +173,31 @@ namespace GameLibrary.LowLevel
 					{
 						if (this.m_useDrillInstead == false)
 						{
-							return 6;
+							return ARKControlActions.SHOOT;
 						}
 						else
 						{
-							return 15;
+							return ARKControlActions.DRILL;
 						}
 					}
 				case 1:
-					return 16;
+					return ARKControlActions.DASH;
 				case 4:
-					return 22;
+					return ARKControlActions.MENU;
 				case 6:
-					return 18;
+					return ARKControlActions.NEXT_WEAPON;
 				case 7:
-					return 19;
+					return ARKControlActions.ZOOM;
 				case 9:
-					return 0;
+					return ARKControlActions.JUMP;
 				case 10:
-					return 1;
+					return ARKControlActions.CANCEL;
 				case 11:
-					return 21;
+					return ARKControlActions.ACTION;
 				case 12:
-					return 20;
+					return ARKControlActions.OBJECTIVE;
 				case 13:
-					return 4;
+					return ARKControlActions.MOVE_LEFT;
 			}
 
 			return -1;
@@ -212,33 +212,33 @@ namespace GameLibrary.LowLevel
 			switch (gameCode)
 			{
 				case 0:
-					return CLASS_GAMEPAD.m_allControlsPC.m_actionInputs[6].GetKeyboardMouseInputShortString();
+					return CLASS_GAMEPAD.m_allControlsPC.m_actionInputs[ARKControlActions.SHOOT].GetKeyboardMouseInputShortString();
 				case 1:
-					return CLASS_GAMEPAD.m_allControlsPC.m_actionInputs[16].GetKeyboardMouseInputShortString();
+					return CLASS_GAMEPAD.m_allControlsPC.m_actionInputs[ARKControlActions.DASH].GetKeyboardMouseInputShortString();
 				case 2:
 					return "4568";
 				case 3:
 					return "QSDZ";
 				case 4:
-					return CLASS_GAMEPAD.m_allControlsPC.m_actionInputs[22].GetKeyboardMouseInputShortString();
+					return CLASS_GAMEPAD.m_allControlsPC.m_actionInputs[ARKControlActions.MENU].GetKeyboardMouseInputShortString();
 				case 5:
 					return ARKActionInput.GetKeyboardInputShortStringFromCode((int)Microsoft.Xna.Framework.Input.Keys.Enter);
 				case 6:
-					return CLASS_GAMEPAD.m_allControlsPC.m_actionInputs[18].GetKeyboardMouseInputShortString();
+					return CLASS_GAMEPAD.m_allControlsPC.m_actionInputs[ARKControlActions.NEXT_WEAPON].GetKeyboardMouseInputShortString();
 				case 7:
-					return CLASS_GAMEPAD.m_allControlsPC.m_actionInputs[19].GetKeyboardMouseInputShortString();
+					return CLASS_GAMEPAD.m_allControlsPC.m_actionInputs[ARKControlActions.ZOOM].GetKeyboardMouseInputShortString();
 				case 8:
 					return "QD";
 				case 9:
-					return CLASS_GAMEPAD.m_allControlsPC.m_actionInputs[0].GetKeyboardMouseInputShortString();
+					return CLASS_GAMEPAD.m_allControlsPC.m_actionInputs[ARKControlActions.JUMP].GetKeyboardMouseInputShortString();
 				case 10:
-					return CLASS_GAMEPAD.m_allControlsPC.m_actionInputs[1].GetKeyboardMouseInputShortString();
+					return CLASS_GAMEPAD.m_allControlsPC.m_actionInputs[ARKControlActions.CANCEL].GetKeyboardMouseInputShortString();
 				case 11:
-					return CLASS_GAMEPAD.m_allControlsPC.m_actionInputs[21].GetKeyboardMouseInputShortString();
+					return CLASS_GAMEPAD.m_allControlsPC.m_actionInputs[ARKControlActions.ACTION].GetKeyboardMouseInputShortString();
 				case 12:
-					return CLASS_GAMEPAD.m_allControlsPC.m_actionInputs[20].GetKeyboardMouseInputShortString();
+					return CLASS_GAMEPAD.m_allControlsPC.m_actionInputs[ARKControlActions.OBJECTIVE].GetKeyboardMouseInputShortString();
 				case 13:
-					return CLASS_GAMEPAD.m_allControlsPC.m_actionInputs[4].GetKeyboardMouseInputShortString();
+					return CLASS_GAMEPAD.m_allControlsPC.m_actionInputs[ARKControlActions.MOVE_LEFT].GetKeyboardMouseInputShortString();
 				case 14:
 					return "1/2";
 				case 15:
@@ -430,15 +430,15 @@ namespace GameLibrary.LowLevel
 				{
 					switch (actionFromGameCode)
 					{
-						case 18:
+						case ARKControlActions.NEXT_WEAPON:
 							{
-								mouseKeyCode = 4;
+								mouseKeyCode = ARKControlActions.CODE_MOUSE_WHEEL_UP;
 								isMouseKey = true;
 								break;
 							}
-						case 19:
+						case ARKControlActions.ZOOM:
 							{
-								mouseKeyCode = 6;
+								mouseKeyCode = ARKControlActions.CODE_MOUSE_WHEEL_DOWN;
 								isMouseKey = true;
 								break;
 							}
@@ -450,7 +450,7 @@ namespace GameLibrary.LowLevel
 					// A binding of type 2 is drawn as a mouse pictogram, and its code selects the
 					// button icon. Any other type falls back to the key label text. The index is
 					// valid here because actionFromGameCode is not -1.
-					if (CLASS_GAMEPAD.m_allControlsPC.m_actionInputs[actionFromGameCode].m_type == 2)
+					if (CLASS_GAMEPAD.m_allControlsPC.m_actionInputs[actionFromGameCode].m_type == ARKActionInput.TYPE_CODE_MOUSE)
 					{
 						isMouseKey = true;
 						mouseKeyCode = CLASS_GAMEPAD.m_allControlsPC.m_actionInputs[actionFromGameCode].m_code;
@@ -472,11 +472,11 @@ namespace GameLibrary.LowLevel
 				{
 					switch (mouseKeyCode)
 					{
-						case 1: { currentMouseIcon = m_inputMouseLeftBtPC; break; }
-						case 3: { currentMouseIcon = m_inputMouseRightBtPC; break; }
-						case 2: { currentMouseIcon = m_inputMouseCenterPC; break; }
-						case 4: { currentMouseIcon = m_inputMouseWheelUpPC; break; }
-						case 6: { currentMouseIcon = m_inputMouseWheelDownPC; break; }
+						case ARKControlActions.CODE_MOUSE_LBUTTON: { currentMouseIcon = m_inputMouseLeftBtPC; break; }
+						case ARKControlActions.CODE_MOUSE_RBUTTON: { currentMouseIcon = m_inputMouseRightBtPC; break; }
+						case ARKControlActions.CODE_MOUSE_MBUTTON: { currentMouseIcon = m_inputMouseCenterPC; break; }
+						case ARKControlActions.CODE_MOUSE_WHEEL_UP: { currentMouseIcon = m_inputMouseWheelUpPC; break; }
+						case ARKControlActions.CODE_MOUSE_WHEEL_DOWN: { currentMouseIcon = m_inputMouseWheelDownPC; break; }
 					}
 				}
 				else
@@ -485,8 +485,8 @@ namespace GameLibrary.LowLevel
 					// show the centre icon and every other mouse code shows the default icon.
 					switch (CLASS_GAMEPAD.m_allControlsPC.m_actionInputs[actionFromGameCode].m_code)
 					{
-						case 4: { currentMouseIcon = m_inputMouseCenterPC; break; }
-						case 6: { currentMouseIcon = m_inputMouseCenterPC; break; }
+						case ARKControlActions.CODE_MOUSE_WHEEL_UP: { currentMouseIcon = m_inputMouseCenterPC; break; }
+						case ARKControlActions.CODE_MOUSE_WHEEL_DOWN: { currentMouseIcon = m_inputMouseCenterPC; break; }
 					}
 				}
 
@@ -554,14 +554,14 @@ namespace GameLibrary.LowLevel
 			{
 				if (this.m_useMouseWheel == true)
 				{
-					if (actionFromGameCode == 18 ||
-						actionFromGameCode == 19)
+					if (actionFromGameCode == ARKControlActions.NEXT_WEAPON ||
+						actionFromGameCode == ARKControlActions.ZOOM)
 					{
 						return false;
 					}
 				}
 
-				if (CLASS_GAMEPAD.m_allControlsPC.m_actionInputs[actionFromGameCode].m_type == 2)
+				if (CLASS_GAMEPAD.m_allControlsPC.m_actionInputs[actionFromGameCode].m_type == ARKActionInput.TYPE_CODE_MOUSE)
 				{
 					return false;
 				}
@@ -685,16 +685,16 @@ namespace GameLibrary.LowLevel
 				{
 					switch (actionFromGameCode)
 					{
-						case 18:
+						case ARKControlActions.NEXT_WEAPON:
 							{
 								isMouseKey = true;
-								mouseKeyCode = 4;
+								mouseKeyCode = ARKControlActions.CODE_MOUSE_WHEEL_UP;
 								break;
 							}
-						case 19:
+						case ARKControlActions.ZOOM:
 							{
 								isMouseKey = true;
-								mouseKeyCode = 6;
+								mouseKeyCode = ARKControlActions.CODE_MOUSE_WHEEL_DOWN;
 								break;
 							}
 					}
@@ -704,7 +704,7 @@ namespace GameLibrary.LowLevel
 				{
 					// A binding of type 2 is drawn as a mouse pictogram. Other types use the key
 					// label text.
-					if (CLASS_GAMEPAD.m_allControlsPC.m_actionInputs[actionFromGameCode].m_type == 2)
+					if (CLASS_GAMEPAD.m_allControlsPC.m_actionInputs[actionFromGameCode].m_type == ARKActionInput.TYPE_CODE_MOUSE)
 					{
 						isMouseKey = true;
 						mouseKeyCode = CLASS_GAMEPAD.m_allControlsPC.m_actionInputs[actionFromGameCode].m_code;
@@ -723,11 +723,11 @@ namespace GameLibrary.LowLevel
 				{
 					switch (mouseKeyCode)
 					{
-						case 1: { currentMouseIcon = m_inputMouseLeftBtPC; break; }
-						case 3: { currentMouseIcon = m_inputMouseRightBtPC; break; }
-						case 2: { currentMouseIcon = m_inputMouseCenterPC; break; }
-						case 4: { currentMouseIcon = m_inputMouseWheelUpPC; break; }
-						case 6: { currentMouseIcon = m_inputMouseWheelDownPC; break; }
+						case ARKControlActions.CODE_MOUSE_LBUTTON: { currentMouseIcon = m_inputMouseLeftBtPC; break; }
+						case ARKControlActions.CODE_MOUSE_RBUTTON: { currentMouseIcon = m_inputMouseRightBtPC; break; }
+						case ARKControlActions.CODE_MOUSE_MBUTTON: { currentMouseIcon = m_inputMouseCenterPC; break; }
+						case ARKControlActions.CODE_MOUSE_WHEEL_UP: { currentMouseIcon = m_inputMouseWheelUpPC; break; }
+						case ARKControlActions.CODE_MOUSE_WHEEL_DOWN: { currentMouseIcon = m_inputMouseWheelDownPC; break; }
 					}
 				}
 				else
@@ -736,8 +736,8 @@ namespace GameLibrary.LowLevel
 					// the centre icon.
 					switch (CLASS_GAMEPAD.m_allControlsPC.m_actionInputs[actionFromGameCode].m_code)
 					{
-						case 4: { currentMouseIcon = m_inputMouseCenterPC; break; }
-						case 6: { currentMouseIcon = m_inputMouseCenterPC; break; }
+						case ARKControlActions.CODE_MOUSE_WHEEL_UP: { currentMouseIcon = m_inputMouseCenterPC; break; }
+						case ARKControlActions.CODE_MOUSE_WHEEL_DOWN: { currentMouseIcon = m_inputMouseCenterPC; break; }
 					}
 				}
 
@@ -816,14 +816,14 @@ namespace GameLibrary.LowLevel
 			{
 				if (this.m_useMouseWheel == true)
 				{
-					if (actionFromGameCode == 18 ||
-						actionFromGameCode == 19)
+					if (actionFromGameCode == ARKControlActions.NEXT_WEAPON ||
+						actionFromGameCode == ARKControlActions.ZOOM)
 					{
 						return scaleMul * 40f;
 					}
 				}
 
-				if (CLASS_GAMEPAD.m_allControlsPC.m_actionInputs[actionFromGameCode].m_type == 2)
+				if (CLASS_GAMEPAD.m_allControlsPC.m_actionInputs[actionFromGameCode].m_type == ARKActionInput.TYPE_CODE_MOUSE)
 				{
 					return scaleMul * 40f;
 				}
