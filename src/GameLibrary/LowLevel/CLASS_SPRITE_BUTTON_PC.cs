@@ -801,15 +801,15 @@ namespace GameLibrary.LowLevel
 			{
 				if (this.m_useMouseDirsInstead == true && gameCode == 3)
 				{
-					return scaleMul * 40f;
+					return scaleMul * CLASS_GAMEPAD.LARGEST_MOUSE_SPR_WIDTH;
 				}
 				else if(gameCode == 2)
 				{
-					return scaleMul * 40f;
+					return scaleMul * CLASS_GAMEPAD.LARGEST_MOUSE_SPR_WIDTH;
 				}
 				else
 				{
-					return scaleMul * 60f;
+					return scaleMul * CLASS_GAMEPAD.LARGEST_WASD_SPR_WIDTH;
 				}
 			}
 			else if (actionFromGameCode != -1)
@@ -819,19 +819,19 @@ namespace GameLibrary.LowLevel
 					if (actionFromGameCode == ARKControlActions.NEXT_WEAPON ||
 						actionFromGameCode == ARKControlActions.ZOOM)
 					{
-						return scaleMul * 40f;
+						return scaleMul * CLASS_GAMEPAD.LARGEST_MOUSE_SPR_WIDTH;
 					}
 				}
 
 				if (CLASS_GAMEPAD.m_allControlsPC.m_actionInputs[actionFromGameCode].m_type == ARKActionInput.TYPE_CODE_MOUSE)
 				{
-					return scaleMul * 40f;
+					return scaleMul * CLASS_GAMEPAD.LARGEST_MOUSE_SPR_WIDTH;
 				}
 			}
 
 			// The widths returned are unscaled; callers multiply by the scale. Mouse icons are 40,
 			// the other special icons 60, and keyboard keys 70.
-			return scaleMul * 70f;
+			return scaleMul * CLASS_GAMEPAD.LARGEST_KEY_SPR_WIDTH;
 		}
 		#endregion
 
