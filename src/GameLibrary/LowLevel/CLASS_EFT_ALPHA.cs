@@ -95,7 +95,7 @@ namespace GameLibrary.LowLevel
                     m_timer = m_timer - 180f;
                 }
 
-                m_alphaCur = ((float)Math.Sin((double)(MathHelper.ToRadians(m_timer))) * (m_alphaMax - m_alphaMin)) + m_alphaMin;
+                m_alphaCur = ((float)Math.Sin(MathHelper.ToRadians(m_timer)) * (m_alphaMax - m_alphaMin)) + m_alphaMin;
 
                 // Only alpha is replaced; the graph's RGB is carried over unchanged.
                 m_graph.m_gphRGBA = new Color((int)m_graph.m_gphRGBA.R, (int)m_graph.m_gphRGBA.G, (int)m_graph.m_gphRGBA.B, (int)(byte)m_alphaCur);

@@ -127,8 +127,8 @@ namespace GameLibrary.LowLevel
                         m_graph.m_gphDecScaleY = 0;
                         return;
                     }
-                    m_graph.m_gphDecScaleX = (float)Math.Sin((double)(MathHelper.ToRadians(m_timer))) * m_ampScaleX;
-                    m_graph.m_gphDecScaleY = (float)Math.Sin((double)(MathHelper.ToRadians(m_timer))) * m_ampScaleY;
+                    m_graph.m_gphDecScaleX = (float)Math.Sin(MathHelper.ToRadians(m_timer)) * m_ampScaleX;
+                    m_graph.m_gphDecScaleY = (float)Math.Sin(MathHelper.ToRadians(m_timer)) * m_ampScaleY;
                 }
                 else
                 {
@@ -137,8 +137,8 @@ namespace GameLibrary.LowLevel
                     {
                         m_timer = m_timer - 360;
                     }
-                    m_graph.m_gphDecScaleX = (float)Math.Sin((double)(MathHelper.ToRadians(m_timer))) * m_ampScaleX;
-                    m_graph.m_gphDecScaleY = (float)Math.Sin((double)(MathHelper.ToRadians(m_timer))) * m_ampScaleY;
+                    m_graph.m_gphDecScaleX = (float)Math.Sin(MathHelper.ToRadians(m_timer)) * m_ampScaleX;
+                    m_graph.m_gphDecScaleY = (float)Math.Sin(MathHelper.ToRadians(m_timer)) * m_ampScaleY;
                 }
             }
         }

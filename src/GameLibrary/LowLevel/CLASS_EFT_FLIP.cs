@@ -95,8 +95,8 @@ namespace GameLibrary.LowLevel
                     m_effectOn = false;
                 }
 
-                m_graph.m_gphScaleX = ((float)-Math.Sin((double)(MathHelper.ToRadians(m_timer))) * (m_scaleXMax - m_scaleXMin)) + m_scaleXMax;
-                m_graph.m_gphScaleY = ((float)-Math.Sin((double)(MathHelper.ToRadians(m_timer))) * (m_scaleYMax - m_scaleYMin)) + m_scaleYMax;
+                m_graph.m_gphScaleX = ((float)-Math.Sin(MathHelper.ToRadians(m_timer)) * (m_scaleXMax - m_scaleXMin)) + m_scaleXMax;
+                m_graph.m_gphScaleY = ((float)-Math.Sin(MathHelper.ToRadians(m_timer)) * (m_scaleYMax - m_scaleYMin)) + m_scaleYMax;
             }
         }
     }

@@ -164,8 +164,8 @@ namespace GameLibrary.LowLevel
                     m_timerY = m_timerCurY;
                 }
 
-                m_graph.m_gphDecX = (float)Math.Sin((double)(MathHelper.ToRadians(m_timerCurX))) * m_ampX;
-                m_graph.m_gphDecY = (float)Math.Sin((double)(MathHelper.ToRadians(m_timerCurY))) * m_ampY;
+                m_graph.m_gphDecX = (float)Math.Sin(MathHelper.ToRadians(m_timerCurX)) * m_ampX;
+                m_graph.m_gphDecY = (float)Math.Sin(MathHelper.ToRadians(m_timerCurY)) * m_ampY;
 
                 // Only m_timerMaxX is checked for the timed case, because both limits are always
                 // set together. The run ends once the elapsed counter of each axis that moves

@@ -90,7 +90,7 @@ namespace GameLibrary.LowLevel
                     m_timer = m_timer - 360f;
                 }
 
-                m_graph.m_gphDecRotation = (float)Math.Sin((double)(MathHelper.ToRadians(m_timer))) * m_amp;
+                m_graph.m_gphDecRotation = (float)Math.Sin(MathHelper.ToRadians(m_timer)) * m_amp;
 
                 // The rotation is zeroed after the final write, so a finished swing always rests
                 // upright.
