@@ -35,11 +35,11 @@ namespace GameLibrary.LowLevel
     /// <summary>
     /// Each of these reads or sets one bit of the shared m_gphDspFlag.
     /// </summary>
-    public static bool m_gphDspFirst { get { return ((m_gphDspFlag & FLG_GPH.DSP_FIRST) == 0 ? false : true); } set { if (value) m_gphDspFlag |= FLG_GPH.DSP_FIRST; else m_gphDspFlag &= (FLG_GPH)~FLG_GPH.DSP_FIRST; } }
-    public static bool m_gphDspLastAdditive { get { return ((m_gphDspFlag & FLG_GPH.ADDITIVE) == 0 ? false : true); } set { if (value) m_gphDspFlag |= FLG_GPH.ADDITIVE; else m_gphDspFlag &= (FLG_GPH)~FLG_GPH.ADDITIVE; } }
-    public static bool m_gphDspLastNpAlpha { get { return ((m_gphDspFlag & FLG_GPH.NP_ALPHA) == 0 ? false : true); } set { if (value) m_gphDspFlag |= FLG_GPH.NP_ALPHA; else m_gphDspFlag &= (FLG_GPH)~FLG_GPH.NP_ALPHA; } }
-    public static bool m_gphDspLastWrap { get { return ((m_gphDspFlag & FLG_GPH.TEX_REPEAT) == 0 ? false : true); } set { if (value) m_gphDspFlag |= FLG_GPH.TEX_REPEAT; else m_gphDspFlag &= (FLG_GPH)~FLG_GPH.TEX_REPEAT; } }
-    public static bool m_gphDspLastMirror { get { return ((m_gphDspFlag & FLG_GPH.TEX_MIRROR) == 0 ? false : true); } set { if (value) m_gphDspFlag |= FLG_GPH.TEX_MIRROR; else m_gphDspFlag &= (FLG_GPH)~FLG_GPH.TEX_MIRROR; } }
+    public static bool m_gphDspFirst { get { return ((m_gphDspFlag & FLG_GPH.DSP_FIRST) == 0 ? false : true); } set { if (value) m_gphDspFlag |= FLG_GPH.DSP_FIRST; else m_gphDspFlag &= ~FLG_GPH.DSP_FIRST; } }
+    public static bool m_gphDspLastAdditive { get { return ((m_gphDspFlag & FLG_GPH.ADDITIVE) == 0 ? false : true); } set { if (value) m_gphDspFlag |= FLG_GPH.ADDITIVE; else m_gphDspFlag &= ~FLG_GPH.ADDITIVE; } }
+    public static bool m_gphDspLastNpAlpha { get { return ((m_gphDspFlag & FLG_GPH.NP_ALPHA) == 0 ? false : true); } set { if (value) m_gphDspFlag |= FLG_GPH.NP_ALPHA; else m_gphDspFlag &= ~FLG_GPH.NP_ALPHA; } }
+    public static bool m_gphDspLastWrap { get { return ((m_gphDspFlag & FLG_GPH.TEX_REPEAT) == 0 ? false : true); } set { if (value) m_gphDspFlag |= FLG_GPH.TEX_REPEAT; else m_gphDspFlag &= ~FLG_GPH.TEX_REPEAT; } }
+    public static bool m_gphDspLastMirror { get { return ((m_gphDspFlag & FLG_GPH.TEX_MIRROR) == 0 ? false : true); } set { if (value) m_gphDspFlag |= FLG_GPH.TEX_MIRROR; else m_gphDspFlag &= ~FLG_GPH.TEX_MIRROR; } }
     public static bool m_gphDspLastClamp { get { return (0 == 0 ? false : true); }
       set {
         if (value) m_gphDspFlag |= 0; else m_gphDspFlag &= ~(FLG_GPH)0;
