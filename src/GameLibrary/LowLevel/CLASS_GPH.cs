@@ -320,8 +320,8 @@ namespace GameLibrary.LowLevel
     /// </summary>
     public void Ark_TilBDisplay(GameTime _gameTime)
     {
-      int i, i_0, j, idxVert, idxTex=0, textureNb;
-      float x, y, tileX, scrollX, scrollY, u0, v0, v1;
+      int i, rowStart, j, idxVert, idxTex=0, textureNb;
+      float x, y, tileX, scrollX, scrollY, tileY, v0, v1;
       byte textureCur=0, textureOld=0, description;
 
       float scale = 1.0f;
@@ -330,8 +330,8 @@ namespace GameLibrary.LowLevel
 
       // U range is taken before the timer below advances, so this display shows the frame current
       // on entry.
-      float u0Tmp = 0.0f+(m_booMap.m_CurFrameBoost*m_booMap.m_boostU);
-      float u1Tmp = m_booMap.m_boostU+(m_booMap.m_CurFrameBoost*m_booMap.m_boostU);
+      float u0 = 0.0f+(m_booMap.m_CurFrameBoost*m_booMap.m_boostU);
+      float u1 = m_booMap.m_boostU+(m_booMap.m_CurFrameBoost*m_booMap.m_boostU);
       // Frames advance only when the camera zoom exceeds 0.5. Fast mode adds 0.2 per display, so a
       // new frame every 5 calls; slow mode adds 0.06, about every 17 calls.
       if( scale > 0.5f )
@@ -348,13 +348,13 @@ namespace GameLibrary.LowLevel
         }
       }
 
-      float u0TmpDiag, u1TmpDiag;
+      float u0Diag, u1Diag;
       v0 = 0.25f;
       v1 = 0.75f;
       // The diagonal U range is inset by 1/(4*m_NbFrameBoostDiag) on each side. With 4 frames that
       // is 1/16 = 0.0625. Only the middle half of the height (v 0.25 to 0.75) is sampled.
-      u0TmpDiag = 0.0f + (m_booMap.m_CurFrameBoostDiag * m_booMap.m_boostUDiag) + 1.0f/((float)(m_booMap.m_NbFrameBoostDiag*4));
-      u1TmpDiag = m_booMap.m_boostUDiag + (m_booMap.m_CurFrameBoostDiag * m_booMap.m_boostUDiag) - 1.0f/((float)(m_booMap.m_NbFrameBoostDiag*4));
+      u0Diag = 0.0f + (m_booMap.m_CurFrameBoostDiag * m_booMap.m_boostUDiag) + 1.0f/((float)(m_booMap.m_NbFrameBoostDiag*4));
+      u1Diag = m_booMap.m_boostUDiag + (m_booMap.m_CurFrameBoostDiag * m_booMap.m_boostUDiag) - 1.0f/((float)(m_booMap.m_NbFrameBoostDiag*4));
       // Diagonal timing: fast adds 0.3, so a frame about every 3.3 calls; slow adds 0.15, about
       // every 6.7 calls.
       if( scale > 0.5f )
@@ -434,13 +434,13 @@ namespace GameLibrary.LowLevel
       idxTex = 0;
       for( i = 0; i < vp_idxI; i++ )
       {
-        u0 = (float)(i * 64);
-        i_0 = i * m_booMap.m_mapWidth;
+        tileY = (float)(i * 64);
+        rowStart = i * m_booMap.m_mapWidth;
         for( j = 0; j < vp_idxJ; j++ )
         {
           // Bit 7 of the description is ignored. Only values with MAPPING_ON produce a quad;
           // MAPPING_ALTERNATE selects the diagonal animation.
-          description = (byte)( m_booMap.m_MapData[i_0 + scrollPosY * m_booMap.m_mapWidth + j + scrollPosX].m_description & 0x7F );
+          description = (byte)( m_booMap.m_MapData[rowStart + scrollPosY * m_booMap.m_mapWidth + j + scrollPosX].m_description & 0x7F );
           if( description > 0 )
           {
             tileX = (float)(j * 64);
@@ -451,45 +451,45 @@ namespace GameLibrary.LowLevel
                 // Vertex order is top-right, bottom-right, top-left, bottom-left, which forms the
                 // two triangles of a strip.
                 m_booVertexData[ idxVert ].Position.X = tileX + 64.0f;
-                m_booVertexData[ idxVert ].Position.Y = u0;
-                m_booVertexData[ idxVert ].TextureCoordinate.X = u1TmpDiag;
+                m_booVertexData[ idxVert ].Position.Y = tileY;
+                m_booVertexData[ idxVert ].TextureCoordinate.X = u1Diag;
                 m_booVertexData[ idxVert ].TextureCoordinate.Y = v0;
                 idxVert++;
                 m_booVertexData[ idxVert ].Position.X = tileX + 64.0f;
-                m_booVertexData[ idxVert ].Position.Y = u0 + 64.0f;
-                m_booVertexData[ idxVert ].TextureCoordinate.X = u1TmpDiag;
+                m_booVertexData[ idxVert ].Position.Y = tileY + 64.0f;
+                m_booVertexData[ idxVert ].TextureCoordinate.X = u1Diag;
                 m_booVertexData[ idxVert ].TextureCoordinate.Y = v1;
                 idxVert++;
                 m_booVertexData[ idxVert ].Position.X = tileX + 0.0f;
-                m_booVertexData[ idxVert ].Position.Y = u0;
-                m_booVertexData[ idxVert ].TextureCoordinate.X = u0TmpDiag;
+                m_booVertexData[ idxVert ].Position.Y = tileY;
+                m_booVertexData[ idxVert ].TextureCoordinate.X = u0Diag;
                 m_booVertexData[ idxVert ].TextureCoordinate.Y = v0;
                 idxVert++;
                 m_booVertexData[ idxVert ].Position.X = tileX + 0.0f;
-                m_booVertexData[ idxVert ].Position.Y = u0 + 64.0f;
-                m_booVertexData[ idxVert ].TextureCoordinate.X = u0TmpDiag;
+                m_booVertexData[ idxVert ].Position.Y = tileY + 64.0f;
+                m_booVertexData[ idxVert ].TextureCoordinate.X = u0Diag;
                 m_booVertexData[ idxVert ].TextureCoordinate.Y = v1;
               }
               else
               {
                 m_booVertexData[ idxVert ].Position.X = tileX + 64.0f;
-                m_booVertexData[ idxVert ].Position.Y = u0 + 0.0f;
-                m_booVertexData[ idxVert ].TextureCoordinate.X = u1Tmp;
+                m_booVertexData[ idxVert ].Position.Y = tileY + 0.0f;
+                m_booVertexData[ idxVert ].TextureCoordinate.X = u1;
                 m_booVertexData[ idxVert ].TextureCoordinate.Y = 0.0f;
                 idxVert++;
                 m_booVertexData[ idxVert ].Position.X = tileX + 64.0f;
-                m_booVertexData[ idxVert ].Position.Y = u0 + 64.0f;
-                m_booVertexData[ idxVert ].TextureCoordinate.X = u1Tmp;
+                m_booVertexData[ idxVert ].Position.Y = tileY + 64.0f;
+                m_booVertexData[ idxVert ].TextureCoordinate.X = u1;
                 m_booVertexData[ idxVert ].TextureCoordinate.Y = 1.0f;
                 idxVert++;
                 m_booVertexData[ idxVert ].Position.X = tileX + 0.0f;
-                m_booVertexData[ idxVert ].Position.Y = u0;
-                m_booVertexData[ idxVert ].TextureCoordinate.X = u0Tmp;
+                m_booVertexData[ idxVert ].Position.Y = tileY;
+                m_booVertexData[ idxVert ].TextureCoordinate.X = u0;
                 m_booVertexData[ idxVert ].TextureCoordinate.Y = 0.0f;
                 idxVert++;
                 m_booVertexData[ idxVert ].Position.X = tileX + 0.0f;
-                m_booVertexData[ idxVert ].Position.Y = u0 + 64.0f;
-                m_booVertexData[ idxVert ].TextureCoordinate.X = u0Tmp;
+                m_booVertexData[ idxVert ].Position.Y = tileY + 64.0f;
+                m_booVertexData[ idxVert ].TextureCoordinate.X = u0;
                 m_booVertexData[ idxVert ].TextureCoordinate.Y = 1.0f;
               }
               // Fourth vertex of either branch. The texture type is stored per quad at the same
