@@ -1740,30 +1740,30 @@ namespace GameLibrary.LowLevel
             // Example: 2560 units give 40 + 2 = 42 columns.
             int lastColonne = (int)(fScreenRight / fWIDTH);
             lastColonne += 2;
-            int lastLigne2 = (int)(fScreenBottom / fHEIGHT);
-            lastLigne2 += 2;
+            int lastLigne = (int)(fScreenBottom / fHEIGHT);
+            lastLigne += 2;
 
             int nbTileYZ = 0;
             int nbTileXZ = 0;
-            // mapyy is the lowest m_scrollY that still shows lastLigne2 full map rows. Example: 20
-            // map rows and 16 full rows on screen give lastLigne2 18 and mapyy -1280 + 1152 =
-            // -128. At m_scrollY -320 the view starts at row 5, lastLigne2 drops by 3 to 15, and
+            // mapyy is the lowest m_scrollY that still shows lastLigne full map rows. Example: 20
+            // map rows and 16 full rows on screen give lastLigne 18 and mapyy -1280 + 1152 =
+            // -128. At m_scrollY -320 the view starts at row 5, lastLigne drops by 3 to 15, and
             // nbTileYZ = 16 - 15 + 2 = 3 filler rows go below.
-            float mapyy = -(float)((float)m_mapHeight * 64f) + (float)(lastLigne2 * 64f);
+            float mapyy = -(float)((float)m_mapHeight * 64f) + (float)(lastLigne * 64f);
             // A positive scroll (the view above or left of the map) counts as 0 here, so no more
             // than the map's own rows and columns are read.
             if (MathHelper.Min(m_scrollY, 0f) < mapyy)
             {
-                lastLigne2 += (int)((MathHelper.Min(m_scrollY, 0f) - mapyy) / 64f);
-                nbTileYZ = ((int)(fScreenBottom / fHEIGHT)) - lastLigne2 + 2;
+                lastLigne += (int)((MathHelper.Min(m_scrollY, 0f) - mapyy) / 64f);
+                nbTileYZ = ((int)(fScreenBottom / fHEIGHT)) - lastLigne + 2;
                 // When the view lies wholly past the map's bottom or right edge, the method
                 // returns before emitting anything. No filler is drawn, DSP_TILES is not set and
                 // the UV scroll does not advance.
-                if (lastLigne2 <= 0) return;
+                if (lastLigne <= 0) return;
             }
 
             float mapxx = -(float)((float)m_mapWidth * 64f) + (float)(lastColonne * 64f);
-            // This clipping keeps ii + iLeftScrool below m_mapWidth in the cell lookup.
+            // This clipping keeps ii + iLeftScroll below m_mapWidth in the cell lookup.
             if (MathHelper.Min(m_scrollX, 0f) < mapxx)
             {
                 lastColonne += (int)((MathHelper.Min(m_scrollX, 0f) - mapxx) / 64f);
@@ -1773,13 +1773,13 @@ namespace GameLibrary.LowLevel
 
 
             float swLeftj = -m_scrollX;
-            long iLeftScrool;
+            long iLeftScroll;
             long uii;
             // A positive scroll puts the view left of the map. No map column is skipped, and the
             // negative swLeftj moves the projection so filler columns at negative x fill the gap.
             if (m_scrollX > 0)
             {
-                iLeftScrool = 0;
+                iLeftScroll = 0;
                 uii = (long)(-(m_scrollX));
                 uii &= 1023;
             }
@@ -1787,37 +1787,37 @@ namespace GameLibrary.LowLevel
             {
                 // Splits -m_scrollX into whole tiles and a remainder by clearing the low six bits.
                 // Example: m_scrollX -200 gives 192, so the first column is 3 and swLeftj is 8.
-                iLeftScrool = (long)(-(m_scrollX));
+                iLeftScroll = (long)(-(m_scrollX));
                 // 64 = TILE_WIDTH*60pxl en 3000x1650
-                iLeftScrool &= 0xFFFFFFC0;
-                swLeftj = swLeftj - iLeftScrool;
-                iLeftScrool /= 64;
+                iLeftScroll &= 0xFFFFFFC0;
+                swLeftj = swLeftj - iLeftScroll;
+                iLeftScroll /= 64;
                 // uii keeps the scroll modulo 1024, one full repeat of the 16-cell texture grid.
                 uii = (long)(-(m_scrollX));
                 uii &= 1023;
             }
 
             float swTopii = -m_scrollY;
-            long iTopScool;
+            long iTopScroll;
             long uj;
             if (m_scrollY > 0)
             {
-                iTopScool = 0;
+                iTopScroll = 0;
                 uj = (long)(-(m_scrollY));
                 uj &= 1023;
             }
             else
             {
-                // Same split for rows: whole tiles go to iTopScool, the remainder to swTopii.
-                iTopScool = (long)(-(m_scrollY));
+                // Same split for rows: whole tiles go to iTopScroll, the remainder to swTopii.
+                iTopScroll = (long)(-(m_scrollY));
                 // 64 = TILE_HEIGHT*60pxl en 3000x1650
-                iTopScool &= 0xFFFFFFC0;
-                swTopii = swTopii - iTopScool;
-                iTopScool /= 64;
+                iTopScroll &= 0xFFFFFFC0;
+                swTopii = swTopii - iTopScroll;
+                iTopScroll /= 64;
                 uj = (long)(-(m_scrollY));
                 uj &= 1023;
             }
-            byte _ti05_;
+            byte description;
 
             int iTilDispTot = 0;
             int iTilDispLit = 0;
@@ -1838,50 +1838,50 @@ namespace GameLibrary.LowLevel
             float fjTileVEnd;
 
             // BG DEHORS TOP
-            if (iTopScool == 0)
+            if (iTopScroll == 0)
             {
                 // Rows above the map, from the first partly visible one up to -1. Example:
                 // m_scrollY 100 gives rows -2 and -1.
                 for (jj = (int)(-(m_scrollY + 63) / 64); jj < 0; jj++)
                 {
-                    float fywww = jj * 64f;
+                    float fy = jj * 64f;
 
                     fiicurTileU = (uii / 64);
                     fiicurTileU /= 16;
                     fiicurTileUEnd = fiicurTileU + 0.0625f;
 
-                    if (iLeftScrool == 0)
+                    if (iLeftScroll == 0)
                         ii = (int)(-(m_scrollX + 63) / 64);
                     else ii = 0;
                     // Filler columns run to the same right bound as a full screen, whatever the
                     // map clipping.
                     for (; ii < (int)(fScreenRight / fWIDTH) + 2; ii++)
                     {
-                        float fxxx = ii * 64f;
+                        float fx = ii * 64f;
                         // TRIANGLE 1
-                        m_vertexData[iTilDispTot].Position.X = 64f + fxxx;
-                        m_vertexData[iTilDispTot].Position.Y = 0f + fywww;
+                        m_vertexData[iTilDispTot].Position.X = 64f + fx;
+                        m_vertexData[iTilDispTot].Position.Y = 0f + fy;
                         m_vertexData[iTilDispTot].TextureCoordinate.X = fiicurTileUEnd;
                         m_vertexData[iTilDispTot].TextureCoordinate.Y = fjcurTileV;
 
                         iTilDispTot++;
 
-                        m_vertexData[iTilDispTot].Position.X = 64f + fxxx;
-                        m_vertexData[iTilDispTot].Position.Y = 64f + fywww;
+                        m_vertexData[iTilDispTot].Position.X = 64f + fx;
+                        m_vertexData[iTilDispTot].Position.Y = 64f + fy;
                         m_vertexData[iTilDispTot].TextureCoordinate.X = fiicurTileUEnd;
                         m_vertexData[iTilDispTot].TextureCoordinate.Y = fjcurTileVEnd;
 
                         iTilDispTot++;
 
-                        m_vertexData[iTilDispTot].Position.X = 0f + fxxx;
-                        m_vertexData[iTilDispTot].Position.Y = 0f + fywww;
+                        m_vertexData[iTilDispTot].Position.X = 0f + fx;
+                        m_vertexData[iTilDispTot].Position.Y = 0f + fy;
                         m_vertexData[iTilDispTot].TextureCoordinate.X = fiicurTileU;
                         m_vertexData[iTilDispTot].TextureCoordinate.Y = fjcurTileV;
 
                         iTilDispTot++;
 
-                        m_vertexData[iTilDispTot].Position.X = 0f + fxxx;
-                        m_vertexData[iTilDispTot].Position.Y = 64f + fywww;
+                        m_vertexData[iTilDispTot].Position.X = 0f + fx;
+                        m_vertexData[iTilDispTot].Position.Y = 64f + fy;
                         m_vertexData[iTilDispTot].TextureCoordinate.X = fiicurTileU;
                         m_vertexData[iTilDispTot].TextureCoordinate.Y = fjcurTileVEnd;
 
@@ -1898,7 +1898,7 @@ namespace GameLibrary.LowLevel
             }
             // U restarts on each row so a cell stays tied to its column index. V advances one cell
             // per row through top filler, map rows and bottom filler alike.
-            for (jj = 0; jj < lastLigne2; jj++)
+            for (jj = 0; jj < lastLigne; jj++)
             {
                 float fy = jj * 64f;
 
@@ -1906,7 +1906,7 @@ namespace GameLibrary.LowLevel
                 fiicurTileU /= 16;
                 fiicurTileUEnd = fiicurTileU + 0.0625f;
 
-                if (iLeftScrool == 0)
+                if (iLeftScroll == 0)
                 {
                     // Left filler when the view starts left of the map; U runs on into the map
                     // columns that follow.
@@ -1950,18 +1950,18 @@ namespace GameLibrary.LowLevel
                 // COEUR
                 for (ii = 0; ii < lastColonne; ii++)
                 {
-                    // Reads cell (ii + iLeftScrool, jj + iTopScool). Of the kept bits, 0 to 2 give
+                    // Reads cell (ii + iLeftScroll, jj + iTopScroll). Of the kept bits, 0 to 2 give
                     // the texture number, bit 3 hides the tile and bits 4 to 6 give the triangle
                     // shape. Bit 3 also removes collision through the < 8 test in GetCollision. A
                     // value of 0 is an empty cell and emits nothing.
-                    _ti05_ = (byte)(m_MapData[(jj * m_mapWidth) + (iTopScool * m_mapWidth) + ii + iLeftScrool].m_description & 0x7F);
-                    if (_ti05_ > 0)
+                    description = (byte)(m_MapData[(jj * m_mapWidth) + (iTopScroll * m_mapWidth) + ii + iLeftScroll].m_description & 0x7F);
+                    if (description > 0)
                     {
                         float fx = ii * 64f;
 
-                        if ((_ti05_ & 8) == 0)
+                        if ((description & 8) == 0)
                         {
-                            if ((_ti05_ & 7) == 3)
+                            if ((description & 7) == 3)
                             {
                                 // Texture number 3 scrolls vertically by m_TilScrollUV.
                                 fjTileV = fjcurTileV + m_TilScrollUV;
@@ -1975,7 +1975,7 @@ namespace GameLibrary.LowLevel
 
                             // A shape value other than 0, 16, 32, 48 or 64 emits neither vertices
                             // nor an m_TexType entry, so the two stay in step.
-                            switch (_ti05_ & 0x70)
+                            switch (description & 0x70)
                             {
                                 // Vertices go top-right, bottom-right, top-left, bottom-left, so a
                                 // 4-vertex triangle strip fills the square with two triangles.
@@ -2009,7 +2009,7 @@ namespace GameLibrary.LowLevel
                                         m_vertexData[iTilDispTot].TextureCoordinate.Y = fjTileVEnd;
 
                                         iTilDispTot++;
-                                        m_TexType[iTilDispLit++] = _ti05_;
+                                        m_TexType[iTilDispLit++] = description;
                                         break;
                                     }
                                 case 48:
@@ -2039,7 +2039,7 @@ namespace GameLibrary.LowLevel
                                         // slots, which the draw loop relies on.
                                         iTilDispTot += 2;
 
-                                        m_TexType[iTilDispLit++] = _ti05_;
+                                        m_TexType[iTilDispLit++] = description;
                                         break;
                                     }
                                 // Bottom-left half of the cell.
@@ -2065,7 +2065,7 @@ namespace GameLibrary.LowLevel
                                         m_vertexData[iTilDispTot].TextureCoordinate.Y = fjTileV;
 
                                         iTilDispTot += 2;
-                                        m_TexType[iTilDispLit++] = _ti05_;
+                                        m_TexType[iTilDispLit++] = description;
                                         break;
                                     }
                                 // Top-left half of the cell.
@@ -2091,7 +2091,7 @@ namespace GameLibrary.LowLevel
                                         m_vertexData[iTilDispTot].TextureCoordinate.Y = fjTileV;
 
                                         iTilDispTot += 2;
-                                        m_TexType[iTilDispLit++] = _ti05_;
+                                        m_TexType[iTilDispLit++] = description;
                                         break;
                                     }
                                 // Bottom-right half of the cell.
@@ -2118,7 +2118,7 @@ namespace GameLibrary.LowLevel
 
                                         iTilDispTot += 2;
 
-                                        m_TexType[iTilDispLit++] = _ti05_;
+                                        m_TexType[iTilDispLit++] = description;
                                         break;
                                     }
                                 default:
@@ -2180,7 +2180,7 @@ namespace GameLibrary.LowLevel
             if (nbTileYZ > 0)
             {
                 // Fills nbTileYZ + 2 rows below the map.
-                for (jj = lastLigne2; jj < (nbTileYZ + lastLigne2 + 2); jj++)
+                for (jj = lastLigne; jj < (nbTileYZ + lastLigne + 2); jj++)
                 {
                     float fy = jj * 64f;
 
@@ -2188,7 +2188,7 @@ namespace GameLibrary.LowLevel
                     fiicurTileU /= 16;
                     fiicurTileUEnd = fiicurTileU + 0.0625f;
 
-                    if (iLeftScrool == 0)
+                    if (iLeftScroll == 0)
                         ii = (int)(-(m_scrollX + 63) / 64);
                     else ii = 0;
                     for (; ii < (int)(fScreenRight / fWIDTH) + 2; ii++)
@@ -2257,22 +2257,22 @@ namespace GameLibrary.LowLevel
             byte prevBG = 0;
             // prevBG starts at 0, which no entry holds, so the first quad always binds its texture
             // and applies the pass.
-            byte _ti06 = (byte)(m_TexType[0] & 0xF);
+            byte textureCur = (byte)(m_TexType[0] & 0xF);
             // Spans swLeftj to swLeftj plus the visible width, with top above bottom, so y grows
             // downward in world units. The scroll remainder shifts the view; swLeftj 8 hides the
             // first 8 units of column 0.
             m_basicEffect.Projection = Matrix.CreateOrthographicOffCenter(swLeftj, (int)fScreenRight + swLeftj, (int)fScreenBottom + swTopii, swTopii, 0f, 100f);
             for (int i = 0; i < imax; i++)
             {
-                _ti06 = (byte)(m_TexType[i] & 0xF);
-                if (_ti06 != prevBG)
+                textureCur = (byte)(m_TexType[i] & 0xF);
+                if (textureCur != prevBG)
                 {
                     // Texture number n uses m_texture[n - 1]. Tile numbers 1 to 7 reach slots 0 to
                     // 6 and filler reaches slot 3, so those slots must be loaded before drawing.
-                    m_basicEffect.Texture = m_texture[_ti06 - 1];
+                    m_basicEffect.Texture = m_texture[textureCur - 1];
                     m_basicEffect.CurrentTechnique.Passes[0].Apply();
                 }
-                prevBG = _ti06;
+                prevBG = textureCur;
                 // Slope entries draw one triangle from their first three vertices.
                 if ((m_TexType[i] & 0x70) == 0)
                     m_TilGraphicsDevice.DrawPrimitives(PrimitiveType.TriangleStrip, iTilDispTot, 2);
