@@ -1403,11 +1403,11 @@ namespace GameLibrary.LowLevel
             // and a U step of 0.125. A texture narrower than it is tall gives 0 frames and an
             // infinite step.
             m_NbFrameBoost = (m_texture[5].Width / m_texture[5].Height);
-            m_boostU = (float)(1f / m_NbFrameBoost);
+            m_boostU = 1f / m_NbFrameBoost;
             m_CurFrameBoost = 0;
             m_CurFrameTimerBoost = 0;
             m_NbFrameBoostDiag = (m_texture[9].Width / m_texture[9].Height);
-            m_boostUDiag = (float)(1f / m_NbFrameBoostDiag);
+            m_boostUDiag = 1f / m_NbFrameBoostDiag;
             m_CurFrameBoostDiag = 0;
             m_CurFrameTimerBoostDiag = 0;
             m_mapScale = 1f / 3f;
@@ -1571,7 +1571,7 @@ namespace GameLibrary.LowLevel
                             {
                                 // The offset is 0 to 153 for a range of 154, so lives run from 100
                                 // to 253.
-                                lifeTile = (int)(baseLife + (byte)(_lifeMax * CLASS_TOOLS.m_random.NextDouble()));
+                                lifeTile = baseLife + (byte)(_lifeMax * CLASS_TOOLS.m_random.NextDouble());
                                 if (lifeTile < 1) lifeTile = 1;
                                 else if (lifeTile > 255) lifeTile = 255;
                                 index = (jj + _rect.Y) * m_mapWidth + ii + _rect.X;
@@ -1588,7 +1588,7 @@ namespace GameLibrary.LowLevel
                         {
                             for (ii = 0; ii < _rect.Width; ii++)
                             {
-                                lifeTile = (int)(baseLife + (byte)((ii * _lifeMax) / (_rect.Width - 1)));
+                                lifeTile = baseLife + (byte)((ii * _lifeMax) / (_rect.Width - 1));
                                 if (lifeTile < 1) lifeTile = 1;
                                 else if (lifeTile > 255) lifeTile = 255;
                                 index = (jj + _rect.Y) * m_mapWidth + ii + _rect.X;
@@ -1605,7 +1605,7 @@ namespace GameLibrary.LowLevel
                         {
                             for (ii = 0; ii < _rect.Width; ii++)
                             {
-                                lifeTile = (int)(baseLife + (byte)((jj * _lifeMax) / (_rect.Height - 1)));
+                                lifeTile = baseLife + (byte)((jj * _lifeMax) / (_rect.Height - 1));
                                 if (lifeTile < 1) lifeTile = 1;
                                 else if (lifeTile > 255) lifeTile = 255;
                                 index = (jj + _rect.Y) * m_mapWidth + ii + _rect.X;
@@ -1749,7 +1749,7 @@ namespace GameLibrary.LowLevel
             // map rows and 16 full rows on screen give lastLigne 18 and mapyy -1280 + 1152 =
             // -128. At m_scrollY -320 the view starts at row 5, lastLigne drops by 3 to 15, and
             // nbTileYZ = 16 - 15 + 2 = 3 filler rows go below.
-            float mapyy = -(float)((float)m_mapHeight * 64f) + (float)(lastLigne * 64f);
+            float mapyy = -((float)m_mapHeight * 64f) + (lastLigne * 64f);
             // A positive scroll (the view above or left of the map) counts as 0 here, so no more
             // than the map's own rows and columns are read.
             if (MathHelper.Min(m_scrollY, 0f) < mapyy)
@@ -1762,7 +1762,7 @@ namespace GameLibrary.LowLevel
                 if (lastLigne <= 0) return;
             }
 
-            float mapxx = -(float)((float)m_mapWidth * 64f) + (float)(lastColonne * 64f);
+            float mapxx = -((float)m_mapWidth * 64f) + (lastColonne * 64f);
             // This clipping keeps ii + iLeftScroll below m_mapWidth in the cell lookup.
             if (MathHelper.Min(m_scrollX, 0f) < mapxx)
             {
