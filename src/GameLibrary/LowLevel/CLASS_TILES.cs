@@ -270,7 +270,6 @@ namespace GameLibrary.LowLevel
             int _iilabSnapsVersion = binaryReader.ReadInt32();
             m_mapWidth = binaryReader.ReadInt32();
             m_mapHeight = binaryReader.ReadInt32();
-            byte[] _btiige = _datasave;
 
             // The tile count assumes a 64-byte header and 4 bytes per tile: a 4864-byte file gives
             // 1200 tiles.
@@ -279,7 +278,7 @@ namespace GameLibrary.LowLevel
             sfile.Close();
             for (int iii = 0; iii < m_MapData.Length; iii++)
             {
-                m_MapData[iii] = new STRUCT_TILE(_btiige, iii);
+                m_MapData[iii] = new STRUCT_TILE(_datasave, iii);
             }
 
             // Borders need m_MapData complete.
@@ -342,15 +341,15 @@ namespace GameLibrary.LowLevel
             int _iishRoomView4 = binaryReader.ReadInt32();
             int _iishCurrentRoom = binaryReader.ReadInt32();
             int _iishRoomToCopy = binaryReader.ReadInt32();
-            byte[] _srgdata = binaryReader.ReadBytes((int)sfile.Length - 64);
+            byte[] tileData = binaryReader.ReadBytes((int)sfile.Length - 64);
             sfile.Close();
 
             // Four bytes per tile; a trailing part shorter than a record is dropped by the integer
             // division.
-            m_MapData = new STRUCT_TILE[_srgdata.Length / 4];
+            m_MapData = new STRUCT_TILE[tileData.Length / 4];
             for (int iii = 0; iii < m_MapData.Length; iii++)
             {
-                m_MapData[iii] = new STRUCT_TILE(_srgdata, iii);
+                m_MapData[iii] = new STRUCT_TILE(tileData, iii);
             }
 
             PrecalcAllBorders();
@@ -1362,10 +1361,9 @@ namespace GameLibrary.LowLevel
         /// </summary>
         public void ReInitTiles(byte[] _datasave)
         {
-            byte[] _btiige = _datasave;
             for (int iii = 0; iii < m_MapData.Length; iii++)
             {
-                m_MapData[iii].Reload(_btiige, iii);
+                m_MapData[iii].Reload(_datasave, iii);
             }
             PrecalcAllBorders();
         }
