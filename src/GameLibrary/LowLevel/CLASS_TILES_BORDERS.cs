@@ -711,7 +711,7 @@ namespace GameLibrary.LowLevel
             int j;
 
             uint border;
-            uint border_optimization;
+            uint mask_direction;
             uint border_type_mask;
             float dTilesX, dTilesY;
 
@@ -739,26 +739,26 @@ namespace GameLibrary.LowLevel
                     {
                         if ((border & 0x0F) > 0)
                         {
-                            border_optimization = 0x0F;
-                            Ark_TilAddBorder(border_type, dTilesX, dTilesY, border_optimization, 0, border, border_type_mask, ref vert);
+                            mask_direction = 0x0F;
+                            Ark_TilAddBorder(border_type, dTilesX, dTilesY, mask_direction, 0, border, border_type_mask, ref vert);
                         }
 
                         if ((border & 0x0F00) > 0)
                         {
-                            border_optimization = 0x0F00;
-                            Ark_TilAddBorder(border_type, dTilesX, dTilesY, border_optimization, 8, border, border_type_mask, ref vert);
+                            mask_direction = 0x0F00;
+                            Ark_TilAddBorder(border_type, dTilesX, dTilesY, mask_direction, 8, border, border_type_mask, ref vert);
                         }
 
                         if ((border & 0xF000) > 0)
                         {
-                            border_optimization = 0xF000;
-                            Ark_TilAddBorder(border_type, dTilesX, dTilesY, border_optimization, 12, border, border_type_mask, ref vert);
+                            mask_direction = 0xF000;
+                            Ark_TilAddBorder(border_type, dTilesX, dTilesY, mask_direction, 12, border, border_type_mask, ref vert);
                         }
 
                         if ((border & 0x0F0) > 0)
                         {
-                            border_optimization = 0x0F0;
-                            Ark_TilAddBorder(border_type, dTilesX, dTilesY, border_optimization, 4, border, border_type_mask, ref vert);
+                            mask_direction = 0x0F0;
+                            Ark_TilAddBorder(border_type, dTilesX, dTilesY, mask_direction, 4, border, border_type_mask, ref vert);
                         }
                     }
 
@@ -766,26 +766,26 @@ namespace GameLibrary.LowLevel
                     {
                         if ((border & 0x0F0000) > 0)
                         {
-                            border_optimization = 0x0F0000;
-                            Ark_TilAddBorder(border_type, dTilesX, dTilesY, border_optimization, 16, border, border_type_mask, ref vert);
+                            mask_direction = 0x0F0000;
+                            Ark_TilAddBorder(border_type, dTilesX, dTilesY, mask_direction, 16, border, border_type_mask, ref vert);
                         }
 
                         if ((border & 0x0F00000) > 0)
                         {
-                            border_optimization = 0x0F00000;
-                            Ark_TilAddBorder(border_type, dTilesX, dTilesY, border_optimization, 20, border, border_type_mask, ref vert);
+                            mask_direction = 0x0F00000;
+                            Ark_TilAddBorder(border_type, dTilesX, dTilesY, mask_direction, 20, border, border_type_mask, ref vert);
                         }
 
                         if ((border & 0x0F000000) > 0)
                         {
-                            border_optimization = 0x0F000000;
-                            Ark_TilAddBorder(border_type, dTilesX, dTilesY, border_optimization, 24, border, border_type_mask, ref vert);
+                            mask_direction = 0x0F000000;
+                            Ark_TilAddBorder(border_type, dTilesX, dTilesY, mask_direction, 24, border, border_type_mask, ref vert);
                         }
 
                         if ((border & 0xF0000000) > 0)
                         {
-                            border_optimization = 0xF0000000;
-                            Ark_TilAddBorder(border_type, dTilesX, dTilesY, border_optimization, 28, border, border_type_mask, ref vert);
+                            mask_direction = 0xF0000000;
+                            Ark_TilAddBorder(border_type, dTilesX, dTilesY, mask_direction, 28, border, border_type_mask, ref vert);
                         }
                     }
 
