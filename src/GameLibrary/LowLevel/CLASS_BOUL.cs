@@ -130,7 +130,7 @@ namespace GameLibrary.LowLevel
                 m_boulGph.m_gphY = (float)0.0;
                 m_boulGph.m_gphScaleX = (float)1.0;
                 m_boulGph.m_gphScaleY = (float)1.0;
-                m_boulGph.m_gphRGBAHexa = (uint)0xFFFFFFFF;
+                m_boulGph.m_gphRGBAHexa = 0xFFFFFFFF;
                 m_boulGph.m_gphFrmCur = 0;
                 m_boulGph.m_gphVectX = (float)0.0;
                 m_boulGph.m_gphVectY = (float)0.0;
@@ -404,7 +404,7 @@ namespace GameLibrary.LowLevel
                     angstep = ang - MathHelper.ToRadians(((angrnd - (_generateur.m_genRndAngle / 2f)) % 360));
                     m_boulGph.m_gphVectX = (float)(System.Math.Cos(angstep));
                     m_boulGph.m_gphVectY = (float)(-System.Math.Sin(angstep));
-                    ang = (float)MathHelper.ToDegrees(ang);
+                    ang = MathHelper.ToDegrees(ang);
                 }
                 else
                 {
@@ -419,7 +419,7 @@ namespace GameLibrary.LowLevel
             {
                 // Here VectX and VectY hold a start radius and an angle in degrees instead of a
                 // unit vector.
-                m_boulGph.m_gphVectX = (float)(m_boulGen.m_genIterStart * m_boulGph.m_gphSpeed);
+                m_boulGph.m_gphVectX = m_boulGen.m_genIterStart * m_boulGph.m_gphSpeed;
                 m_boulGph.m_gphVectY = ang + angrnd;
             }
             // Cycling needs a mask, a frequency and a non-zero count. Otherwise it is cleared, so
@@ -454,9 +454,9 @@ namespace GameLibrary.LowLevel
                 m_boulTrjFreqVCur = (float)0.0;
             }
             if (0 != (_generateur.m_genFlg & FLG_GEN.ORIENTSTART))
-                m_boulGph.m_gphRotation = (float)((ang + angrnd + _generateur.m_genAngDelta) % 360f);
+                m_boulGph.m_gphRotation = (ang + angrnd + _generateur.m_genAngDelta) % 360f;
             else
-                m_boulGph.m_gphRotation = (float)_generateur.m_genAngDelta;
+                m_boulGph.m_gphRotation = _generateur.m_genAngDelta;
             if (0 == (_generateur.m_genRndMaskOnce & CLASS_GEN.genRndMask_ROTATE))
             {
                 angstep = (float)(_generateur.m_genRndRotate * CLASS_TOOLS.m_random.NextDouble());
@@ -482,8 +482,8 @@ namespace GameLibrary.LowLevel
                 // The boul is pre-advanced m_genIterStart frames along its direction, not scaled
                 // by global speed. Example: 3 frames at speed 4 along (1,0) start it 12 pixels
                 // ahead.
-                m_boulGph.m_gphX += (float)(m_boulGen.m_genIterStart * m_boulGph.m_gphSpeed * m_boulGph.m_gphVectX);
-                m_boulGph.m_gphY += (float)(m_boulGen.m_genIterStart * m_boulGph.m_gphSpeed * m_boulGph.m_gphVectY);
+                m_boulGph.m_gphX += m_boulGen.m_genIterStart * m_boulGph.m_gphSpeed * m_boulGph.m_gphVectX;
+                m_boulGph.m_gphY += m_boulGen.m_genIterStart * m_boulGph.m_gphSpeed * m_boulGph.m_gphVectY;
             }
             // compute RecStart if necessary
             if (0 != (_generateur.m_genFlg & FLG_GEN.RECONCE))
@@ -527,7 +527,7 @@ namespace GameLibrary.LowLevel
             // Clearing NOT_LOSE_LIFE lets immortal bouls die too. At global speed 0.5 this takes
             // two frames.
             m_boulLife = 1f; // force fade to hard
-            m_boulFlg &= (uint)~FLG_BOUL.NOT_LOSE_LIFE;
+            m_boulFlg &= ~FLG_BOUL.NOT_LOSE_LIFE;
         }
         public void Ark_BoulEnd()
         {
@@ -661,8 +661,8 @@ namespace GameLibrary.LowLevel
                 {
                     // Movement per frame is direction × speed × global speed. The direction is not
                     // normalised, so homing and gravity can change its length.
-                    m_boulGph.m_gphX += (float)(m_boulGph.m_gphVectX * m_boulGph.m_gphSpeed * m_boulGen.m_genGlobSpeed);
-                    m_boulGph.m_gphY += (float)(m_boulGph.m_gphVectY * m_boulGph.m_gphSpeed * m_boulGen.m_genGlobSpeed);
+                    m_boulGph.m_gphX += m_boulGph.m_gphVectX * m_boulGph.m_gphSpeed * m_boulGen.m_genGlobSpeed;
+                    m_boulGph.m_gphY += m_boulGph.m_gphVectY * m_boulGph.m_gphSpeed * m_boulGen.m_genGlobSpeed;
                 }
                 else
                 {
@@ -698,7 +698,7 @@ namespace GameLibrary.LowLevel
                 }
 
                 // scale management in X
-                if (m_boulScaleOutXTest > (float)m_boulLife)
+                if (m_boulScaleOutXTest > m_boulLife)
                 {   // scaling drop
                     // Shrinking starts once remaining life is below m_boulScaleOutXTest, the
                     // number of frames needed to go from maximum to minimum scale. Example:
@@ -720,7 +720,7 @@ namespace GameLibrary.LowLevel
                     }
                 }
                 // scale management in Y
-                if (m_boulScaleOutYTest > (float)m_boulLife)
+                if (m_boulScaleOutYTest > m_boulLife)
                 {   // scaling drop
                     m_boulGph.m_gphScaleY -= m_boulScaleOut;
                     if (m_boulGph.m_gphScaleY < m_boulGen.m_genScaleYMin)
@@ -857,7 +857,7 @@ namespace GameLibrary.LowLevel
                             // over 125 frames (100 ÷ 0.8, not scaled by global speed). At full
                             // weight the vector grows by 8/7 each frame. At zero weight it settles
                             // at speed/7 toward the target; speed 14 gives a vector of 2.
-                            m_boulHomFact -= (float)0.8f;
+                            m_boulHomFact -= 0.8f;
                             m_boulHomFact = (m_boulHomFact < 0) ? 0 : m_boulHomFact;
                             m_boulGph.m_gphVectX = (m_boulGph.m_gphVectX * (m_boulHomFact) + (vx2 * (100 - m_boulHomFact))) / (100);
                             m_boulGph.m_gphVectY = (m_boulGph.m_gphVectY * (m_boulHomFact) + (vy2 * (100 - m_boulHomFact))) / (100);
@@ -933,7 +933,7 @@ namespace GameLibrary.LowLevel
                         // angle init
                         if (m_boulTrjFreqVCur > m_boulGen.m_genGlobVariFreqV)
                             m_boulTrjFreqVCur -= m_boulGen.m_genGlobVariFreqV;
-                        float ang = MathHelper.ToRadians((float)(m_boulTrjFreqVCur * 360f / m_boulGen.m_genGlobVariFreqV));
+                        float ang = MathHelper.ToRadians(m_boulTrjFreqVCur * 360f / m_boulGen.m_genGlobVariFreqV);
                         if (m_boulTrjAmpCur < m_boulGen.m_genGlobVariAmpV)
                             m_boulGph.m_gphY += ((float)System.Math.Sin(ang) * m_boulTrjAmpCur);
                         else
@@ -946,7 +946,7 @@ namespace GameLibrary.LowLevel
                         // angle init
                         if (m_boulTrjFreqHCur > m_boulGen.m_genGlobVariFreqH)
                             m_boulTrjFreqHCur -= m_boulGen.m_genGlobVariFreqH;
-                        float ang = MathHelper.ToRadians((float)(m_boulTrjFreqHCur * 360f / m_boulGen.m_genGlobVariFreqH));
+                        float ang = MathHelper.ToRadians(m_boulTrjFreqHCur * 360f / m_boulGen.m_genGlobVariFreqH);
                         if (m_boulTrjAmpCur < m_boulGen.m_genGlobVariAmpH)
                             m_boulGph.m_gphX += (float)System.Math.Cos(ang) * m_boulTrjAmpCur;
                         else
@@ -990,7 +990,7 @@ namespace GameLibrary.LowLevel
                         colX = m_boulGph.m_gphX;
                         colY = m_boulGph.m_gphY;
                         atan = (float)(System.Math.Atan2((double)-m_boulGph.m_gphVectY, (double)m_boulGph.m_gphVectX));
-                        atan = (float)MathHelper.ToDegrees(atan);
+                        atan = MathHelper.ToDegrees(atan);
                         // The heading is normalised to 0..360, the range Ark_BoulColTile2 expects.
                         if (atan < 0)
                             atan += 360;
