@@ -1368,39 +1368,39 @@ namespace GameLibrary.LowLevel
                     _offset *= (m_boulGph.m_gphScaleX);
                     // recherche des 4 tiles limites autour de mon objet
                     int x1 = (int)(m_boulGph.m_gphX - _offset);
-                    int x2;
-                    int deb = (int)(m_boulGph.m_gphX + _offset);
+                    int y;
+                    int x2 = (int)(m_boulGph.m_gphX + _offset);
                     int y1 = (int)(m_boulGph.m_gphY - _offset);
                     int y2 = (int)(m_boulGph.m_gphY + _offset);
                     x1 /= 64;
                     y1 /= 64;
-                    deb /= 64;
+                    x2 /= 64;
                     y2 /= 64;
-                    deb++;
+                    x2++;
                     y2++;
                     // controle des limites de map
                     if (x1 < 0) x1 = 0;
                     if (y1 < 0) y1 = 0;
-                    if (deb >= CLASS_PARTICULE.m_partTiles.m_mapWidth) deb = CLASS_PARTICULE.m_partTiles.m_mapWidth - 1;
+                    if (x2 >= CLASS_PARTICULE.m_partTiles.m_mapWidth) x2 = CLASS_PARTICULE.m_partTiles.m_mapWidth - 1;
                     if (y2 >= CLASS_PARTICULE.m_partTiles.m_mapHeight) y2 = CLASS_PARTICULE.m_partTiles.m_mapHeight - 1;
                     int xStart = x1;
-                    for (x2 = y1; x2 <= y2; x2++)
-                        for (x1 = xStart; x1 <= deb; x1++)
+                    for (y = y1; y <= y2; y++)
+                        for (x1 = xStart; x1 <= x2; x1++)
                         {
-                            STRUCT_TILE tile = CLASS_PARTICULE.m_partTiles.GetTile(x1, x2);
+                            STRUCT_TILE tile = CLASS_PARTICULE.m_partTiles.GetTile(x1, y);
                             if (0 != tile.GetHardness())
                             {
                                 if ((0 != (tile.m_description & 1))
                                     || (0 != (tile.m_description & 2))
                                     || (0 != (tile.m_description & 3)))
                                 {// la tile est une tile a détruire
-                                    float radius;
+                                    float dx;
                                     {// verifie si la tile est bien a portee
-                                        radius = x1 * 64 + 32;
-                                        radius -= m_boulGph.m_gphX;
-                                        float offset = x2 * 64 + 32;
-                                        offset -= m_boulGph.m_gphY;
-                                        float squareRadF = radius * radius + offset * offset;
+                                        dx = x1 * 64 + 32;
+                                        dx -= m_boulGph.m_gphX;
+                                        float dy = y * 64 + 32;
+                                        dy -= m_boulGph.m_gphY;
+                                        float squareRadF = dx * dx + dy * dy;
                                         if (squareRadF < _offset * _offset)
                                         {
                                             // The tile becomes passable and loses its collision
@@ -1409,13 +1409,13 @@ namespace GameLibrary.LowLevel
                                             // refreshed.
                                             tile.Hardness = TileCollision.Passable;
                                             tile.Type = TileType.AUCUN;
-                                            CLASS_PARTICULE.m_partTiles.GetCollision(x1, x2).SetCollType(CollisionType.NONE);
-                                            CLASS_GEN tmpGen = CLASS_PARTICULE.m_partGroups[0].Ark_PartStartGenerator(46);
-                                            if (tmpGen != null)
-                                                tmpGen.Ark_GenSetCoordXY((x1 + 0.5f) * 64, (x2 + 0.5f) * 64);
+                                            CLASS_PARTICULE.m_partTiles.GetCollision(x1, y).SetCollType(CollisionType.NONE);
+                                            CLASS_GEN gen = CLASS_PARTICULE.m_partGroups[0].Ark_PartStartGenerator(46);
+                                            if (gen != null)
+                                                gen.Ark_GenSetCoordXY((x1 + 0.5f) * 64, (y + 0.5f) * 64);
 
-                                            CLASS_PARTICULE.m_partTiles.SetTile(tile, x1, x2);
-                                            _world.UpdateTileMap(x1, x2, TriangleFacing.NONE);
+                                            CLASS_PARTICULE.m_partTiles.SetTile(tile, x1, y);
+                                            _world.UpdateTileMap(x1, y, TriangleFacing.NONE);
                                         }
                                     }
                                 } // fin de si c'est une tile destructible
@@ -1441,26 +1441,26 @@ namespace GameLibrary.LowLevel
                     _offset *= (m_boulGph.m_gphScaleX);
                     // recherche des 4 tiles limites autour de mon objet
                     int x1 = (int)(m_boulGph.m_gphX - _offset);
-                    int x2;
-                    int deb = (int)(m_boulGph.m_gphX + _offset);
+                    int y;
+                    int x2 = (int)(m_boulGph.m_gphX + _offset);
                     int y1 = (int)(m_boulGph.m_gphY - _offset);
                     int y2 = (int)(m_boulGph.m_gphY + _offset);
                     x1 /= 64;
                     y1 /= 64;
-                    deb /= 64;
+                    x2 /= 64;
                     y2 /= 64;
-                    deb++;
+                    x2++;
                     y2++;
                     // controle des limites de map
                     if (x1 < 0) x1 = 0;
                     if (y1 < 0) y1 = 0;
-                    if (deb >= CLASS_PARTICULE.m_partTiles.m_mapWidth) deb = CLASS_PARTICULE.m_partTiles.m_mapWidth - 1;
+                    if (x2 >= CLASS_PARTICULE.m_partTiles.m_mapWidth) x2 = CLASS_PARTICULE.m_partTiles.m_mapWidth - 1;
                     if (y2 >= CLASS_PARTICULE.m_partTiles.m_mapHeight) y2 = CLASS_PARTICULE.m_partTiles.m_mapHeight - 1;
                     int xStart = x1;
-                    for (x2 = y1; x2 <= y2; x2++)
-                        for (x1 = xStart; x1 <= deb; x1++)
+                    for (y = y1; y <= y2; y++)
+                        for (x1 = xStart; x1 <= x2; x1++)
                         {
-                            STRUCT_TILE tile = CLASS_PARTICULE.m_partTiles.GetTile(x1, x2);
+                            STRUCT_TILE tile = CLASS_PARTICULE.m_partTiles.GetTile(x1, y);
                             if (0 != tile.GetHardness())
                                 if (_req >= tile.Prerequisite)
                                 {
@@ -1468,24 +1468,24 @@ namespace GameLibrary.LowLevel
                                         || (0 != (tile.m_description & 2))
                                         || (0 != (tile.m_description & 3)))
                                     {// la tile est une tile a détruire
-                                        float radius;
+                                        float dx;
                                         {// verifie si la tile est bien a portee
-                                            radius = x1 * 64 + 32;
-                                            radius -= m_boulGph.m_gphX;
-                                            float offset = x2 * 64 + 32;
-                                            offset -= m_boulGph.m_gphY;
-                                            float squareRadF = radius * radius + offset * offset;
+                                            dx = x1 * 64 + 32;
+                                            dx -= m_boulGph.m_gphX;
+                                            float dy = y * 64 + 32;
+                                            dy -= m_boulGph.m_gphY;
+                                            float squareRadF = dx * dx + dy * dy;
                                             if (squareRadF < _offset * _offset)
                                             {
                                                 tile.Hardness = TileCollision.Passable;
                                                 tile.Type = TileType.AUCUN;
-                                                CLASS_PARTICULE.m_partTiles.GetCollision(x1, x2).SetCollType(CollisionType.NONE);
-                                                CLASS_GEN tmpGen = CLASS_PARTICULE.m_partGroups[0].Ark_PartStartGenerator(46);
-                                                if (tmpGen != null)
-                                                    tmpGen.Ark_GenSetCoordXY((x1 + 0.5f) * 64, (x2 + 0.5f) * 64);
+                                                CLASS_PARTICULE.m_partTiles.GetCollision(x1, y).SetCollType(CollisionType.NONE);
+                                                CLASS_GEN gen = CLASS_PARTICULE.m_partGroups[0].Ark_PartStartGenerator(46);
+                                                if (gen != null)
+                                                    gen.Ark_GenSetCoordXY((x1 + 0.5f) * 64, (y + 0.5f) * 64);
 
-                                                CLASS_PARTICULE.m_partTiles.SetTile(tile, x1, x2);
-                                                _world.UpdateTileMap(x1, x2, TriangleFacing.NONE);
+                                                CLASS_PARTICULE.m_partTiles.SetTile(tile, x1, y);
+                                                _world.UpdateTileMap(x1, y, TriangleFacing.NONE);
                                             }
                                         }
                                     } // fin de si c'est une tile destructible
