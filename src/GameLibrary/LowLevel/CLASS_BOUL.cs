@@ -2024,11 +2024,11 @@ namespace GameLibrary.LowLevel
             // The diagonal runs from the tile's bottom-left corner to its top-right corner, pushed
             // out by _Rad along its normal. 0.70710678 is √2/2 and 0.29289321 is 1 − √2/2.
             // Example: tile left 0, bottom 64, radius 10 puts the start at (−7.07, 56.93).
-            float temp = _rx + (float)((_Rad) * 0.29289321);
-            float temp2 = (_rhaut - ((float)((_Rad) * 0.70710678) + _Rad));
+            float diagX1 = _rx + (float)((_Rad) * 0.29289321);
+            float diagY1 = (_rhaut - ((float)((_Rad) * 0.70710678) + _Rad));
 
-            float temp3 = (_rlarg - ((float)((_Rad) * 0.70710678) + _Rad));
-            float temp4 = (_ry + (float)((_Rad) * 0.29289321));
+            float diagX2 = (_rlarg - ((float)((_Rad) * 0.70710678) + _Rad));
+            float diagY2 = (_ry + (float)((_Rad) * 0.29289321));
 
             float Ux, Uy;
             float Vx, Vy;
@@ -2036,15 +2036,15 @@ namespace GameLibrary.LowLevel
 
             Ux = _x2 - _x1;
             Uy = _y2 - _y1;
-            Vx = (temp3 - temp);
-            Vy = (temp4 - temp2);
+            Vx = (diagX2 - diagX1);
+            Vy = (diagY2 - diagY1);
             // resI is the position along the diagonal and resJ the fraction of the way from the
             // new point back to the old one. When both lie in 0..1 the segments cross, and the
             // point is moved to the crossing.
-            resI = (-Uy * (_x1 - temp) + Ux * (_y1 - temp2)) / (-Vx * Uy + Ux * Vy);
+            resI = (-Uy * (_x1 - diagX1) + Ux * (_y1 - diagY1)) / (-Vx * Uy + Ux * Vy);
             if (resI >= 0 && resI <= 1)
             {
-                resJ = (Vx * (_y1 - temp2) - Vy * (_x1 - temp)) / (-Vx * Uy + Ux * Vy);
+                resJ = (Vx * (_y1 - diagY1) - Vy * (_x1 - diagX1)) / (-Vx * Uy + Ux * Vy);
                 if (resJ >= 0 && resJ <= 1)
                 {
                     _x1 = _x1 + resJ * Ux;
@@ -2144,11 +2144,11 @@ namespace GameLibrary.LowLevel
             _ry += _Rad;
 
 
-            float temp = _rx + (float)((_Rad) * 0.70710678);
-            float temp2 = (_ry - (float)((_Rad) * 0.70710678));
+            float diagX1 = _rx + (float)((_Rad) * 0.70710678);
+            float diagY1 = (_ry - (float)((_Rad) * 0.70710678));
 
-            float temp3 = (_rlarg + (float)((_Rad) * 0.70710678));
-            float temp4 = (_rhaut - (float)((_Rad) * 0.70710678));
+            float diagX2 = (_rlarg + (float)((_Rad) * 0.70710678));
+            float diagY2 = (_rhaut - (float)((_Rad) * 0.70710678));
 
             float Ux, Uy;
             float Vx, Vy;
@@ -2156,12 +2156,12 @@ namespace GameLibrary.LowLevel
 
             Ux = _x2 - _x1;
             Uy = _y2 - _y1;
-            Vx = (temp3 - temp);
-            Vy = (temp4 - temp2);
-            resI = (-Uy * (_x1 - temp) + Ux * (_y1 - temp2)) / (-Vx * Uy + Ux * Vy);
+            Vx = (diagX2 - diagX1);
+            Vy = (diagY2 - diagY1);
+            resI = (-Uy * (_x1 - diagX1) + Ux * (_y1 - diagY1)) / (-Vx * Uy + Ux * Vy);
             if (resI >= 0 && resI <= 1)
             {
-                resJ = (Vx * (_y1 - temp2) - Vy * (_x1 - temp)) / (-Vx * Uy + Ux * Vy);
+                resJ = (Vx * (_y1 - diagY1) - Vy * (_x1 - diagX1)) / (-Vx * Uy + Ux * Vy);
                 if (resJ >= 0 && resJ <= 1)
                 {
                     _x1 = _x1 + resJ * Ux;
@@ -2264,11 +2264,11 @@ namespace GameLibrary.LowLevel
             _ry += _Rad;
 
 
-            float temp = _rx - ((float)((_Rad) * 0.70710678));
-            float temp2 = _ry + ((float)((_Rad) * 0.70710678));
+            float diagX1 = _rx - ((float)((_Rad) * 0.70710678));
+            float diagY1 = _ry + ((float)((_Rad) * 0.70710678));
 
-            float temp3 = _rlarg - ((float)((_Rad) * 0.70710678));
-            float temp4 = _rhaut + ((float)((_Rad) * 0.70710678));
+            float diagX2 = _rlarg - ((float)((_Rad) * 0.70710678));
+            float diagY2 = _rhaut + ((float)((_Rad) * 0.70710678));
 
             float Ux, Uy;
             float Vx, Vy;
@@ -2276,12 +2276,12 @@ namespace GameLibrary.LowLevel
 
             Ux = _x2 - _x1;
             Uy = _y2 - _y1;
-            Vx = (temp3 - temp);
-            Vy = (temp4 - temp2);
-            resI = (-Uy * (_x1 - temp) + Ux * (_y1 - temp2)) / (-Vx * Uy + Ux * Vy);
+            Vx = (diagX2 - diagX1);
+            Vy = (diagY2 - diagY1);
+            resI = (-Uy * (_x1 - diagX1) + Ux * (_y1 - diagY1)) / (-Vx * Uy + Ux * Vy);
             if (resI >= 0 && resI <= 1)
             {
-                resJ = (Vx * (_y1 - temp2) - Vy * (_x1 - temp)) / (-Vx * Uy + Ux * Vy);
+                resJ = (Vx * (_y1 - diagY1) - Vy * (_x1 - diagX1)) / (-Vx * Uy + Ux * Vy);
                 if (resJ >= 0 && resJ <= 1)
                 {
                     _x1 = _x1 + resJ * Ux;
@@ -2385,11 +2385,11 @@ namespace GameLibrary.LowLevel
             _ry += _Rad;
 
 
-            float temp = _rx + (float)((_Rad) * 0.70710678);
-            float temp2 = _rhaut + (float)((_Rad) * 0.70710678);
+            float diagX1 = _rx + (float)((_Rad) * 0.70710678);
+            float diagY1 = _rhaut + (float)((_Rad) * 0.70710678);
 
-            float temp3 = _rlarg + (float)((_Rad) * 0.70710678);
-            float temp4 = _ry + (float)((_Rad) * 0.70710678);
+            float diagX2 = _rlarg + (float)((_Rad) * 0.70710678);
+            float diagY2 = _ry + (float)((_Rad) * 0.70710678);
 
             float Ux, Uy;
             float Vx, Vy;
@@ -2397,12 +2397,12 @@ namespace GameLibrary.LowLevel
 
             Ux = _x2 - _x1;
             Uy = _y2 - _y1;
-            Vx = temp3 - temp;
-            Vy = temp4 - temp2;
-            resI = (-Uy * (_x1 - temp) + Ux * (_y1 - temp2)) / (-Vx * Uy + Ux * Vy);
+            Vx = diagX2 - diagX1;
+            Vy = diagY2 - diagY1;
+            resI = (-Uy * (_x1 - diagX1) + Ux * (_y1 - diagY1)) / (-Vx * Uy + Ux * Vy);
             if (resI >= 0 && resI <= 1)
             {
-                resJ = (Vx * (_y1 - temp2) - Vy * (_x1 - temp)) / (-Vx * Uy + Ux * Vy);
+                resJ = (Vx * (_y1 - diagY1) - Vy * (_x1 - diagX1)) / (-Vx * Uy + Ux * Vy);
                 if (resJ >= 0 && resJ <= 1)
                 {
                     _x1 = _x1 + resJ * Ux;
