@@ -123,8 +123,8 @@ namespace GameLibrary.LowLevel
             m_boulGph = null;
             {
                 // copy of the graph
-                CLASS_SPR tmp = (CLASS_SPR)_graph;
-                m_boulGph = new CLASS_SPR(tmp.m_sprName, null, tmp.m_content, CLASS_GPH.m_gphSpriteBatch);
+                CLASS_SPR srcSpr = (CLASS_SPR)_graph;
+                m_boulGph = new CLASS_SPR(srcSpr.m_sprName, null, srcSpr.m_content, CLASS_GPH.m_gphSpriteBatch);
                 m_boulGphChanged = false;
                 m_boulGph.m_gphX = (float)0.0;
                 m_boulGph.m_gphY = (float)0.0;
@@ -1508,10 +1508,10 @@ namespace GameLibrary.LowLevel
             float colDist;
 
             colDist = -1;
-            CLASS_COL tmpCol = CLASS_PARTICULE.m_partTiles.GetCollision(_idxX, _idxY);
-            if (tmpCol.GetCollType() == CollisionType.TRIANGLE)
+            CLASS_COL col = CLASS_PARTICULE.m_partTiles.GetCollision(_idxX, _idxY);
+            if (col.GetCollType() == CollisionType.TRIANGLE)
             {
-                switch (tmpCol.GetTriFacing())
+                switch (col.GetTriFacing())
                 {
                     case TriangleFacing.DOWN_LEFT:
                         colDist = Ak_ColLineToTriDLAndCircle(ref _x, ref _y, _oldx, _oldy, _idxX * 64 - _vlOffset, _idxY * 64 - _vlOffset,
@@ -1551,7 +1551,7 @@ namespace GameLibrary.LowLevel
             {
                 if (0 != (_Data.m_attachedWO))
                 {
-                    Rectangle box = tmpCol.GetBoundingRectangle();
+                    Rectangle box = col.GetBoundingRectangle();
                     // just take the old x and y
                     if (Ark_ColCircleToRect(_oldx, _oldy, _vlOffset, box.X, box.Y, box.Right, box.Bottom) > 0)
                     {
@@ -1726,17 +1726,17 @@ namespace GameLibrary.LowLevel
             // the result is 2·_ang2 − (_ang1 + 180). Example: travelling at 300 (down-right) onto
             // a top face (90) gives −300, wrapped to 60 (up-right). The result is wrapped by at
             // most one turn each way; here it only feeds cos and sin.
-            float tmp;
+            float reflAng;
 
             _ang1 += 180;
 
-            tmp = _ang1 - _ang2;
-            tmp = _ang2 - tmp;
+            reflAng = _ang1 - _ang2;
+            reflAng = _ang2 - reflAng;
 
-            if (tmp > 360f) tmp -= 360f;
-            if (tmp < 0f) tmp += 360f;
+            if (reflAng > 360f) reflAng -= 360f;
+            if (reflAng < 0f) reflAng += 360f;
 
-            return tmp;
+            return reflAng;
         }
 
         //
