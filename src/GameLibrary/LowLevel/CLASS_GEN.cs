@@ -745,32 +745,23 @@ namespace GameLibrary.LowLevel
 			
 			/* Creation de boulettes */
 			/* tirs de la boulette potentiellement aléatoirement */
-			short boulTRndLife          = (short)(m_genRndBoulLife * CLASS_TOOLS.m_random.NextDouble());
 			// Each random offset is drawn once per call, not once per boulette. It is kept in a
-			// local and in a CLASS_BOUL static, so the statics hold the same values for every
+			// CLASS_BOUL static, so the statics hold the same values for every
 			// boulette created in this call. The draws are made, and the statics overwritten, even
 			// when the call then returns -1.
-			CLASS_BOUL.m_boulRndBoulLifeCur    = boulTRndLife;
-			float boulTRndAlpha         = (float)(m_genRndAlpha * CLASS_TOOLS.m_random.NextDouble());
-			CLASS_BOUL.m_boulRndAlphaCur       = boulTRndAlpha;
+			CLASS_BOUL.m_boulRndBoulLifeCur    = (short)(m_genRndBoulLife * CLASS_TOOLS.m_random.NextDouble());
+			CLASS_BOUL.m_boulRndAlphaCur       = (float)(m_genRndAlpha * CLASS_TOOLS.m_random.NextDouble());
 			// Next(-128, 128) yields -128 to 127, so the offset spans -0.5 to about 0.496 times
 			// the amplitude. An amplitude of 100 gives -50 to 49.6.
-			float boulTRndCoordX        = m_genRndCoordX * CLASS_TOOLS.m_random.Next(-128, 128) / 256.0f;
-			CLASS_BOUL.m_boulRndCoordXCur      = boulTRndCoordX;
-			float boulTRndCoordY        = m_genRndCoordY * CLASS_TOOLS.m_random.Next(-128, 128) / 256.0f;
-			CLASS_BOUL.m_boulRndCoordYCur      = boulTRndCoordY;
-			float boulTRndSpeed         = (float)(m_genRndSpeed * CLASS_TOOLS.m_random.NextDouble());
-			CLASS_BOUL.m_boulRndSpeedCur       = boulTRndSpeed;
-			float boulTRndScale         = (float)(m_genRndScale * CLASS_TOOLS.m_random.NextDouble());
-			CLASS_BOUL.m_boulRndScaleCur		= boulTRndScale;
-			float boulTRndAngle         = (float)(m_genRndAngle * CLASS_TOOLS.m_random.NextDouble());
-			CLASS_BOUL.m_boulRndAngleCur        = boulTRndAngle;
-			float boulTRndRotate        = (float)(m_genRndRotate * CLASS_TOOLS.m_random.NextDouble());
-			CLASS_BOUL.m_boulRndRotateCur       = boulTRndRotate;
+			CLASS_BOUL.m_boulRndCoordXCur      = m_genRndCoordX * CLASS_TOOLS.m_random.Next(-128, 128) / 256.0f;
+			CLASS_BOUL.m_boulRndCoordYCur      = m_genRndCoordY * CLASS_TOOLS.m_random.Next(-128, 128) / 256.0f;
+			CLASS_BOUL.m_boulRndSpeedCur       = (float)(m_genRndSpeed * CLASS_TOOLS.m_random.NextDouble());
+			CLASS_BOUL.m_boulRndScaleCur		= (float)(m_genRndScale * CLASS_TOOLS.m_random.NextDouble());
+			CLASS_BOUL.m_boulRndAngleCur        = (float)(m_genRndAngle * CLASS_TOOLS.m_random.NextDouble());
+			CLASS_BOUL.m_boulRndRotateCur       = (float)(m_genRndRotate * CLASS_TOOLS.m_random.NextDouble());
 			// Truncating (n + 1) times [0,1) gives an integer from 0 to n inclusive. A setting of
 			// 3 yields 0, 1, 2 or 3.
-			short boulTRndFrameCur      = (short)((m_genRndFrame + 1) * CLASS_TOOLS.m_random.NextDouble());
-			CLASS_BOUL.m_boulRndFrameCur        = boulTRndFrameCur;
+			CLASS_BOUL.m_boulRndFrameCur        = (short)((m_genRndFrame + 1) * CLASS_TOOLS.m_random.NextDouble());
 			short nbIncFrame;
 
 			// This is the frame span of the animation. A negative span, as with the default stop
