@@ -870,30 +870,30 @@ namespace GameLibrary.LowLevel
 		with extern callbacks */
 		public void                         Ark_GenKillBoulette         (                                                                   )
 		{
-			CLASS_GEN genTmp;
+			CLASS_GEN genRef;
 			
 			/* Si clone, alors call de la ref */
 			if (m_genCloneIdx == -1)
 			{
-				genTmp = this;
+				genRef = this;
 			}
 			else
 			{
-				genTmp = m_genRef;
+				genRef = m_genRef;
 			}
 
 			/* Mise à mort de boulettes */
-			if (genTmp.m_genBoulNbMax > 0)
+			if (genRef.m_genBoulNbMax > 0)
             {
-                for (int i=0; i<genTmp.m_genBoulCurMax; i++)
+                for (int i=0; i<genRef.m_genBoulCurMax; i++)
                 {
-                    if (genTmp.m_genBoul[i] != null)
+                    if (genRef.m_genBoul[i] != null)
                     {
                         // A ref kills every boulette up to its cursor. A clone kills only those
                         // whose owning generator has its own clone index.
-                        if (m_genCloneIdx == -1 || genTmp.m_genBoul[i].m_boulGen.m_genCloneIdx == m_genCloneIdx)
+                        if (m_genCloneIdx == -1 || genRef.m_genBoul[i].m_boulGen.m_genCloneIdx == m_genCloneIdx)
                         {
-                            genTmp.m_genBoul[i].Ark_BoulEnd();
+                            genRef.m_genBoul[i].Ark_BoulEnd();
                         }
                     }
                 }
@@ -1008,23 +1008,23 @@ namespace GameLibrary.LowLevel
 
 		public void							Ark_GenResetFlgBoulettes	(FLG_GEN		_flg												)
 		{
-			CLASS_GEN genTmp;
+			CLASS_GEN genRef;
 
 			if (m_genCloneIdx == -1)
-				genTmp = this;
+				genRef = this;
 			else
-				genTmp = m_genRef;
+				genRef = m_genRef;
 
-			if (genTmp.m_genBoulNbMax > 0)
+			if (genRef.m_genBoulNbMax > 0)
             {
-                for (int i=0; i<genTmp.m_genBoulCurMax; i++)
+                for (int i=0; i<genRef.m_genBoulCurMax; i++)
                 {
-                    if (genTmp.m_genBoul[i] != null)
+                    if (genRef.m_genBoul[i] != null)
                     {
-                        if (m_genCloneIdx == -1 || genTmp.m_genBoul[i].m_boulGen.m_genCloneIdx == m_genCloneIdx)
+                        if (m_genCloneIdx == -1 || genRef.m_genBoul[i].m_boulGen.m_genCloneIdx == m_genCloneIdx)
                         {
-							if ((genTmp.m_genBoul[i].m_boulFlg & (uint)_flg) != 0)
-								genTmp.m_genBoul[i].m_boulFlg -= (uint)_flg;
+							if ((genRef.m_genBoul[i].m_boulFlg & (uint)_flg) != 0)
+								genRef.m_genBoul[i].m_boulFlg -= (uint)_flg;
 						}
 					}
                 }
@@ -1522,11 +1522,11 @@ namespace GameLibrary.LowLevel
                             // Every boulette of this ref is tested against every boulette of the
                             // other ref, so the cost is the product of both cursors. The radius
                             // grows with each boulette's X scale.
-                            int boulletteOut = _gen.m_genRef.m_genBoul[b2].Ark_BoulColPointToCircle(_CB,
+                            int retCol = _gen.m_genRef.m_genBoul[b2].Ark_BoulColPointToCircle(_CB,
                                 m_genRef.m_genBoul[b1].m_boulGph.m_gphX, m_genRef.m_genBoul[b1].m_boulGph.m_gphY,
                                 m_genRadius * m_genRef.m_genBoul[b1].m_boulGph.m_gphScaleX, _param);
 							
-                            if (boulletteOut != -1)
+                            if (retCol != -1)
                             {
                                 /* Mort de la boulettes gen principal */
 								m_genRef.m_genBoul[b1].Ark_BoulKill();	/* don't use Ark_BoulKillRoot here because callback take care of kill */
