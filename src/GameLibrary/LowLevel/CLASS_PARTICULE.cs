@@ -35,7 +35,7 @@ namespace GameLibrary.LowLevel
         public static int m_partGeneratorCount;
         public static int m_partTotalBoulCount = 0;
         
-        public static int m_swicthFrame = 0;
+        public static int m_switchFrame = 0;
 
         #endregion
 
@@ -835,7 +835,7 @@ namespace GameLibrary.LowLevel
         public static void Ark_PartProcessGeneratorAllGroups()
         {
             m_partGeneratorCount = 0;
-            int mono = 0;
+            int newCloneNb = 0;
 
             // After processing, the count shrinks to one past the highest clone still ACTIVE. For
             // example, with 5 clones where only 1 and 3 stay active, the count becomes 4. Inactive
@@ -848,12 +848,12 @@ namespace GameLibrary.LowLevel
                 m_partGeneratorClone[i].m_genBoulCount = 0;
                 if ((m_partGeneratorClone[i].m_genFlg & FLG_GEN.ACTIVE) != 0)
                 {
-                    mono = i+1;
+                    newCloneNb = i+1;
                 }
                     
             }
 
-            m_partGeneratorCloneNb = mono;
+            m_partGeneratorCloneNb = newCloneNb;
         }
 
         public static void Ark_PartProcessGeneratorAllGroupsLight()
@@ -927,7 +927,7 @@ namespace GameLibrary.LowLevel
                 }
 
                 // Toggles between 0 and 1 once per full display pass over all groups.
-                m_swicthFrame = 1 - m_swicthFrame;
+                m_switchFrame = 1 - m_switchFrame;
             }            
         }
 
