@@ -2506,13 +2506,13 @@ namespace GameLibrary.LowLevel
             __y2 = _yCircle - subx;
 
             long res;
-            float Rad;
+            float sqrRad;
 
             // Ak_ColLineToLine2 writes into __x2,__y2 the point where the move's line meets that
             // diameter, whether or not the segments cross. That point is the foot of the
             // perpendicular from the centre to the move.
             res = Ak_ColLineToLine2(_x0, _y0, _x1, _y1, __x1, __y1, ref __x2, ref __y2);
-            Rad = _Rad * _Rad;
+            sqrRad = _Rad * _Rad;
             // A move that does not cross the diameter can still end inside the circle, so it is
             // rejected only when it misses on both counts.
             if (res == -1)
@@ -2520,7 +2520,7 @@ namespace GameLibrary.LowLevel
                 ux = _x1 - _xCircle;
                 uy = _y1 - _yCircle;
                 sqrDist = ux * ux + uy * uy;
-                if (sqrDist > Rad)
+                if (sqrDist > sqrRad)
                 {
                     return -1;
                 }
@@ -2530,7 +2530,7 @@ namespace GameLibrary.LowLevel
             // (0,0), _Rad 10, move from (-20,5) to (0,5): the foot is (0,5), a is 25, b is √75 ≈
             // 8.66, the new point is (-8.66,5) and the angle is 210.
             a = (__x2 - _xCircle) * (__x2 - _xCircle) + (__y2 - _yCircle) * (__y2 - _yCircle);
-            b = Rad - a;
+            b = sqrRad - a;
             b = (float)System.Math.Sqrt(b);
             _x1 = __x2 - (b * unitx);
             _y1 = __y2 - (b * unity);
