@@ -486,44 +486,44 @@ namespace HELLYEAH_4_0.PCONLY
 			if (CLASS_GAMEPAD.IsMouseLeftButtonPressed())
 			{
 				input.m_type = ARKActionInput.TYPE_CODE_MOUSE;
-				input.m_code = (int)CODE_MOUSE_LBUTTON;
+				input.m_code = CODE_MOUSE_LBUTTON;
 				return input;
 			}
 			if (CLASS_GAMEPAD.IsMouseMiddleButtonPressed())
 			{
 				input.m_type = ARKActionInput.TYPE_CODE_MOUSE;
-				input.m_code = (int)CODE_MOUSE_MBUTTON;
+				input.m_code = CODE_MOUSE_MBUTTON;
 				return input;
 			}
 			if (CLASS_GAMEPAD.IsMouseRightButtonPressed())
 			{
 				input.m_type = ARKActionInput.TYPE_CODE_MOUSE;
-				input.m_code = (int)CODE_MOUSE_RBUTTON;
+				input.m_code = CODE_MOUSE_RBUTTON;
 				return input;
 			}
 			int wheelDiff = CLASS_GAMEPAD.GetMouseWheelDiff();
 			if (wheelDiff > 0)
 			{
 				input.m_type = ARKActionInput.TYPE_CODE_MOUSE;
-				input.m_code = (int)CODE_MOUSE_WHEEL_UP;
+				input.m_code = CODE_MOUSE_WHEEL_UP;
 				return input;
 			}
 			if (wheelDiff < 0)
 			{
 				input.m_type = ARKActionInput.TYPE_CODE_MOUSE;
-				input.m_code = (int)CODE_MOUSE_WHEEL_DOWN;
+				input.m_code = CODE_MOUSE_WHEEL_DOWN;
 				return input;
 			}
 			if (CLASS_GAMEPAD.IsMouseXButton1Pressed())
 			{
 				input.m_type = ARKActionInput.TYPE_CODE_MOUSE;
-				input.m_code = (int)CODE_MOUSE_XBUTTON1;
+				input.m_code = CODE_MOUSE_XBUTTON1;
 				return input;
 			}
 			if (CLASS_GAMEPAD.IsMouseXButton2Pressed())
 			{
 				input.m_type = ARKActionInput.TYPE_CODE_MOUSE;
-				input.m_code = (int)CODE_MOUSE_XBUTTON2;
+				input.m_code = CODE_MOUSE_XBUTTON2;
 				return input;
 			}
 
@@ -573,10 +573,10 @@ namespace HELLYEAH_4_0.PCONLY
 			SetKeyCode(WEAPON_2, (int)Keys.D2);
 			SetKeyCode(WEAPON_3, (int)Keys.D3);
 			SetKeyCode(DASH, (int)Keys.LeftShift);
-			SetMouseCode(DRILL, (int)CODE_MOUSE_RBUTTON);
-			SetMouseCode(SHOOT, (int)CODE_MOUSE_LBUTTON);
-			SetMouseCode(PREV_WEAPON, (int)CODE_MOUSE_WHEEL_UP);
-			SetMouseCode(NEXT_WEAPON, (int)CODE_MOUSE_WHEEL_DOWN);
+			SetMouseCode(DRILL, CODE_MOUSE_RBUTTON);
+			SetMouseCode(SHOOT, CODE_MOUSE_LBUTTON);
+			SetMouseCode(PREV_WEAPON, CODE_MOUSE_WHEEL_UP);
+			SetMouseCode(NEXT_WEAPON, CODE_MOUSE_WHEEL_DOWN);
 
 			// Gamepad defaults go to the last used pad. The -1 recorded for keyboard or mouse use
 			// falls back to pad 0.
