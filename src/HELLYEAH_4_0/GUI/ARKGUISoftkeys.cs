@@ -545,7 +545,7 @@ namespace HELLYEAH_4_0.GUI
 			// wins, then Apply, then Cancel.
 			if (m_buttonOk != null)
 			{
-				if ((CLASS_GAMEPAD.m_gpad.m_gpadButtons[49] & GAMEPAD_STATE.PRESSED) != 0)
+				if ((CLASS_GAMEPAD.m_gpad.m_gpadButtons[(int)GAMEPAD_BUTTONS_ENUM.XBOX360_A] & GAMEPAD_STATE.PRESSED) != 0)
 				{
 					return BUTTON_OK;
 				}
@@ -553,7 +553,7 @@ namespace HELLYEAH_4_0.GUI
 			
 			if (m_buttonApply != null)
 			{
-				if ((CLASS_GAMEPAD.m_gpad.m_gpadButtons[51] & GAMEPAD_STATE.PRESSED) != 0)
+				if ((CLASS_GAMEPAD.m_gpad.m_gpadButtons[(int)GAMEPAD_BUTTONS_ENUM.XBOX360_X] & GAMEPAD_STATE.PRESSED) != 0)
 				{
 					return BUTTON_APPLY;
 				}
@@ -561,7 +561,7 @@ namespace HELLYEAH_4_0.GUI
 						
 			if (m_buttonCancel != null)
 			{
-				if ((CLASS_GAMEPAD.m_gpad.m_gpadButtons[50] & GAMEPAD_STATE.PRESSED) != 0)
+				if ((CLASS_GAMEPAD.m_gpad.m_gpadButtons[(int)GAMEPAD_BUTTONS_ENUM.XBOX360_B] & GAMEPAD_STATE.PRESSED) != 0)
 				{
 					return BUTTON_CANCEL;
 				}
