@@ -898,8 +898,8 @@ namespace HELLYEAH_4_0.GUI
 
             bool isWellCut = false;
 
-            string temp_str = null;
-            StringBuilder tempSB = new StringBuilder();
+            string str_lastWord = null;
+            StringBuilder str_word = new StringBuilder();
             StringBuilder str_line = new StringBuilder();
 
             // StrCut leaves the shared font at this scale.
@@ -935,13 +935,13 @@ namespace HELLYEAH_4_0.GUI
                         default:
                             // if it is the last char of the string
                             if (endOfString)
-                                tempSB.Append(c);
+                                str_word.Append(c);
                             break;
                     }
 
                     // Measure the width of the item that is cutted
-                    temp_str = tempSB.ToString();
-                    m_strCutFnt.Ark_FntSetText(temp_str);
+                    str_lastWord = str_word.ToString();
+                    m_strCutFnt.Ark_FntSetText(str_lastWord);
                     str_lastWord_width = m_strCutFnt.GetRectangle().Width;
 
                     m_strCutFnt.Ark_FntSetText(str_line.ToString());
@@ -960,7 +960,7 @@ namespace HELLYEAH_4_0.GUI
                             str_line.Length = 0;
                         }
 
-                        str_line.Append(temp_str);
+                        str_line.Append(str_lastWord);
                     }
                     else
                     {
@@ -969,7 +969,7 @@ namespace HELLYEAH_4_0.GUI
                             str_line.Append(' ');
                         }
 
-                        str_line.Append(temp_str);
+                        str_line.Append(str_lastWord);
                     }
 
                     // Si le caractere qui vient d'être testé est un saut de ligne : on l'ajoute toujours à part
@@ -983,12 +983,12 @@ namespace HELLYEAH_4_0.GUI
                     }
 
                     // Reinitialisation du tampon
-                    tempSB.Length = 0;
+                    str_word.Length = 0;
                 }
                 else
                 {
                     //add the char to the item
-                    tempSB.Append(c);
+                    str_word.Append(c);
                 }
             }
 
