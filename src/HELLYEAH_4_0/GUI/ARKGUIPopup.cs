@@ -650,7 +650,7 @@ namespace HELLYEAH_4_0.GUI
 
                 m_fntTitle.m_fntScaleX = m_textScale * 0.9f;
                 m_fntTitle.m_fntScaleY = m_textScale * 0.9f;
-                m_fntTitle.m_fntY = (float)m_bgTitleFinal.m_sprY + 5;
+                m_fntTitle.m_fntY = m_bgTitleFinal.m_sprY + 5;
 
                 if (m_boundingBox.Width < m_fntTitle.GetRectangle().Width)
                 {
@@ -687,8 +687,8 @@ namespace HELLYEAH_4_0.GUI
                 // padding is 2, so the background becomes 610 + 72 = 682 wide and 300 + 102 = 402
                 // tall.
                 float newBorderDepth = m_boundingBox.Height / 150f;
-                m_bgFinal.m_sprScaleX = (float)(newPopupWidth + 36 * newBorderDepth) / m_bgFinal.m_texWidth;
-                m_bgFinal.m_sprScaleY = (float)(m_boundingBox.Height + 51 * newBorderDepth) / m_bgFinal.m_texHeight;
+                m_bgFinal.m_sprScaleX = (newPopupWidth + 36 * newBorderDepth) / m_bgFinal.m_texWidth;
+                m_bgFinal.m_sprScaleY = (m_boundingBox.Height + 51 * newBorderDepth) / m_bgFinal.m_texHeight;
 
                 if (m_softKeys != null)
                 {
