@@ -141,7 +141,7 @@ namespace HELLYEAH_4_0.GUI
 			if (m_strCutFnt == null)
 			{
 				// Initialisation m_strCutFnt
-				m_strCutFnt = ARKGUIComponent.NewFontPC(0, "TITLE/FONTS/Menu_(arial)", 0);
+				m_strCutFnt = ARKGUIComponent.NewFontPC(ARKGUIComponent.DEFAULT_COLOR_ENUM, "TITLE/FONTS/Menu_(arial)", 0);
 			}
         }
 
@@ -331,7 +331,7 @@ namespace HELLYEAH_4_0.GUI
             if (strTitle != null)
             {
                 // The title has to be set before Open, which reads it to size the box.
-                m_fntTitle = ARKGUIComponent.NewFontPC(0, "GAME/FONTS/DLG_Name_(trashand)", -12);
+                m_fntTitle = ARKGUIComponent.NewFontPC(ARKGUIComponent.DEFAULT_COLOR_ENUM, "GAME/FONTS/DLG_Name_(trashand)", -12);
                 m_fntTitle.m_fntX = 640;
                 m_fntTitle.m_fntRGBA = new Microsoft.Xna.Framework.Color(255, 255, 0, 255);
                 m_fntTitle.Ark_FntSetText(strTitle);
@@ -498,7 +498,7 @@ namespace HELLYEAH_4_0.GUI
 
             for (int i = 0; i < lineCount; i++)
             {
-                m_fntTexts[i] = ARKGUIComponent.NewFontPC(0, "TITLE/FONTS/Menu_(arial)", 0);
+                m_fntTexts[i] = ARKGUIComponent.NewFontPC(ARKGUIComponent.DEFAULT_COLOR_ENUM, "TITLE/FONTS/Menu_(arial)", 0);
 				m_fntTexts[i].m_fntScaleX = m_textScale*1.25f;
 				m_fntTexts[i].m_fntScaleY = m_textScale*1.25f;
                 // Every slot but the last holds a message line, and the last one holds the
@@ -537,8 +537,8 @@ namespace HELLYEAH_4_0.GUI
             // 580) / 2 = 350.
             m_boundingBox.Width = 2 * m_borderDepth + width;
             m_boundingBox.Height = 2 * m_borderDepth + height;
-            m_boundingBox.X = (1280 - m_boundingBox.Width) / 2;
-            m_boundingBox.Y = (720 - m_boundingBox.Height) / 2;
+            m_boundingBox.X = (ARKGUIComponent.m_physGameWidth - m_boundingBox.Width) / 2;
+            m_boundingBox.Y = (ARKGUIComponent.m_physGameHeight - m_boundingBox.Height) / 2;
 
             // This is taken before the soft-key band is added, so the keys are centred in the band
             // just below the text.
@@ -587,9 +587,9 @@ namespace HELLYEAH_4_0.GUI
                 m_boundingBox.Height += m_softKeysHeight;
 
                 //Center horizontaly
-                m_boundingBox.X = (1280 - m_boundingBox.Width) / 2;
+                m_boundingBox.X = (ARKGUIComponent.m_physGameWidth - m_boundingBox.Width) / 2;
                 // The box is recentred because its height just grew by m_softKeysHeight.
-                m_boundingBox.Y = (720 - m_boundingBox.Height) / 2;
+                m_boundingBox.Y = (ARKGUIComponent.m_physGameHeight - m_boundingBox.Height) / 2;
 
                 //Pour que les SoftKeys soit sur 2 lignes quand il y a beaucoups de texte
                 m_softKeys.SetCenterY(m_boundingBox.Y + heightWithTextOnly + m_softKeysHeight / 2);
