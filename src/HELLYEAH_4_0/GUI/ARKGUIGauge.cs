@@ -266,13 +266,13 @@ namespace HELLYEAH_4_0.GUI
             if (mouseX >= r.X && mouseX < (r.X + r.Width)
                 && mouseY >= r.Y && mouseY < (r.Y + r.Height))
             {
-                float f = m_gaugeWidth / (float)m_steps;
+                float stepWidth = m_gaugeWidth / (float)m_steps;
                 // Example: width 200 with 10 steps gives 20 px per step, so a click 55 px in gives
                 // 1 + (45 / 20 truncated) = 3. A click at the very left gives 1, never 0. Results
                 // above m_steps are dropped by SetMenuChoice.
-                int n = (1 + (int)(((float)((mouseX - 10) - r.X) / (float)f)));
+                int choice = (1 + (int)(((float)((mouseX - 10) - r.X) / stepWidth)));
                 
-                SetMenuChoice(n);
+                SetMenuChoice(choice);
                 return (true);
             }
             else if (mouseY >= r.Y)
