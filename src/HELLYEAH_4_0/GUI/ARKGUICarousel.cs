@@ -135,15 +135,15 @@ namespace HELLYEAH_4_0.GUI
             // arrow width.
             m_animTimer += (int)(gameTime.ElapsedGameTime.Ticks / 100000L);
 
-            int i = m_animTimer;
-            if (i >= m_sprLeftArrow.m_sprScaleX * m_sprLeftArrow.m_texWidth)
+            int shift = m_animTimer;
+            if (shift >= m_sprLeftArrow.m_sprScaleX * m_sprLeftArrow.m_texWidth)
             {
                 m_animTimer = 0;
             }
             if (m_isSelected)
             {
-                m_sprLeftArrow.m_sprX = m_leftArrowX - i;
-                m_sprRightArrow.m_sprX = m_rightArrowX + i;
+                m_sprLeftArrow.m_sprX = m_leftArrowX - shift;
+                m_sprRightArrow.m_sprX = m_rightArrowX + shift;
             }
             else
             {

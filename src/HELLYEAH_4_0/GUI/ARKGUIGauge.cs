@@ -167,17 +167,17 @@ namespace HELLYEAH_4_0.GUI
             // adds 1 and the remainder is dropped.
             m_animTimer += (int)(gameTime.ElapsedGameTime.Ticks / 100000L);
 
-            int i = m_animTimer;
-            // i keeps the value read before the reset, so the arrows slide outward by up to one
+            int shift = m_animTimer;
+            // shift keeps the value read before the reset, so the arrows slide outward by up to one
             // full arrow width, then snap back on the next frame.
-            if (i >= m_sprLeftArrow.m_sprScaleX * m_sprLeftArrow.m_texWidth)
+            if (shift >= m_sprLeftArrow.m_sprScaleX * m_sprLeftArrow.m_texWidth)
             {
                 m_animTimer = 0;
             }
             if (m_isSelected)
             {
-                m_sprLeftArrow.m_sprX = m_leftArrowX - i;
-                m_sprRightArrow.m_sprX = m_rightArrowX + i;
+                m_sprLeftArrow.m_sprX = m_leftArrowX - shift;
+                m_sprRightArrow.m_sprX = m_rightArrowX + shift;
             }
             else
             {
