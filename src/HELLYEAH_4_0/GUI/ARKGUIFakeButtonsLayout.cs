@@ -391,28 +391,24 @@ namespace HELLYEAH_4_0.GUI
 
         public void AddRectangle(int buttonCode, Rectangle rect)
         {
-            ARKGUIFakeButton tmpFakeButton = new ARKGUIFakeButtonRectangle(buttonCode, rect);
-            m_listFakeButtons.Add(tmpFakeButton);
+            m_listFakeButtons.Add(new ARKGUIFakeButtonRectangle(buttonCode, rect));
         }
 
         public void AddSprite(int buttonCode, CLASS_SPR spr)
         {
-            ARKGUIFakeButton tmpFakeButton = new ARKGUIFakeButtonSprite(buttonCode, spr);
-            m_listFakeButtons.Add(tmpFakeButton);
+            m_listFakeButtons.Add(new ARKGUIFakeButtonSprite(buttonCode, spr));
         }
 
         public void AddFont(int buttonCode, CLASS_FNT fnt)
         {
-            ARKGUIFakeButton tmpFakeButton = new ARKGUIFakeButtonFont(buttonCode, fnt);
-            m_listFakeButtons.Add(tmpFakeButton);
+            m_listFakeButtons.Add(new ARKGUIFakeButtonFont(buttonCode, fnt));
         }
 
         public void AddGroup(int buttonCode, ARKGUIFakeButtonGroup group)
         {
             group.SetButtonCode(buttonCode);
 
-            ARKGUIFakeButton tmpFakeButton = (ARKGUIFakeButton)group;
-            m_listFakeButtons.Add(tmpFakeButton);
+            m_listFakeButtons.Add(group);
         }
 
         public void Update(GameTime gameTime)
