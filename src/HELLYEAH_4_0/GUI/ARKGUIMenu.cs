@@ -348,7 +348,6 @@ namespace HELLYEAH_4_0.GUI
 		{
 			int menuPosition = m_listComponents.Count;
 			ARKGUICarousel newCarousel = new ARKGUICarousel(strLabel, strChoices,   resFont, fontSpacing, scaleX, scaleY);
-			Rectangle rect = newCarousel.m_fnt.GetRectangle();
 			newCarousel.SetPositionCenterX(m_boundingBox.X + m_boundingBox.Width / 2, m_currentY);
 			m_currentY += newCarousel.m_boundingBox.Height;
 			m_listComponents.Add(newCarousel);
